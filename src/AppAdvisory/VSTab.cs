@@ -1,0 +1,7 @@
+namespace AppAdvisory
+{
+    public enum VSTab
+    {
+	    Welcome, RateSettings
+    }
+}

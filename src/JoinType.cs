@@ -1,0 +1,10 @@
+/// <summary>
+/// No access modifier, so this enum is internal to its assembly.
+/// </summary>
+enum JoinType
+{
+    CreateRoom,
+    JoinRoom,
+    JoinRandomRoom,
+    JoinOrCreateRoom
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// ErrorsOnly is 0, so an unset level reads as ErrorsOnly.
+/// </summary>
+public enum PhotonLogLevel
+{
+    ErrorsOnly,
+    Informational,
+    Full
+}

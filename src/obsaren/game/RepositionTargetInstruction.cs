@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace obsaren.game
+{
+    /// <summary>
+    /// Repositioning skill: moves the listed position ids to destinationRow.
+    /// </summary>
+    [System.Serializable]
+    public class RepositionTargetInstruction:Instruction
+    {
+        [SerializeField]
+        private E_Row _destinationRow;
+        [SerializeField]
+        private List<int> _cardTargetsPositionIds =new List<int>();
+        public RepositionTargetInstruction(int id, bool islocal, CardController card, int skillid,E_Row destinationRow, List<int> cardTargetPositionIds)
+        {
+            _instructionData = new InstructionData(id,skillid,islocal,card);
+            // The list is stored by reference.
+            _cardTargetsPositionIds = cardTargetPositionIds;
+            _destinationRow = destinationRow;
+        }
+
+        public E_Row destinationRow {get{return _destinationRow;}}
+        public List<int> cardTargetsPositionIds {get {return _cardTargetsPositionIds;}}
+
+
+        /// <summary>
+        /// A null callback returns false. Otherwise the callback decides.
+        /// </summary>
+        public override bool ExecuteInstruction(ValidateInstructionCallback callback)
+        {
+            if(callback == null)
+                return false;
+
+            return callback(this);
+        }
+    }
+}

@@ -1,0 +1,42 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace obsaren.game
+{
+    /// <summary>
+    /// Transform applied to targets. It has the same fields and argument order as
+    /// TransformFromTargetInstruction, so only the type tells them apart.
+    /// </summary>
+    [System.Serializable]
+    public class TransformTargetInstruction:Instruction
+    {
+        [SerializeField]
+        private E_Row _destinationRow;
+        [SerializeField]
+        private int _hpModified;
+        [SerializeField]
+        private List<int> _cardTargetsPositionIds =new List<int>();
+        public TransformTargetInstruction(int id, bool islocal, CardController card, E_Row destinationRow, int skillid, int hpmodified, List<int> cardTargetPositionIds)
+        {
+            _instructionData = new InstructionData(id,skillid,islocal,card);
+            // The list is stored by reference.
+            _cardTargetsPositionIds = cardTargetPositionIds;
+            _destinationRow = destinationRow;
+            _hpModified = hpmodified;
+        }
+        public int hpModified { get { return _hpModified; } }
+        public E_Row destinationRow {get{return _destinationRow;}}
+        public List<int> cardTargetsPositionIds {get {return _cardTargetsPositionIds;}}
+
+        /// <summary>
+        /// A null callback returns false. Otherwise the callback decides.
+        /// </summary>
+        public override bool ExecuteInstruction(ValidateInstructionCallback callback)
+        {
+            if(callback == null)
+                return false;
+            
+            return callback(this);
+        }
+    }
+}
