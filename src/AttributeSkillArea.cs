@@ -202,7 +202,7 @@ public class AttributeSkillArea: AttributeSkill {
 	{
 		List<E_Row> rows = new List<E_Row>();
 		// Rows are flipped for the rival so the FX lands on the correct side of the local screen.
-		if (_cardInProcess.who == E_CardWho.CLIENT) {
+		if (_cardInProcess.who == E_CardWho.LOCAL) {
 			if(_affectedRows.Contains( E_Row.LOCAL_FIELD )) {
 				rows.Add (E_Row.LOCAL_FIELD);
 			}

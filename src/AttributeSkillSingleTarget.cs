@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using welvalin.core;
 using obsaren.game;
 using UnityEngine;
+using welvalin.util;
 using DG.Tweening;
 using welvalin;
 using obsaren.utils;

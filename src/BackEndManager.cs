@@ -26,8 +26,8 @@ public class BackEndManager : MonoBehaviour {
 
     #region Declarations
 
-    const string _API_URL = "https://api.game.example/pro/";
-	const string _maintenanceURL = "https://resources.game.example/maintenance.state";
+    static string _API_URL { get { string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL"); return string.IsNullOrEmpty(url) ? "https://api.game.example/pro/" : url; } }
+	static string _maintenanceURL { get { string url = Environment.GetEnvironmentVariable("GAME_SERVER_URL"); return string.IsNullOrEmpty(url) ? "https://resources.game.example/maintenance.state" : url + "maintenance.state"; } }
 
 	const string _apiKey = "YOUR_API_KEY";
 	const string _secretKey = "YOUR_SECRET_KEY";
@@ -44,6 +44,25 @@ public class BackEndManager : MonoBehaviour {
     {
         public string paramName; public string paramValue;
         public ReqParams(string newName, string newValue) { paramName = newName; paramValue = newValue; }
+    }
+
+    /// <summary>
+    /// Pending pack types, as the server's PackType numbers them.
+    /// </summary>
+    public static class PackType
+    {
+        public const int NORMAL = 1;
+        public const int OFFERS = 2;
+    }
+
+    /// <summary>
+    /// The account services that UnlinkAccount takes: 1 Play Games, 2 Game Center, any other Facebook.
+    /// </summary>
+    public static class ServiceIdentifiers_linkAccount
+    {
+        public const int PlayGames = 1;
+        public const int GameCenter = 2;
+        public const int Facebook = 3;
     }
 
     #endregion
@@ -113,7 +132,7 @@ public class BackEndManager : MonoBehaviour {
         }
     }
 
-    IEnumerator GetRequest(string endPoint, List<ReqParams> reqParameters, Action<string> responseCallback = null)
+    IEnumerator GetRequest(string endPoint, List<ReqParams> reqParameters, Action<string> responseCallback = null, Action<bool> noInternet = null)
     {
         string parameters = string.Empty;
         foreach (var p in reqParameters) { parameters += p.paramName + "=" + p.paramValue + "&"; }
@@ -123,7 +142,9 @@ public class BackEndManager : MonoBehaviour {
         // check for errors
         if (www.error != null)
         {
-            if (responseCallback != null)
+            if (noInternet != null)
+                noInternet.Invoke(true);
+            else if (responseCallback != null)
                 responseCallback.Invoke(www.error);
         }
         else
@@ -133,7 +154,7 @@ public class BackEndManager : MonoBehaviour {
         }
     }
 
-    IEnumerator PostRequest(string endPoint, List<ReqParams> reqParameters, Action<string> responseCallback = null)
+    IEnumerator PostRequest(string endPoint, List<ReqParams> reqParameters, Action<string> responseCallback = null, Action<bool> noInternet = null)
     {
         WWWForm form = new WWWForm();
         foreach (var reqParameter in reqParameters)
@@ -145,7 +166,9 @@ public class BackEndManager : MonoBehaviour {
         // check for errors
         if (www.error != null)
         {
-            if (responseCallback != null)
+            if (noInternet != null)
+                noInternet.Invoke(true);
+            else if (responseCallback != null)
                 responseCallback.Invoke(www.error);
         }
         else
@@ -267,7 +290,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("session_uuid", _session_uuid));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(GetRequest("user", reqParameters, userResponseCallback));
+        StartCoroutine(GetRequest("user", reqParameters, userResponseCallback, noInternet));
 
     }
 
@@ -289,7 +312,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("session_uuid", _session_uuid));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(PostRequest("user/login", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("user/login", reqParameters, responseCallback, noInternet));
     }
     public void LinkAccount(int type, string uuid, Action<string> responseCallback, Action<bool> noInternet = null)
     {
@@ -314,7 +337,7 @@ public class BackEndManager : MonoBehaviour {
         }
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(PostRequest("user/linkaccount", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("user/linkaccount", reqParameters, responseCallback, noInternet));
     }
     public void LinkAccount(string fbAccessToken, string fbUserId, string email, string nickname, Action<string> responseCallback, Action<bool> noInternet = null)
     {
@@ -335,7 +358,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("nickname", nickname));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(PostRequest("user/linkaccount", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("user/linkaccount", reqParameters, responseCallback, noInternet));
     }
 
     public void UnlinkAccount(int type, Action<string> responseCallback, Action<bool> noInternet = null)
@@ -356,7 +379,7 @@ public class BackEndManager : MonoBehaviour {
         else reqParameters.Add(new ReqParams("fb", "1"));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(PostRequest("user/unlinkaccount", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("user/unlinkaccount", reqParameters, responseCallback, noInternet));
     }
     public void SetNickname(string nickname, Action<string> responseCallback, Action<bool> noInternet = null)
     {
@@ -374,7 +397,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("nickname", nickname));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(PostRequest("user/nickname", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("user/nickname", reqParameters, responseCallback, noInternet));
     }
     public void SetOnboardingData(int tutorial, int tutorialPhase, int collection, int store, Action<string> responseCallback, Action<bool> noInternet = null)
     {
@@ -395,7 +418,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("collection", collection.ToString()));
         reqParameters.Add(new ReqParams("store", store.ToString()));
         // start the request
-        StartCoroutine(PostRequest("user/onboarding", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("user/onboarding", reqParameters, responseCallback, noInternet));
 
     }
     public void ReferUser(string referer, Action<string> responseCallback, Action<bool> noInternet = null)
@@ -414,7 +437,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("referer", referer));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(PostRequest("user/refer", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("user/refer", reqParameters, responseCallback, noInternet));
     }
 
     public void FacebookFriends(string fbids, Action<string> userResponseCallback, Action<bool> noInternet = null)
@@ -434,7 +457,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("fbids", fbids));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(GetRequest("user/fbfriends", reqParameters, userResponseCallback));
+        StartCoroutine(GetRequest("user/fbfriends", reqParameters, userResponseCallback, noInternet));
     }
 
     public void GetProfile(string profile_static_uuid, Action<string> userResponseCallback, Action<bool> noInternet = null)
@@ -454,7 +477,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("static_uuid", profile_static_uuid));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(GetRequest("user/profile", reqParameters, userResponseCallback));
+        StartCoroutine(GetRequest("user/profile", reqParameters, userResponseCallback, noInternet));
     }
 
     public void ExitOnlineGame(string room, Action<string> responseCallback, Action<bool> noInternet = null)
@@ -473,7 +496,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("signature", signature));
         reqParameters.Add(new ReqParams("room", room));
         // start the request
-        StartCoroutine(PostRequest("games/exit", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("games/exit", reqParameters, responseCallback, noInternet));
     }
     public void NewGame(int deckId, Action<string> responseCallback, Action<bool> noInternet = null)
     {
@@ -491,7 +514,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("signature", signature));
         reqParameters.Add(new ReqParams("deck", deckId.ToString()));
         // start the request
-        StartCoroutine(PostRequest("games/new", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("games/new", reqParameters, responseCallback, noInternet));
     }
     public void NewGameOnline(string room, int deckId, Action<string> responseCallback, Action<bool> noInternet = null)
     {
@@ -510,7 +533,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("room", room));
         reqParameters.Add(new ReqParams("deck", deckId.ToString()));
         // start the request
-        StartCoroutine(PostRequest("games/new", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("games/new", reqParameters, responseCallback, noInternet));
     }
 
     public void NewGameOnline(string room, int deckId, int ia, Action<string> responseCallback, Action<bool> noInternet = null)
@@ -531,7 +554,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("ia", ia.ToString()));
         reqParameters.Add(new ReqParams("deck", deckId.ToString()));
         // start the request
-        StartCoroutine(PostRequest("games/new", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("games/new", reqParameters, responseCallback, noInternet));
     }
     public void UpdateGame(int game, string card, int ia, string round1, string round2, string round3, string score, Action<string> responseCallback, Action<bool> noInternet = null)
     {
@@ -555,7 +578,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("score", score));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(PostRequest("games/update", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("games/update", reqParameters, responseCallback, noInternet));
     }
     public void FinishGame(int game, string round1, string round2, string round3, string score, int wbd, Action<string> responseCallback, Action<bool> noInternet = null)
     {
@@ -578,7 +601,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("wbd", wbd.ToString()));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(PostRequest("games/finish", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("games/finish", reqParameters, responseCallback, noInternet));
     }
     public void UpdateDeck(int deck, string cards, Action<string> responseCallback, Action<bool> noInternet = null)
     {
@@ -597,7 +620,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("cards", cards));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(PostRequest("decks/update", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("decks/update", reqParameters, responseCallback, noInternet));
     }
 
     public void DeleteDeck(int deck, Action<string> responseCallback, Action<bool> noInternet = null)
@@ -616,7 +639,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("deck", deck.ToString()));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(PostRequest("decks/delete", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("decks/delete", reqParameters, responseCallback, noInternet));
     }
     public void NewDeck(int faction, string name, string cards, Action<string> responseCallback, Action<bool> noInternet = null)
     {
@@ -636,7 +659,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("cards", cards));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(PostRequest("decks/new", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("decks/new", reqParameters, responseCallback, noInternet));
     }
 
     public void RankingTop(Action<string> userResponseCallback, Action<bool> noInternet = null)
@@ -654,7 +677,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("session_uuid", _session_uuid));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(GetRequest("rankings/top", reqParameters, userResponseCallback));
+        StartCoroutine(GetRequest("rankings/top", reqParameters, userResponseCallback, noInternet));
     }
 
     public class ResponseServer
@@ -878,7 +901,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("mission", mission.ToString()));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(PostRequest("missions/getreward", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("missions/getreward", reqParameters, responseCallback, noInternet));
     }
     public void SetNewMissionAnimationDone(Action<string> responseCallback, Action<bool> noInternet = null)
     {
@@ -895,7 +918,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("session_uuid", _session_uuid));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(PostRequest("missions/animationdone", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("missions/animationdone", reqParameters, responseCallback, noInternet));
     }
 
 
@@ -913,7 +936,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("session_uuid", _session_uuid));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(GetRequest("store/packages", reqParameters, userResponseCallback));
+        StartCoroutine(GetRequest("store/packages", reqParameters, userResponseCallback, noInternet));
 
     }
 
@@ -935,7 +958,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("token", token));
         reqParameters.Add(new ReqParams("package", package.ToString()));
         // start the request
-        StartCoroutine(PostRequest("store/purchase", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("store/purchase", reqParameters, responseCallback, noInternet));
 
     }
 
@@ -944,7 +967,7 @@ public class BackEndManager : MonoBehaviour {
         List<ReqParams> reqParameters = new List<ReqParams>();
         reqParameters.Add(new ReqParams("api_key", _apiKey)); // add at least the API key
         // start the request
-        StartCoroutine(GetRequest("config/checkapiversion", reqParameters, userResponseCallback));
+        StartCoroutine(GetRequest("config/checkapiversion", reqParameters, userResponseCallback, noInternet));
     }
 
     public void GetRanks(Action<string> userResponseCallback, Action<bool> noInternet = null)
@@ -962,7 +985,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("session_uuid", _session_uuid));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(GetRequest("config/ranks", reqParameters, userResponseCallback));
+        StartCoroutine(GetRequest("config/ranks", reqParameters, userResponseCallback, noInternet));
     }
 
     public void GetNews(Action<string> userResponseCallback, Action<bool> noInternet = null)
@@ -980,7 +1003,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("session_uuid", _session_uuid));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(GetRequest("config/news", reqParameters, userResponseCallback));
+        StartCoroutine(GetRequest("config/news", reqParameters, userResponseCallback, noInternet));
     }
 
     public void GetOnlineStatus(Action<string> responseCallback)
@@ -1016,7 +1039,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("session_uuid", _session_uuid));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(GetRequest("config/cards", reqParameters, userResponseCallback));
+        StartCoroutine(GetRequest("config/cards", reqParameters, userResponseCallback, noInternet));
     }
 
     public void SetNewCardViewed(string card, Action<string> userResponseCallback, Action<bool> noInternet = null)
@@ -1035,7 +1058,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("card", card));  
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(PostRequest("collection/setnewcardviewed", reqParameters, userResponseCallback));
+        StartCoroutine(PostRequest("collection/setnewcardviewed", reqParameters, userResponseCallback, noInternet));
     }
     public void BreakCard(string card, Action<string> responseCallback, Action<bool> noInternet = null)
     {
@@ -1053,7 +1076,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("card", card));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(PostRequest("collection/craftcard", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("collection/craftcard", reqParameters, responseCallback, noInternet));
     }
     public void CreateCard(string card, Action<string> responseCallback, Action<bool> noInternet = null)
     {
@@ -1072,7 +1095,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("create", "1"));
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(PostRequest("collection/craftcard", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("collection/craftcard", reqParameters, responseCallback, noInternet));
     }
 
 
@@ -1091,7 +1114,7 @@ public class BackEndManager : MonoBehaviour {
         reqParameters.Add(new ReqParams("session_uuid", _session_uuid));       
         reqParameters.Add(new ReqParams("signature", signature));
         // start the request
-        StartCoroutine(PostRequest("collection/craftall", reqParameters, responseCallback));
+        StartCoroutine(PostRequest("collection/craftall", reqParameters, responseCallback, noInternet));
     }
     #endregion
 }

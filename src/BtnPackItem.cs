@@ -52,7 +52,7 @@ public class BtnPackItem : MonoBehaviour, IPointerDownHandler
 
     public string realCurrency { get; private set; }
 
-    public E_GameExpansions Expansion = E_GameExpansions.Original;
+    public E_GameExpansions Expansion = E_GameExpansions.VANILLA;
 
     string backgroundPromo = "UI/Store/buttonPackPromoRed";
     string backgroundNormal = "UI/Store/buttonPackNormal";

@@ -332,7 +332,7 @@ public class CardController : MonoBehaviour
 	public void InvertWho()
 	{
 		E_CardWho pos = _cardData.who;
-		SetWho(pos == E_CardWho.RIVAL ? E_CardWho.PLAYER:E_CardWho.RIVAL);
+		SetWho(pos == E_CardWho.RIVAL ? E_CardWho.LOCAL:E_CardWho.RIVAL);
 	}
 
 	public int GetPositionID()

@@ -1003,7 +1003,7 @@ public class CollectionBigCardGrid : MonoBehaviour, IBeginDragHandler, IEndDragH
                     // dragged.
                     bigCardScript.transform.SetParent(onTop, true);
 
-                    littleCardDummy.GetComponent<LittleCardView>().changeCardData(bigCardScript.getCardData(), 0);
+                    littleCardDummy.GetComponent<LittleCardView>().changeCardData(bigCardScript.getCardData(), 0, 0);
                     eventData.pointerCurrentRaycast.gameObject.GetComponent<RectTransform>().localScale = new Vector3(1, 1, 1);
 
                     //desactivar raycast de la current

@@ -4,8 +4,6 @@ using DG.Tweening;
 using UnityEngine;
 using I2.Loc;
 using UnityEngine.UI;
-using BestHTTP;
-using BestHTTP.SocketIO;
 using welvalin.core;
 using welvalin.util;
 using obsaren.API;

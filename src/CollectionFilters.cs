@@ -108,7 +108,7 @@ public class CollectionFilters : MonoBehaviour
 
     public void changeState(CollectionState _state)
     {
-        if (_state == CollectionState.inCollection)
+        if (_state == CollectionState.Collection)
         {
             listingDecksState();
         }

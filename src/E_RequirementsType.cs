@@ -6,5 +6,6 @@ public enum E_RequirementsType
     NONE,
     USER_POWER,
     CARDS_POWER,
-    SCORE
+    SCORE,
+    WITH
 }

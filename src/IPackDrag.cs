@@ -11,7 +11,7 @@ public class IPackDrag: MonoBehaviour, IDragHandler, IBeginDragHandler, IEndDrag
     void Start()
     {
         // A pack left at None has no expansion to open, so it is reported at start.
-        if(packExpa == E_GameExpansions.None)
+        if(packExpa == E_GameExpansions.NONE)
         {
             Debug.LogError("PLEASE ASSIGN EXPANSION TO DRAGGABLE PACKS IN PACK OPEN SCREEN");
         }

@@ -8,7 +8,6 @@ using obsaren.API;
 using obsaren.game;
 using obsaren.UI.Loading;
 using TMPro;
-using UnityAsync;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -157,7 +156,7 @@ public class MenuScreen_test : ScreenBase
         //we calculate   the new game response AFTER user makes deck selection
         //to get the correct faction
 
-        obsaren.API.BackEndManager.Instance.NewGame(deckId, OnSendNewGameCompletedCallback, OnErrorNoInternetCallback);
+        BackEndManager.Instance.NewGame(deckId, OnSendNewGameCompletedCallback, OnErrorNoInternetCallback);
 
 
 
@@ -217,7 +216,7 @@ public class MenuScreen_test : ScreenBase
             //these are the modes that need a "new game"
             if (onlineSelected)
             {
-                UserDataController.instance.setGameMode(obsaren.API.E_GameMode.ONLINE, false);
+                UserDataController.instance.setGameMode(E_GameMode.ONLINE, false);
             }
             else if(custommodeselected)
             {
@@ -258,7 +257,7 @@ public class MenuScreen_test : ScreenBase
             }
             else //Standard single player
             {
-                UserDataController.instance.setGameMode(obsaren.API.E_GameMode.SINGLEPLAYER, false);
+                UserDataController.instance.setGameMode(E_GameMode.SINGLEPLAYER, false);
             }
 
             UserDataController.instance.newGameResponse = responseObject;

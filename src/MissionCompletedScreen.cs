@@ -132,7 +132,7 @@ public class MissionCompletedScreen : ScreenBase
     void startMusic()
     {
 
-        SoundsGamePool.instance.PlaySubmenu2();
+        SoundsGamePool.instance.PlaySubmenu2(0.3f);
     }
 
     public override void Destroy()

@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System;
 using UnityEngine.UI;
 using UnityEngine;
+using welvalin.ui;
 
 /// <summary>
 /// Screen listing up to three missions. Pending completion animations are played one at a time

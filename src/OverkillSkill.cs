@@ -123,8 +123,8 @@ public class OverkillSkill : BaseSkill
 
     private void SortRow()
     {
-        // The user's cards sort row TWO and the rival's row THREE.
-        E_Row rowAffected = (_cardInProcess.who == E_CardWho.USER) ? E_Row.TWO : E_Row.THREE;
+        // The user's cards sort their field row and the rival's theirs.
+        E_Row rowAffected = (_cardInProcess.who == E_CardWho.LOCAL) ? E_Row.LOCAL_FIELD : E_Row.RIVAL_FIELD;
 
 
         LogicController.ForceSortRowAnimated(rowAffected, SpawnCard);

@@ -351,7 +351,7 @@ public class PackOpenScreen : ScreenBase
             
             DraggablePack.transform.position = cam.ScreenToWorldPoint(worldPos);
 
-            DraggablePack.GetComponent<PackDragRotation>().SetRotationMomentum(eventData.delta);
+            DraggablePack.GetComponent<CardDragController>().SetRotationMomentum(eventData.delta);
 
             Singleton<SoundsGamePool>.instance.PlaySound(DragPack);
         }

@@ -122,25 +122,25 @@ public class RepositionSkillArea : RepositionSkill
 
 
 
-        if (_affectedRows.Contains(obsaren.game.E_Row.RIVAL_FIELD))
+        if (_affectedRows.Contains(E_Row.RIVAL_FIELD))
         {
             LogGenerator.Log("REPOSITION SKILL AREA found rival_field with card who " + cardInprocess.who.ToString());
             possibleTargets.AddRange(obsaren.game.LogicController.GetCardsOnRivalField(cardInprocess.who, true));
         }
 
-        if (_affectedRows.Contains(obsaren.game.E_Row.LOCAL_FIELD))
+        if (_affectedRows.Contains(E_Row.LOCAL_FIELD))
         {
             LogGenerator.Log("REPOSITION SKILL AREA found local_field with card who " + cardInprocess.who.ToString());
             possibleTargets.AddRange(obsaren.game.LogicController.GetCardsOnLocalField(cardInprocess.who, true));
 
         }
 
-        if (_affectedRows.Contains(obsaren.game.E_Row.LOCAL_HAND))
+        if (_affectedRows.Contains(E_Row.LOCAL_HAND))
         {
 
         }
 
-        if (_affectedRows.Contains(obsaren.game.E_Row.RIVAL_HAND))
+        if (_affectedRows.Contains(E_Row.RIVAL_HAND))
         {
             LogGenerator.Log("REPOSITION SKILL AREA found rival_hand with card who " + cardInprocess.who.ToString());
             possibleTargets.AddRange(obsaren.game.LogicController.GetCardsOnRivalHand(cardInprocess.who));
@@ -694,13 +694,13 @@ public class RepositionSkillSingleTarget : RepositionSkill, ITargeteable
             // heroes are never offered.
             List<CardController> cardTargets = new List<CardController>();
 
-            if (_affectedRows.Contains(obsaren.game.E_Row.RIVAL_FIELD))
+            if (_affectedRows.Contains(E_Row.RIVAL_FIELD))
             {
                 cardTargets.AddRange(obsaren.game.LogicController.GetCardsOnRivalField(cardInprocess.who, true));
 
             }
 
-            if (_affectedRows.Contains(obsaren.game.E_Row.LOCAL_FIELD))
+            if (_affectedRows.Contains(E_Row.LOCAL_FIELD))
             {
                 cardTargets.AddRange(obsaren.game.LogicController.GetCardsOnLocalField(cardInprocess.who, true));
 

@@ -183,7 +183,7 @@ public class ResultingScreen : ScreenBase
 		winnerCondition = result;
 		// Tutorial progress advances only on a win. A loss or draw in a tutorial leaves the
 		// onboarding phase where it was.
-		if (winnerCondition == E_WinnerCondition.USER_1) {
+		if (winnerCondition == E_WinnerCondition.USERWON) {
 			UpdateDataPersistance ( );
 		}
 		// Stops any match audio so the result sounds play without overlap.
@@ -262,7 +262,7 @@ public class ResultingScreen : ScreenBase
 	/// </summary>
 	void SetData ()
 	{
-		if (winnerCondition == E_WinnerCondition.USER_1) {
+		if (winnerCondition == E_WinnerCondition.USERWON) {
 			labelResult.text = ScriptLocalization.Get ("UI/VICTORIA");
 			loseBackgroundParticles.SetActive (false);
 			winBackgroundParticles.SetActive (true);
@@ -643,7 +643,7 @@ public class ResultingScreen : ScreenBase
 		Color blue = new Color (62, 207, 255, 255);
 		Color white = new Color (255, 255, 255, 255);
 		Color red175 = new Color (255, 175, 175, 255);
-		if (winnerCondition == E_WinnerCondition.USER_1) {
+		if (winnerCondition == E_WinnerCondition.USERWON) {
 			labelResult.color = white;
 			labelRounds.color = white;
 			user1Name.color = white;
@@ -721,7 +721,7 @@ public class ResultingScreen : ScreenBase
 
 	void soundsStars ()
 	{
-		if (winnerCondition == E_WinnerCondition.USER_1) {
+		if (winnerCondition == E_WinnerCondition.USERWON) {
 			Singleton<SoundsGamePool>.instance.PlaySound (initWin, 0f);
 		}
 		else {
@@ -754,7 +754,7 @@ public class ResultingScreen : ScreenBase
 		soundsStars ( );
 		starsBig.GetComponent<CanvasGroup> ( ).DOFade (1f, timeAnim * Singleton<AppLauncher>.instance.TimeMultiplierForAnimations).SetDelay (timeDelay * Singleton<AppLauncher>.instance.TimeMultiplierForAnimations);
 		starsBig.GetComponent<RectTransform> ( ).DOScale (Vector3.one, timeAnim * Singleton<AppLauncher>.instance.TimeMultiplierForAnimations).SetDelay (timeDelay * Singleton<AppLauncher>.instance.TimeMultiplierForAnimations).SetEase (easeType).OnComplete (delegate() {
-			if (winnerCondition == E_WinnerCondition.USER_1) {
+			if (winnerCondition == E_WinnerCondition.USERWON) {
 				starsBig.GetComponent<RectTransform> ( ).DOLocalMoveY (bigStartsWinPos, timeAnim * Singleton<AppLauncher>.instance.TimeMultiplierForAnimations).SetEase (easeType);
 				leftStarBig.GetComponent<RectTransform> ( ).DOLocalMove (leftStarPosWin, timeAnim * Singleton<AppLauncher>.instance.TimeMultiplierForAnimations).SetDelay (timeDelay * Singleton<AppLauncher>.instance.TimeMultiplierForAnimations).SetEase (easeType);
 				rightStarBig.GetComponent<RectTransform> ( ).DOLocalMove (rightStarPosWin, timeAnim * Singleton<AppLauncher>.instance.TimeMultiplierForAnimations).SetDelay (timeDelay * Singleton<AppLauncher>.instance.TimeMultiplierForAnimations).SetEase (easeType);
@@ -785,7 +785,7 @@ public class ResultingScreen : ScreenBase
 
 	void soundsModal ()
 	{
-		if (winnerCondition == E_WinnerCondition.USER_1) {
+		if (winnerCondition == E_WinnerCondition.USERWON) {
 			Singleton<SoundsGamePool>.instance.PlaySound (modalWin, 0f);
 		}
 		else {

@@ -217,7 +217,7 @@ public class SpawnCardSkill : BaseSkill
             if (string.IsNullOrEmpty(_cardIDToDraw))
             {
                 _drawData.id = string.Empty;
-                if (_ofType == E_CardSubType.ALL)
+                if (_ofType == E_CardSubType.NONE)
                 {
                     // With no id and type ALL, any card in the caster's deck is enough. With a
                     // given type, at least one card of that type must be present.
@@ -250,7 +250,7 @@ public class SpawnCardSkill : BaseSkill
             if (string.IsNullOrEmpty(_cardIDToDraw))
             {
                 _drawData.id = string.Empty;
-                if (_ofType == E_CardSubType.ALL)
+                if (_ofType == E_CardSubType.NONE)
                 {
                     if (BoardController.instance.GetNumberOfCardsInCementery(_who) > 0)
                     {
@@ -458,7 +458,7 @@ public class SpawnCardSkill : BaseSkill
                     // hand draw, or any draw to a field, takes the next unit card of _ofType.
                     if (_drawData.to == E_Row.LOCAL_HAND || _drawData.to == E_Row.RIVAL_HAND)
                     {
-                        if (_ofType == E_CardSubType.ALL)
+                        if (_ofType == E_CardSubType.NONE)
                         {
                             if (_isSimulation)
                             {
@@ -727,7 +727,7 @@ public class SpawnCardSkill : BaseSkill
                     {
                         if (_drawData.to == E_Row.LOCAL_HAND || _drawData.to == E_Row.RIVAL_HAND)
                         {
-                            if (_ofType == E_CardSubType.ALL)
+                            if (_ofType == E_CardSubType.NONE)
                             {
                                 if (_isSimulation)
                                 {

@@ -4,7 +4,6 @@ using DG.Tweening;
 using welvalin;
 using welvalin.ui;
 using welvalin.util;
-using Good.Core;
 using I2.Loc;
 using obsaren.API;
 using TMPro;
@@ -12,6 +11,7 @@ using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Debug = UnityEngine.Debug;
+using Action = System.Action;
 
 
 public class StoreScreen : ScreenBase

@@ -6,7 +6,6 @@ using welvalin.core;
 using obsaren.game;
 using UnityEngine;
 using UnityEngine.UI;
-using DG.Tweening.Plugins;
 using welvalin.ui;
 
 #endregion
@@ -389,7 +388,7 @@ public class TurnsAndBoutUI : ScreenBase
             ChangeTurnState();
 
         }
-        else if (winner == E_WinnerCondition.LOCALWON)
+        else if (winner == E_WinnerCondition.USERWON)
         {
             LogGenerator.Log("TURNSANDBOUTSUI local won " + Time.timeSinceLevelLoad);
             ChangeToLocalTurnState();
@@ -630,7 +629,7 @@ public class TurnsAndBoutUI : ScreenBase
         // On the third round the end-of-game music starts as the modal closes.
         if(GetCurrentBout() == 3)
         {
-            SoundsGamePool.instance.PlayEndBoutGameMusic();
+            SoundsGamePool.instance.PlayEndBoutGameMusic(0.3f);
         }
     }
 

@@ -558,7 +558,7 @@ public class TutorialController : Singleton<TutorialController>
     {
         heroDisabledMsg = GetTutorialGenericMsg("HERO_HELPER");
         _isHeroEnabled = act;
-        CardController cardControl = obsaren.game.BoardController.instance.LocalHero;
+        CardController cardControl = BoardController.instance.LocalHero;
         if (act)
         {
             cardControl.EnableCardVisualRender();
@@ -574,7 +574,7 @@ public class TutorialController : Singleton<TutorialController>
 
     public void isRivalHeroActive(bool act)
     {
-        CardController cardControl = obsaren.game.BoardController.instance.RivalHero;
+        CardController cardControl = BoardController.instance.RivalHero;
         if (act)
         {
             cardControl.EnableCardVisualRender();

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using obsaren.game.AI;
-using RobustAI;
 using UnityEngine;
 using welvalin.util;
 

@@ -237,7 +237,7 @@ namespace obsaren.game
             
             if (card.GetRow() == E_Row.LOCAL_HAND || card.GetRow() == E_Row.HERO)
             {
-                if (card.who == E_Player.LOCAL)
+                if (card.who == E_CardWho.LOCAL)
                 {
                     if (card.CheckIsSpell())
                     {
@@ -297,7 +297,7 @@ namespace obsaren.game
             //Check if its a card Local hand and if its local player.
             if (card.GetRow() == E_Row.LOCAL_HAND || card.GetRow() == E_Row.HERO)
             {
-                if (card.who == E_Player.LOCAL)
+                if (card.who == E_CardWho.LOCAL)
                 {
                     Ray ray = Camera.main.ScreenPointToRay(Input.mousePosition);
                     RaycastHit hit = new RaycastHit();
@@ -419,7 +419,7 @@ namespace obsaren.game
         {
             if (card.GetRow() == E_Row.LOCAL_HAND || card.GetRow() == E_Row.HERO)
             {
-                if (card.who == E_Player.LOCAL)
+                if (card.who == E_CardWho.LOCAL)
                 {
                     card.SetPosition( card.GetCurrentMovementPosition() );
 

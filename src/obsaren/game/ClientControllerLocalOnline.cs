@@ -606,7 +606,7 @@ namespace obsaren.game
         
         private void SyncInitGame()
         {
-            byte code = (byte)E_PhotonEventCodes.INIT_GAME;
+            byte code = (byte)OnlinePhoton.E_ActionCodes.SYNC_INIT_GAME;
 
             Hashtable content = new Hashtable()
             {
@@ -619,7 +619,7 @@ namespace obsaren.game
         private void SyncTurn()
         {
             LogGenerator.Log("CLIENTLOCALONLINE SyncTurn " + Time.timeSinceLevelLoad);
-            byte code = (byte)E_PhotonEventCodes.TURN_CHANGE;
+            byte code = (byte)OnlinePhoton.E_ActionCodes.SYNC_TURNS;
             Hashtable content = new Hashtable()
             {
             };
@@ -631,7 +631,7 @@ namespace obsaren.game
 
         private void SendEndBout()
         {
-            byte code = (byte)E_PhotonEventCodes.INSTRUCTION_BOUT_PASS;
+            byte code = (byte)OnlinePhoton.E_ActionCodes.ENDBOUT;
 
             Hashtable content = new Hashtable()
             {
@@ -645,7 +645,7 @@ namespace obsaren.game
 
         private void SendEndGame(EndGameInstruction instruction)
         {
-            byte code = (byte)E_PhotonEventCodes.INSTRUCTION_END_GAME;
+            byte code = (byte)OnlinePhoton.E_ActionCodes.END_GAME;
 
             Hashtable content = new Hashtable()
             {
@@ -661,7 +661,7 @@ namespace obsaren.game
         {
             LogGenerator.Log("CLIENTLOCALONLINE SendAttackToTarget " + Time.timeSinceLevelLoad);
 
-            byte code = (byte)E_PhotonEventCodes.INSTRUCTION_ATTACK_TARGET;
+            byte code = (byte)OnlinePhoton.E_ActionCodes.CARD_TARGET_ATTACK;
             Hashtable content = new Hashtable()
             {
                 {"ID", instruction.instructionData.card.GetId()},
@@ -686,7 +686,7 @@ namespace obsaren.game
 
         private void SendAttributeToTarget(AttributeTargetInstruction instruction)
         {
-            byte code = (byte)E_PhotonEventCodes.INSTRUCTION_ATTRIBUTE_TARGET;
+            byte code = (byte)OnlinePhoton.E_ActionCodes.ATTRIBUTE_TARGET;
             Hashtable content = new Hashtable()
             {
                 {"ID",instruction.instructionData.card.GetId()},
@@ -708,7 +708,7 @@ namespace obsaren.game
 
         private void SendRepositionToTarget(RepositionTargetInstruction instruction)
         {
-            byte code = (byte)E_PhotonEventCodes.INSTRUCTION_REPOSITION_TARGET;
+            byte code = (byte)OnlinePhoton.E_ActionCodes.REPOSITION_TARGET;
             Hashtable content = new Hashtable()
             {
                 {"ID",instruction.instructionData.card.GetId()},
@@ -730,7 +730,7 @@ namespace obsaren.game
 
         private void SendCloneToTarget(CloneTargetInstruction instruction)
         {
-            byte code = (byte)E_PhotonEventCodes.INSTRUCTION_CLONE_TARGET;
+            byte code = (byte)OnlinePhoton.E_ActionCodes.CLONE_TARGET;
             Hashtable content = new Hashtable()
             {
                 {"ID",instruction.instructionData.card.GetId()},
@@ -753,7 +753,7 @@ namespace obsaren.game
 
         private void SendCardPlayed(CardPlayedInstruction instruction)
         {
-            byte code = (byte)E_PhotonEventCodes.INSTRUCTION_CARD_PLAYED;
+            byte code = (byte)OnlinePhoton.E_ActionCodes.CARD_PLAYED;
             Hashtable content = new Hashtable()
             {
                 {"ID",instruction.instructionData.card.GetId()},
@@ -773,7 +773,7 @@ namespace obsaren.game
 
         private void SendCardPlayedNoInstruction(CardPlayedWithNoInstruction instruction)
         {
-            byte code = (byte)E_PhotonEventCodes.INSTRUCTION_CARD_PLAYED_WITH_NO_INSTRUCTION;
+            byte code = (byte)OnlinePhoton.E_ActionCodes.CARD_PLAYED_WITH_NO_INSTRUCTION;
             Hashtable content = new Hashtable()
             {
                 {"ID",instruction.instructionData.card.GetId()},
@@ -793,7 +793,7 @@ namespace obsaren.game
 
         private void SendTransformToTarget(TransformTargetInstruction instruction)
         {
-            byte code = (byte)E_PhotonEventCodes.INSTRUCTION_TRANSFORM_TARGET;
+            byte code = (byte)OnlinePhoton.E_ActionCodes.TRANSFORM_TARGET;
             Hashtable content = new Hashtable()
             {
                 {"ID",instruction.instructionData.card.GetId()},
@@ -816,7 +816,7 @@ namespace obsaren.game
 
         private void SendTransformFromToTarget(TransformFromTargetInstruction instruction)
         {
-            byte code = (byte)E_PhotonEventCodes.INSTRUCTION_TRANSFORM_FROM_TARGET;
+            byte code = (byte)OnlinePhoton.E_ActionCodes.TRANSFORM_FROM_TARGET;
             Hashtable content = new Hashtable()
             {
                 {"ID",instruction.instructionData.card.GetId()},

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using cards;
-using dragonsacademy.gameplay.Abstracts.Controller;
 using obsaren.game;
 using UnityEngine;
 

@@ -643,7 +643,7 @@ namespace obsaren.game
 		{
 			for (int j = 0; j < skillRequirements.requirementsAttribute.Count; j++)
 			{
-				if (skillRequirements.requirementsAttribute[j].typeRequirement == E_TypeRequirements.WITH)
+				if (skillRequirements.requirementsAttribute[j].typeRequirement == E_RequirementsType.WITH)
 				{
 					possibleTargetCards = GetPossibleTargetsForSkill(_affectedRows, who);
 					// Iterates backwards so RemoveAt does not skip the next element.
@@ -673,7 +673,7 @@ namespace obsaren.game
 		{
 			for (int j = 0; j < skillRequirements.requirementsCardSubtypeAttribute.Count; j++)
 			{
-				if (skillRequirements.requirementsCardSubtypeAttribute[j].typeRequirement == E_TypeRequirements.WITH)
+				if (skillRequirements.requirementsCardSubtypeAttribute[j].typeRequirement == E_RequirementsType.WITH)
 				{
 					if (possibleTargetCards.Count == 0)
 					{

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 using welvalin.util;
-using welvalin.Core;
 using welvalin.core;
 using welvalin.datastructures;
 using I2.Loc;
@@ -61,8 +60,8 @@ namespace obsaren.game
 
         public string playerName = string.Empty;
         public string rivalName = string.Empty;
-        public E_CardFaction playerCardsFaction = E_CardFaction.NONE;
-        public E_CardFaction rivalCardsFaction = E_CardFaction.NONE;
+        public E_CardFaction playerCardsFaction = E_CardFaction.NEUTRAL;
+        public E_CardFaction rivalCardsFaction = E_CardFaction.NEUTRAL;
         public int rivalTrophies = 0;
         public int rivalRank = 0;
         public string rivalAvatarCard = string.Empty;

@@ -232,7 +232,7 @@ namespace obsaren.game
 
 		public CardController GetHero(E_CardWho owner)
 		{
-			return (owner == E_CardWho.LOCAL_PLAYER) ? localHero : rivalHero;
+			return (owner == E_CardWho.LOCAL) ? localHero : rivalHero;
 		}
 
 		/// <summary>
@@ -256,7 +256,7 @@ namespace obsaren.game
 		{
             List<CardController> pcl = new List<CardController>();
 			CardsController rl;
-			if (who == E_CardWho.LOCAL_PLAYER)
+			if (who == E_CardWho.LOCAL)
 			{
 				rl = rows[E_Row.LOCAL_FIELD];
 				pcl.AddRange(rl.GetAllCards());
@@ -273,7 +273,7 @@ namespace obsaren.game
 		{
             List<CardController> pcl = new List<CardController>();
 			CardsController rl;
-			if (who == E_CardWho.LOCAL_PLAYER)
+			if (who == E_CardWho.LOCAL)
 			{
 				rl = rows[E_Row.RIVAL_FIELD];
 				pcl.AddRange(rl.GetAllCards());
@@ -290,7 +290,7 @@ namespace obsaren.game
 		{
             List<CardController> pcl = new List<CardController>();
 			CardsController rl;
-			if (who == E_CardWho.LOCAL_PLAYER)
+			if (who == E_CardWho.LOCAL)
 			{
 				rl = rows[E_Row.LOCAL_HAND];
 				pcl.AddRange(rl.GetAllCards());
@@ -307,7 +307,7 @@ namespace obsaren.game
 		{
             List<CardController> pcl = new List<CardController>();
 			CardsController rl;
-			if (who == E_CardWho.LOCAL_PLAYER)
+			if (who == E_CardWho.LOCAL)
 			{
 				rl = rows[E_Row.RIVAL_HAND];
 				pcl.AddRange(rl.GetAllCards());
@@ -449,12 +449,12 @@ namespace obsaren.game
 
 		public List<CardData> GetCementery(E_CardWho who)
 		{
-			return (who == E_CardWho.LOCAL_PLAYER) ? localCementery : rivalCementery;
+			return (who == E_CardWho.LOCAL) ? localCementery : rivalCementery;
 		}
 
 		public DeckData GetDeck(E_CardWho who)
 		{
-			return (who == E_CardWho.LOCAL_PLAYER) ? localDeck : rivalDeck;
+			return (who == E_CardWho.LOCAL) ? localDeck : rivalDeck;
 		}
 
 		/// <summary>
@@ -476,7 +476,7 @@ namespace obsaren.game
 		public int GetPlayerScoreDiff(E_CardWho who)
 		{
 			int _myRowScore = 0;
-			if (who == E_CardWho.LOCAL_PLAYER)
+			if (who == E_CardWho.LOCAL)
 			{
 				_myRowScore = GetRowScore(E_Row.LOCAL_FIELD) - GetRowScore(E_Row.RIVAL_FIELD);
 			}

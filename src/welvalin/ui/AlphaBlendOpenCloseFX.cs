@@ -5,6 +5,8 @@ using UnityEngine;
 
 namespace welvalin.ui
 {   
+    using Action = System.Action;
+
     /// <summary>
     /// Fades a CanvasGroup's alpha to open or close a screen, optionally after a delay run by the
     /// core timer.

@@ -3,6 +3,8 @@ using UnityEngine;
 
 namespace welvalin.ui
 {
+    using Action = System.Action;
+
     /// <summary>
     /// Fallback effect that shows or hides the object instantly and reports done in the same call.
     /// </summary>

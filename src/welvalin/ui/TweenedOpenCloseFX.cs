@@ -5,6 +5,8 @@ using UnityEngine;
 
 namespace welvalin.ui
 {
+    using Action = System.Action;
+
     /// <summary>
     /// Opens or closes by tweening scale or local position with DOTween, and reports done on tween
     /// completion.

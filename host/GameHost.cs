@@ -1,0 +1,151 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+using welvalin.ui;
+using Object = UnityEngine.Object;
+
+namespace Host
+{
+    /// <summary>
+    /// Plays Unity's part for the game: starts the server stand-in, builds the launch scene and the
+    /// screens of every loaded scene, runs frames and delivers taps.
+    /// </summary>
+    public class GameHost
+    {
+        public const float FrameTime = 1f / 30f;
+
+        public GameServer.Server Server { get; private set; }
+
+        /// <summary>
+        /// Starts the server stand-in on this machine unless GAME_SERVER_URL already names one, then
+        /// makes the launch scene's objects.
+        /// </summary>
+        public void Start()
+        {
+            string dataDir = Application.persistentDataPath;
+            if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))
+            {
+                int port = int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT"), out int p) ? p : 0;
+                Server = GameServer.Server.Start(port, Path.Combine(dataDir, "server"));
+                Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
+            }
+            SceneManager.sceneBuilder = BuildScene;
+            BuildLaunchScene();
+        }
+
+        public void Stop()
+        {
+            if (Server != null)
+                Server.Stop();
+            EngineLoop.Reset();
+        }
+
+        /// <summary>
+        /// The launch scene: the game's sound pool with one blank track per music list, and AppLauncher
+        /// with its settings as the scene sets them.
+        /// </summary>
+        private void BuildLaunchScene()
+        {
+            SoundsGamePool sounds = new GameObject("SoundsGamePool").AddComponent<SoundsGamePool>();
+            foreach (string list in new[] { "gameMusic", "gameMusicFinalBout" })
+                SetField(sounds, list, new List<AudioClip> { new AudioClip() });
+            Object.DontDestroyOnLoad(sounds.gameObject);
+            AppLauncher launcher = new GameObject("AppLauncher").AddComponent<AppLauncher>();
+            launcher.facebookPopup.gameObject.SetActive(false);
+            launcher.popupMainInitErrors.gameObject.SetActive(false);
+        }
+
+        /// <summary>
+        /// Every scene gets a ScreensController listing one object per screen class of the game.
+        /// </summary>
+        private void BuildScene(string sceneName)
+        {
+            GameObject controllerObject = new GameObject("ScreensController");
+            ScreensController controller = controllerObject.AddComponent<ScreensController>();
+            List<ScreenBase> screens = new List<ScreenBase>();
+            foreach (Type type in typeof(ScreenBase).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(ScreenBase)) && !t.IsAbstract))
+            {
+                GameObject screen = new GameObject(type.Name);
+                screen.transform.SetParent(controllerObject.transform, false);
+                screens.Add((ScreenBase)screen.AddComponent(type));
+            }
+            SetField(controller, "screensList", screens);
+        }
+
+        public void RunFrames(float seconds)
+        {
+            EngineLoop.Run(seconds, FrameTime);
+        }
+
+        /// <summary>
+        /// Runs frames, a little real time each, until the condition holds or the game time runs out.
+        /// </summary>
+        public bool RunUntil(Func<bool> condition, float maxSeconds = 30f)
+        {
+            for (float t = 0; t < maxSeconds; t += FrameTime)
+            {
+                if (condition())
+                    return true;
+                System.Threading.Thread.Sleep(2);
+                EngineLoop.Tick(FrameTime);
+            }
+            return condition();
+        }
+
+        /// <summary>
+        /// A tap on the button named handler of the object named target: on a screen it goes through
+        /// the screen's navigation to the handler of that name, elsewhere to the public method that
+        /// the button's listener names.
+        /// </summary>
+        public void Tap(string target, string handler)
+        {
+            MonoBehaviour behaviour = Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(b => b.GetType().Name == target);
+            if (behaviour == null)
+                throw new ArgumentException("No active " + target);
+            ScreenBase screen = behaviour as ScreenBase;
+            if (screen == null)
+            {
+                behaviour.GetType().GetMethod(handler).Invoke(behaviour, null);
+                return;
+            }
+            List<NavigationItem> items = GetField<List<NavigationItem>>(screen.navigation, "items");
+            NavigationItem item = items.FirstOrDefault(i => i.name == handler);
+            if (item == null)
+            {
+                GameObject button = new GameObject(handler, typeof(RectTransform));
+                button.transform.SetParent(screen.transform, false);
+                button.AddComponent<Button>();
+                item = button.AddComponent<UINavItemUGUI>();
+                items.Add(item);
+                screen.navigation.Init();
+            }
+            item.GetComponent<Button>().onClick.Invoke();
+        }
+
+        public static T GetField<T>(object target, string name)
+        {
+            return (T)FindField(target.GetType(), name).GetValue(target);
+        }
+
+        public static void SetField(object target, string name, object value)
+        {
+            FindField(target.GetType(), name).SetValue(target, value);
+        }
+
+        private static FieldInfo FindField(Type type, string name)
+        {
+            for (; type != null; type = type.BaseType)
+            {
+                FieldInfo field = type.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (field != null)
+                    return field;
+            }
+            throw new MissingFieldException(name);
+        }
+    }
+}

@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using Host;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Game.Tests
+{
+    /// <summary>
+    /// One run of the game as the host starts it, on a fresh data folder with its own server stand-in.
+    /// </summary>
+    public sealed class TestGame : IDisposable
+    {
+        public readonly GameHost Host = new GameHost();
+        public readonly string DataDir;
+
+        public TestGame(string dataDir = null)
+        {
+            DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+            EngineLoop.Reset();
+            Host.Start();
+        }
+
+        public void Until(Func<bool> condition, float seconds = 30f)
+        {
+            Assert.True(Host.RunUntil(condition, seconds), "condition not reached in " + seconds + " s of game time");
+        }
+
+        public void Dispose()
+        {
+            Host.Stop();
+        }
+    }
+}
