@@ -70,11 +70,66 @@ namespace Host
             List<ScreenBase> screens = new List<ScreenBase>();
             foreach (Type type in typeof(ScreenBase).Assembly.GetTypes().Where(t => t.IsSubclassOf(typeof(ScreenBase)) && !t.IsAbstract))
             {
-                GameObject screen = new GameObject(type.Name);
+                GameObject screen = GameObject.CreateSceneObject(type.Name);
                 screen.transform.SetParent(controllerObject.transform, false);
                 screens.Add((ScreenBase)screen.AddComponent(type));
             }
             SetField(controller, "screensList", screens);
+            foreach (ScreenBase screen in screens)
+                WireSceneData(screen, screens);
+        }
+
+        /// <summary>
+        /// Lists of scene objects that the game's code indexes, with the number of objects the
+        /// scene gives each ("Class.field").
+        /// </summary>
+        public static readonly Dictionary<string, int> SceneListSizes = new Dictionary<string, int>
+        {
+            { "MissionsScreen.missionButtons", 3 },
+        };
+
+        /// <summary>
+        /// What the scene holds beyond blank placeholders: a field naming a screen points at the
+        /// listed screen of that type, and the lists above get their objects.
+        /// </summary>
+        private static void WireSceneData(Component component, List<ScreenBase> screens)
+        {
+            for (Type type = component.GetType(); type != typeof(MonoBehaviour); type = type.BaseType)
+            {
+                foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null)
+                        continue;
+                    ScreenBase listed = screens.FirstOrDefault(s => field.FieldType.IsInstanceOfType(s));
+                    if (typeof(ScreenBase).IsAssignableFrom(field.FieldType) && listed != null)
+                    {
+                        if (field.GetValue(component) is ScreenBase placeholder && placeholder != listed)
+                            Object.Destroy(placeholder.gameObject);
+                        field.SetValue(component, listed);
+                    }
+                    else if (SceneListSizes.TryGetValue(type.Name + "." + field.Name, out int count))
+                    {
+                        field.SetValue(component, SceneList(field.FieldType, field.Name, count, component.transform));
+                    }
+                }
+            }
+        }
+
+        private static object SceneList(Type listType, string name, int count, Transform parent)
+        {
+            Type element = listType.IsArray ? listType.GetElementType() : listType.GetGenericArguments()[0];
+            System.Collections.IList items = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
+            for (int i = 0; i < count; i++)
+            {
+                GameObject go = GameObject.CreateSceneObject(name + i);
+                go.transform.SetParent(parent, false);
+                items.Add(element == typeof(GameObject) ? go : element == typeof(Transform) ? go.transform : (object)go.AddComponent(element));
+            }
+            if (!listType.IsArray)
+                return items;
+            Array array = Array.CreateInstance(element, count);
+            items.CopyTo(array, 0);
+            return array;
         }
 
         public void RunFrames(float seconds)

@@ -36,6 +36,15 @@ namespace UnityEngine
                 AddComponent(t);
         }
 
+        /// <summary>
+        /// Stand-in only, for the host building a scene: an object that, like the placeholders, stands
+        /// for scene data and gets a blank component when asked for one it lacks.
+        /// </summary>
+        public static GameObject CreateSceneObject(string name)
+        {
+            return new GameObject(name) { placeholder = true };
+        }
+
         public bool activeSelf { get { return active; } }
 
         public bool activeInHierarchy

@@ -30,6 +30,22 @@ namespace Game.Tests
             Assert.True(Host.RunUntil(condition, seconds), "condition not reached in " + seconds + " s of game time");
         }
 
+        /// <summary>
+        /// A first launch: continue without Facebook at the sign-in popup, then wait for the missions
+        /// screen that the menu opens once the user is loaded.
+        /// </summary>
+        public void SignInToMenu()
+        {
+            Until(() => AppLauncher.instance.facebookPopup.gameObject.activeSelf);
+            Host.Tap("FacebookLoginPopup", "continueWithoutFacebookButton");
+            Until(() => welvalin.core.Core.instance.screens.GetScreen<MissionsScreen>().isOpen);
+        }
+
+        public T Screen<T>() where T : welvalin.ui.ScreenBase
+        {
+            return welvalin.core.Core.instance.screens.GetScreen<T>();
+        }
+
         public void Dispose()
         {
             Host.Stop();
