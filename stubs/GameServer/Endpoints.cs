@@ -22,7 +22,7 @@ namespace GameServer
             status = 200;
             if (path == "maintenance.state") return State.Maintenance == 1 ? "1" : "0";
             if (Get(f, "api_key") != ApiKey) return Refuse(out status, 403, "bad api key");
-            if (path == "config/checkapiversion") return "1";
+            if (path == "config/checkapiversion") return State.ApiVersion.ToString();
             if (!SignatureOk(path, f)) return Refuse(out status, 403, "bad signature");
             if (path == "user/signup") return Signup(f);
             if (path == "user/login") return Login(f);

@@ -7,6 +7,7 @@ namespace GameServer
     public class ServerState
     {
         public int Maintenance;
+        public int ApiVersion = 1;     // config/checkapiversion: 1 current, 2 update offered, 3 update required
         public int NextId = 1;
         public List<UserRecord> Users = new List<UserRecord>();
         public List<GameRecord> Games = new List<GameRecord>();

@@ -16,11 +16,12 @@ namespace Game.Tests
         public readonly GameHost Host = new GameHost();
         public readonly string DataDir;
 
-        public TestGame(string dataDir = null)
+        /// <param name="serverUrl">A server of the test's choosing; none: the host starts the stand-in.</param>
+        public TestGame(string dataDir = null, string serverUrl = null)
         {
             DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+            Environment.SetEnvironmentVariable("GAME_SERVER_URL", serverUrl);
             EngineLoop.Reset();
             Host.Start();
         }
