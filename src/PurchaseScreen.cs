@@ -331,7 +331,7 @@ public class PurchaseScreen : ScreenBase
   private void BtnRestorePurchases()
   {
     DisableControls();
-    Singleton<UserDataController>.instance.iapPurchases.RestorePurchases();
+    Singleton<UserDataController>.instance.iapPurchases.RestorePurchases(OnPurchasesRestored);
   }
 
   private void CloseInfoPopup()

@@ -15,7 +15,7 @@ public class Purchaser : IStoreListener
         public List<string> products = new List<string>();
     }
 
-    private static IStoreController storeController;
+    private IStoreController storeController;
 
     public bool errorInitialiazingPurchases;
 
@@ -65,10 +65,12 @@ public class Purchaser : IStoreListener
 
     /// <summary>
     /// The products are consumables, which the store gives back by itself: nothing is left to ask.
+    /// onRestored hears whether the store could be asked.
     /// </summary>
-    public void RestorePurchases()
+    public void RestorePurchases(Action<bool> onRestored)
     {
         Debug.Log("RestorePurchases: " + (IsInitialized() ? "no purchases to restore" : "store not initialized"));
+        onRestored(IsInitialized());
     }
 
     public void OnInitialized(IStoreController controller, IExtensionProvider extensions)
