@@ -76,7 +76,14 @@ namespace Host
             }
             SetField(controller, "screensList", screens);
             foreach (ScreenBase screen in screens)
+            {
                 WireSceneData(screen, screens);
+                // The scene's buttons named after the screen's handlers (the game finds some by name).
+                foreach (MethodInfo m in screen.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (m.Name.StartsWith("Btn") && m.GetParameters().Length == 0)
+                        NavButton(screen, m.Name);
+            }
+            StoreScene.Build(screens);
         }
 
         /// <summary>
@@ -86,6 +93,7 @@ namespace Host
         public static readonly Dictionary<string, int> SceneListSizes = new Dictionary<string, int>
         {
             { "MissionsScreen.missionButtons", 3 },
+            { "StoreScreen.PackTypeItems", 2 },
         };
 
         /// <summary>
@@ -168,6 +176,12 @@ namespace Host
                 behaviour.GetType().GetMethod(handler).Invoke(behaviour, null);
                 return;
             }
+            NavButton(screen, handler).GetComponent<Button>().onClick.Invoke();
+        }
+
+        // The screen's navigation button named handler, made on first use.
+        private static NavigationItem NavButton(ScreenBase screen, string handler)
+        {
             List<NavigationItem> items = GetField<List<NavigationItem>>(screen.navigation, "items");
             NavigationItem item = items.FirstOrDefault(i => i.name == handler);
             if (item == null)
@@ -179,7 +193,7 @@ namespace Host
                 items.Add(item);
                 screen.navigation.Init();
             }
-            item.GetComponent<Button>().onClick.Invoke();
+            return item;
         }
 
         public static T GetField<T>(object target, string name)
