@@ -76,7 +76,12 @@ namespace Host
             }
             SetField(controller, "screensList", screens);
             foreach (ScreenBase screen in screens)
+            {
                 WireSceneData(screen, screens);
+                if (SceneButtons.TryGetValue(screen.GetType().Name, out string names))
+                    foreach (string name in names.Split(' '))
+                        AddSceneButton(screen, name, typeof(Button));
+            }
         }
 
         /// <summary>
@@ -86,6 +91,28 @@ namespace Host
         public static readonly Dictionary<string, int> SceneListSizes = new Dictionary<string, int>
         {
             { "MissionsScreen.missionButtons", 3 },
+            { "UserOptionsScreen.dropdownIcons", 2 },
+        };
+
+        /// <summary>
+        /// Buttons that the game's code reaches other than by a tap: by name (GameObject.Find), listed
+        /// under the screen's class, or through a field ("Class.field" -> the handler it calls). Each
+        /// is one of the screen's navigation items, named after its handler.
+        /// </summary>
+        public static readonly Dictionary<string, string> SceneButtons = new Dictionary<string, string>
+        {
+            { "MenuScreen", "BtnUserBackground BtnMissions BtnCards BtnNews BtnFriends BtnRanking BtnAddFriends BtnStore" },
+            { "MenuScreen.bottonCenter1", "BtnStartIA" },
+            { "MenuScreen.bottonCenter2", "BtnOnline" },
+            { "MenuScreen.bottonCenter3", "BtnColeccion" },
+            { "UserOptionsScreen.toggleMusic", "BtnMusicaToggle" },
+            { "UserOptionsScreen.toggleEffects", "BtnSonidosToggle" },
+            { "UserOptionsScreen.dropdownLanguage", "BtnIdioma" },
+            { "UserOptionsScreen.userNameInputField", "BtnChangeName" },
+            { "UserOptionsScreen.facebookBtnGO", "BtnFacebook" },
+            { "UserOptionsScreen.playservicesBtnGO", "BtnPlayServices" },
+            { "LoginForcedPopupScreen.UsernameInput", "BtnChangeName" },
+            { "LoginForcedPopupScreen.ButtonContinue", "BtnAccept" },
         };
 
         /// <summary>
@@ -111,6 +138,14 @@ namespace Host
                     {
                         field.SetValue(component, SceneList(field.FieldType, field.Name, count, component.transform));
                     }
+                    else if (SceneButtons.TryGetValue(type.Name + "." + field.Name, out string handler) && component is ScreenBase screen)
+                    {
+                        if (field.GetValue(component) is Object placeholder)
+                            Object.Destroy(placeholder is Component c ? c.gameObject : placeholder);
+                        Type control = typeof(Selectable).IsAssignableFrom(field.FieldType) ? field.FieldType : typeof(Button);
+                        NavigationItem item = AddSceneButton(screen, handler, control);
+                        field.SetValue(component, field.FieldType == typeof(GameObject) ? item.gameObject : (object)item.GetComponent<Selectable>());
+                    }
                 }
             }
         }
@@ -121,6 +156,11 @@ namespace Host
             System.Collections.IList items = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
             for (int i = 0; i < count; i++)
             {
+                if (element != typeof(GameObject) && !typeof(Component).IsAssignableFrom(element))
+                {
+                    items.Add(Activator.CreateInstance(element, true));  // an asset (Sprite ...)
+                    continue;
+                }
                 GameObject go = GameObject.CreateSceneObject(name + i);
                 go.transform.SetParent(parent, false);
                 items.Add(element == typeof(GameObject) ? go : element == typeof(Transform) ? go.transform : (object)go.AddComponent(element));
@@ -153,33 +193,73 @@ namespace Host
         }
 
         /// <summary>
-        /// A tap on the button named handler of the object named target: on a screen it goes through
-        /// the screen's navigation to the handler of that name, elsewhere to the public method that
-        /// the button's listener names.
+        /// A tap on the control named handler of the object named target: on a screen it goes through
+        /// the screen's navigation to the handler of that name, elsewhere (or where the screen has a
+        /// public method of that name) to the public method that the button's listener names. A button is clicked, a toggle flipped; a dropdown takes value
+        /// as its option index and an input field takes value as its text. A control that is not
+        /// interactable ignores the tap.
         /// </summary>
-        public void Tap(string target, string handler)
+        public void Tap(string target, string handler, string value = null)
         {
             MonoBehaviour behaviour = Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(b => b.GetType().Name == target);
             if (behaviour == null)
                 throw new ArgumentException("No active " + target);
             ScreenBase screen = behaviour as ScreenBase;
-            if (screen == null)
+            NavigationItem item = screen == null ? null : GetField<List<NavigationItem>>(screen.navigation, "items").FirstOrDefault(i => i.name == handler);
+            if (item == null && (screen == null || behaviour.GetType().GetMethod(handler) != null))
             {
                 behaviour.GetType().GetMethod(handler).Invoke(behaviour, null);
                 return;
             }
-            List<NavigationItem> items = GetField<List<NavigationItem>>(screen.navigation, "items");
-            NavigationItem item = items.FirstOrDefault(i => i.name == handler);
             if (item == null)
             {
-                GameObject button = new GameObject(handler, typeof(RectTransform));
-                button.transform.SetParent(screen.transform, false);
-                button.AddComponent<Button>();
-                item = button.AddComponent<UINavItemUGUI>();
-                items.Add(item);
+                MethodInfo method = screen.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (method == null)
+                    throw new ArgumentException(target + " has no handler " + handler);
+                Type parameter = method.GetParameters().Length == 1 ? method.GetParameters()[0].ParameterType : null;
+                Type control = parameter == typeof(bool) ? typeof(Toggle) : parameter == typeof(int) ? typeof(Dropdown)
+                    : parameter == typeof(string) ? typeof(InputField) : typeof(Button);
+                item = AddSceneButton(screen, handler, control);
                 screen.navigation.Init();
             }
-            item.GetComponent<Button>().onClick.Invoke();
+            Selectable selectable = item.GetComponent<Selectable>();
+            if (!selectable.IsInteractable())
+            {
+                Console.WriteLine("host: " + target + " " + handler + " is not interactable");
+                return;
+            }
+            if (selectable is Toggle toggle)
+            {
+                toggle.isOn = !toggle.isOn;
+            }
+            else if (selectable is Dropdown dropdown)
+            {
+                dropdown.value = int.Parse(value);
+            }
+            else if (selectable is InputField field)
+            {
+                field.text = value ?? "";
+                field.onEndEdit.Invoke(field.text);
+            }
+            else
+            {
+                ((Button)selectable).onClick.Invoke();
+            }
+        }
+
+        /// <summary>
+        /// A control as Unity's UI menu makes it (an image, the control, a child text), made one of
+        /// the screen's navigation items under the name of its handler.
+        /// </summary>
+        private static NavigationItem AddSceneButton(ScreenBase screen, string handler, Type control)
+        {
+            GameObject button = new GameObject(handler, typeof(RectTransform), typeof(Image), control);
+            button.transform.SetParent(screen.transform, false);
+            GameObject text = new GameObject("Text", typeof(RectTransform), typeof(Text));
+            text.transform.SetParent(button.transform, false);
+            NavigationItem item = button.AddComponent<UINavItemUGUI>();
+            GetField<List<NavigationItem>>(screen.navigation, "items").Add(item);
+            return item;
         }
 
         public static T GetField<T>(object target, string name)

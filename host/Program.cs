@@ -8,7 +8,7 @@ namespace Host
 {
     /// <summary>
     /// dotnet run --project host: starts the game and runs frames in real time. Each line read from
-    /// standard input is a tap "ScreenName HandlerName", "back" (the Android back key for one
+    /// standard input is a tap "ScreenName HandlerName [value]", "back" (the Android back key for one
     /// frame), "wait seconds" or "quit".
     /// </summary>
     public static class Program
@@ -44,7 +44,7 @@ namespace Host
                         else if (parts[0] == "back")
                             Input.SetKeyDownForNextFrame(KeyCode.Escape);
                         else
-                            host.Tap(parts[0], parts[1]);
+                            host.Tap(parts[0], parts[1], parts.Length > 2 ? string.Join(" ", parts, 2, parts.Length - 2) : null);
                     }
                     catch (Exception e)
                     {

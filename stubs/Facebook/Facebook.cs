@@ -58,6 +58,7 @@ namespace Facebook.Unity
     public static class FB
     {
         static string testUserId, testToken;
+        static List<object> testFriends = new List<object>();
 
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
@@ -68,9 +69,24 @@ namespace Facebook.Unity
         {
             testUserId = userId;
             testToken = token;
+            testFriends = new List<object>();
             AccessToken.CurrentAccessToken = null;
             if (userId != null)
                 SignIn(new string[0]);
+        }
+
+        /// <summary>Test only: the signed-in user's friends, each "id" to "first last" name.</summary>
+        public static void SetFriendsForTest(Dictionary<string, string> friends)
+        {
+            testFriends = new List<object>();
+            foreach (KeyValuePair<string, string> f in friends)
+            {
+                string[] names = f.Value.Split(new[] { ' ' }, 2);
+                testFriends.Add(new Dictionary<string, object>
+                {
+                    { "id", f.Key }, { "name", f.Value }, { "first_name", names[0] }, { "last_name", names.Length > 1 ? names[1] : "" }
+                });
+            }
         }
 
         static void SignIn(IEnumerable<string> permissions)
@@ -114,16 +130,25 @@ namespace Facebook.Unity
             AccessToken.CurrentAccessToken = null;
         }
 
-        // Only the signed-in user's own profile ("/me", "/me?fields=...") answers, with the id the test gave; all else is an error.
+        // Only the signed-in user's own profile ("/me", "/me?fields=...") answers, with the id the test gave, and
+        // with the friends the test gave when asked for friends; all else is an error.
         public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback = null, IDictionary<string, string> formData = null)
         {
             StandInResult result;
             string q = (query ?? string.Empty).TrimStart('/');
             if (!IsLoggedIn)
                 result = StandInResult.Failed("Not signed in to Facebook");
-            else if ((q == "me" || q.StartsWith("me?")) && !q.Contains("friends"))
+            else if (q == "me" || q.StartsWith("me?"))
             {
                 var profile = new Dictionary<string, object> { { "id", AccessToken.CurrentAccessToken.UserId } };
+                if (q.Contains("friends"))
+                {
+                    var cursors = new Dictionary<string, object> { { "before", "" }, { "after", "" } };
+                    profile["friends"] = new Dictionary<string, object>
+                    {
+                        { "data", testFriends }, { "paging", new Dictionary<string, object> { { "cursors", cursors } } }
+                    };
+                }
                 result = new StandInResult { RawResult = JsonConvert.SerializeObject(profile), ResultDictionary = profile };
             }
             else

@@ -104,18 +104,28 @@ namespace UnityEngine
         public static void LogError(object message) { Console.Out.WriteLine("Error: " + message); }
     }
 
-    // Android interop does nothing here: calls return the default value, or a blank object.
+    // Java calls are logged, not run: "[Android] class.method(args)". A static string field reads as
+    // its own name, a static object field as an object of that name.
     public class AndroidJavaObject
     {
-        public AndroidJavaObject(string className, params object[] args) { }
+        private readonly string className;
 
-        public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) { return Blank<T>(); }
-        public T GetStatic<T>(string fieldName) { return Blank<T>(); }
+        public AndroidJavaObject(string className, params object[] args) { this.className = className; }
 
-        private static T Blank<T>()
+        public void Call(string methodName, params object[] args) { Log(methodName, args); }
+        public T Call<T>(string methodName, params object[] args) { Log(methodName, args); return Blank<T>(""); }
+        public T GetStatic<T>(string fieldName) { return Blank<T>(fieldName); }
+
+        private void Log(string methodName, object[] args)
         {
-            return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject("") : default;
+            Debug.Log("[Android] " + className + "." + methodName + "(" + string.Join(", ", args) + ")");
+        }
+
+        private static T Blank<T>(string name)
+        {
+            if (typeof(T) == typeof(string))
+                return (T)(object)name;
+            return typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(name) : default;
         }
     }
 

@@ -130,6 +130,7 @@ namespace welvalin.core {
             Core.instance.FadeOutLoadingScreen();
             MissionsScreen missions = Core.instance.screens.GetScreen<MissionsScreen>();
             MenuScreen menu = Core.instance.screens.GetScreen<MenuScreen>();
+            menu.Init();
             missions.Init(menu.OnClosedScreenOnTop);
             missions.OpenScreen();
 
@@ -144,6 +145,7 @@ namespace welvalin.core {
             Core.instance.FadeOutLoadingScreen();
             MissionsScreen missions = Core.instance.screens.GetScreen<MissionsScreen>();
             MenuScreen menu = Core.instance.screens.GetScreen<MenuScreen>();
+            menu.Init();
             missions.Init(menu.OnClosedScreenOnTop);
             missions.OpenScreen();
         }
@@ -157,6 +159,7 @@ namespace welvalin.core {
             MPAnalytics.sendEvent("SkipMissionsForTimeout", new Dictionary<string, object>() { { "SkipMissionsForTimeout", "no user" } });
             Core.instance.FadeOutLoadingScreen();
             MenuScreen menu = Core.instance.screens.GetScreen<MenuScreen>();
+            menu.Init();
             menu.OpenScreen();
         }
     }
