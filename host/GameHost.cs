@@ -82,7 +82,21 @@ namespace Host
                     foreach (string name in names.Split(' '))
                         AddSceneButton(screen, name, typeof(Button));
             }
+            foreach (KeyValuePair<string, string> link in SceneLinks)
+            {
+                string[] to = link.Key.Split('.'), from = link.Value.Split('.');
+                ScreenBase target = screens.First(s => s.GetType().Name == to[0]), source = screens.First(s => s.GetType().Name == from[0]);
+                SetField(target, to[1], GetField<object>(source, from[1]));
+            }
         }
+
+        /// <summary>
+        /// Fields that the scene points at an object of another screen ("Class.field" -> "Class.field").
+        /// </summary>
+        public static readonly Dictionary<string, string> SceneLinks = new Dictionary<string, string>
+        {
+            { "UserOptionsScreen.userNameMenuBoard", "MenuScreen.username" },
+        };
 
         /// <summary>
         /// Lists of scene objects that the game's code indexes, with the number of objects the
