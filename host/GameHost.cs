@@ -209,9 +209,9 @@ namespace Host
         /// <summary>
         /// A tap on the control named handler of the object named target: on a screen it goes through
         /// the screen's navigation to the handler of that name, elsewhere (or where the screen has a
-        /// public method of that name) to the public method that the button's listener names. A button is clicked, a toggle flipped; a dropdown takes value
-        /// as its option index and an input field takes value as its text. A control that is not
-        /// interactable ignores the tap.
+        /// public method of that name) to the public method that the button's listener names. A
+        /// button is clicked, a toggle flipped; a dropdown takes value as its option index and an
+        /// input field takes value as its text. A control that is not interactable ignores the tap.
         /// </summary>
         public void Tap(string target, string handler, string value = null)
         {
@@ -259,6 +259,19 @@ namespace Host
             {
                 ((Button)selectable).onClick.Invoke();
             }
+        }
+
+        /// <summary>
+        /// The texts that the object named target shows: one line per active Text below it, after the
+        /// name of the object holding it.
+        /// </summary>
+        public string Show(string target)
+        {
+            MonoBehaviour behaviour = Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(b => b.GetType().Name == target);
+            if (behaviour == null)
+                throw new ArgumentException("No active " + target);
+            return string.Join(Environment.NewLine, behaviour.gameObject.GetComponentsInChildren<Text>()
+                .Where(t => t.text != "").Select(t => target + " " + t.gameObject.name + ": " + t.text));
         }
 
         /// <summary>

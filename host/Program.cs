@@ -9,7 +9,7 @@ namespace Host
     /// <summary>
     /// dotnet run --project host: starts the game and runs frames in real time. Each line read from
     /// standard input is a tap "ScreenName HandlerName [value]", "back" (the Android back key for one
-    /// frame), "wait seconds" or "quit".
+    /// frame), "show ScreenName" (the texts it shows), "wait seconds" or "quit".
     /// </summary>
     public static class Program
     {
@@ -41,6 +41,8 @@ namespace Host
                             break;
                         if (parts[0] == "wait")
                             waitUntil = clock.Elapsed.TotalSeconds + float.Parse(parts[1]);
+                        else if (parts[0] == "show")
+                            Console.WriteLine(host.Show(parts[1]));
                         else if (parts[0] == "back")
                             Input.SetKeyDownForNextFrame(KeyCode.Escape);
                         else

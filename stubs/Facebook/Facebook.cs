@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK (Facebook.Unity): never signed in unless a test's own call signs in; Graph calls and shares answer errors or cancels.
+// Stand-in for the Facebook SDK (Facebook.Unity): never signed in unless a test's own call signs in; Graph calls answer the user's own profile and the friends a test gave, else errors; shares cancel.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;

@@ -146,6 +146,7 @@ namespace GameServer
         public int Id, MinTrophies, GoldVictory;
     }
 
+    // Newest first; the news screen shows the first five, so the file holds at least five.
     public class NewsFile
     {
         public List<NewsDef> News = new List<NewsDef>();

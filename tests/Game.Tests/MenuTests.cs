@@ -85,7 +85,7 @@ namespace Game.Tests
                 Assert.Equal("130", menu.ELOCounter.text);
                 Assert.Equal("45", menu.DustCounter.text);
                 Assert.Equal("321", menu.GoldCounter.text);
-                Assert.Equal("RankNames/Rank_2", menu.RankUserName.text);
+                Assert.Equal("Rank 2", menu.RankUserName.text);
                 Assert.Equal(250, Field<Slider>(menu, "SliderRank").maxValue);
                 Assert.Equal(130, Field<Slider>(menu, "SliderRank").value);
                 Assert.True(menu.PackNumberFrame.activeSelf);
@@ -116,9 +116,8 @@ namespace Game.Tests
                 Assert.Equal("Rank_2", Singleton<UserDataController>.instance.appInternalConfig.lastRank);
 
                 // Same rank, 5 missions: the rate prompt, once.
-                string log = "";
                 game = Relaunch(game, u => u.MissionsFinished = 5);
-                log = Log(() => menu = ToMenu(game));
+                string log = Log(() => menu = ToMenu(game));
                 Assert.False(Field<ModalUpdateRank>(menu, "UpdateRank").gameObject.activeSelf);
                 Assert.Contains("[RateUs] show", log);
                 game = Relaunch(game, u => { });
@@ -241,7 +240,7 @@ namespace Game.Tests
                     // The first friend's profile opens beside the list.
                     ProfileUser profile = Field<GameObject>(friends, "prefabUserProfile").GetComponent<ProfileUser>();
                     game.Until(() => Field<Text>(profile, "MissionsFinished").text == "7");
-                    Assert.Equal("RankNames/Rank_2", Field<Text>(profile, "UserCurrentRankText").text);
+                    Assert.Equal("Rank 2", Field<Text>(profile, "UserCurrentRankText").text);
                     Assert.Equal("MER_Wolf", Field<List<TopCardsMini>>(profile, "topCardShownPrefabList")[0].cardShownID);
                 }
                 finally
@@ -376,7 +375,7 @@ namespace Game.Tests
                 game.Until(() => items.Count == 5);
                 // The newest opens first, one page per part.
                 Assert.Equal(2, Field<List<NewsItem>>(news, "newsContentList").Count);
-                Assert.Equal("NEWS/NEWS_TITLE_5", Field<Text>(news, "HexoTitle").text);
+                Assert.Equal(I2.Loc.ScriptLocalization.Get("News/News_Title_5").ToUpper(), Field<Text>(news, "HexoTitle").text);
                 AppInternalConfig config = Singleton<UserDataController>.instance.appInternalConfig;
                 Assert.Equal(5, config.lastReadID);
                 Assert.Equal(new[] { 5, 4, 3, 2, 1 }, config.UserReadNews.ConvertAll(n => n.ID).ToArray());
