@@ -80,11 +80,25 @@ namespace Host
                 WireSceneData(screen, screens);
                 // The scene's buttons named after the screen's handlers (the game finds some by name).
                 foreach (MethodInfo m in screen.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (m.Name.StartsWith("Btn") && m.GetParameters().Length == 0)
-                        NavButton(screen, m.Name);
+                    if (m.Name.StartsWith("Btn") && m.GetParameters().Length == 0 && !GetField<List<NavigationItem>>(screen.navigation, "items").Any(i => i.name == m.Name))
+                        AddSceneButton(screen, m.Name, typeof(Button));
+            }
+            foreach (KeyValuePair<string, string> link in SceneLinks)
+            {
+                string[] to = link.Key.Split('.'), from = link.Value.Split('.');
+                ScreenBase target = screens.First(s => s.GetType().Name == to[0]), source = screens.First(s => s.GetType().Name == from[0]);
+                SetField(target, to[1], GetField<object>(source, from[1]));
             }
             StoreScene.Build(screens);
         }
+
+        /// <summary>
+        /// Fields that the scene points at an object of another screen ("Class.field" -> "Class.field").
+        /// </summary>
+        public static readonly Dictionary<string, string> SceneLinks = new Dictionary<string, string>
+        {
+            { "UserOptionsScreen.userNameMenuBoard", "MenuScreen.username" },
+        };
 
         /// <summary>
         /// Lists of scene objects that the game's code indexes, with the number of objects the
@@ -94,6 +108,26 @@ namespace Host
         {
             { "MissionsScreen.missionButtons", 3 },
             { "StoreScreen.PackTypeItems", 2 },
+            { "UserOptionsScreen.dropdownIcons", 2 },
+        };
+
+        /// <summary>
+        /// Buttons that the game's code reaches through a field ("Class.field" -> the handler it calls). Each
+        /// is one of the screen's navigation items, named after its handler.
+        /// </summary>
+        public static readonly Dictionary<string, string> SceneButtons = new Dictionary<string, string>
+        {
+            { "MenuScreen.bottonCenter1", "BtnStartIA" },
+            { "MenuScreen.bottonCenter2", "BtnOnline" },
+            { "MenuScreen.bottonCenter3", "BtnColeccion" },
+            { "UserOptionsScreen.toggleMusic", "BtnMusicaToggle" },
+            { "UserOptionsScreen.toggleEffects", "BtnSonidosToggle" },
+            { "UserOptionsScreen.dropdownLanguage", "BtnIdioma" },
+            { "UserOptionsScreen.userNameInputField", "BtnChangeName" },
+            { "UserOptionsScreen.facebookBtnGO", "BtnFacebook" },
+            { "UserOptionsScreen.playservicesBtnGO", "BtnPlayServices" },
+            { "LoginForcedPopupScreen.UsernameInput", "BtnChangeName" },
+            { "LoginForcedPopupScreen.ButtonContinue", "BtnAccept" },
         };
 
         /// <summary>
@@ -119,6 +153,14 @@ namespace Host
                     {
                         field.SetValue(component, SceneList(field.FieldType, field.Name, count, component.transform));
                     }
+                    else if (SceneButtons.TryGetValue(type.Name + "." + field.Name, out string handler) && component is ScreenBase screen)
+                    {
+                        if (field.GetValue(component) is Object placeholder)
+                            Object.Destroy(placeholder is Component c ? c.gameObject : placeholder);
+                        Type control = typeof(Selectable).IsAssignableFrom(field.FieldType) ? field.FieldType : typeof(Button);
+                        NavigationItem item = AddSceneButton(screen, handler, control);
+                        field.SetValue(component, field.FieldType == typeof(GameObject) ? item.gameObject : (object)item.GetComponent<Selectable>());
+                    }
                 }
             }
         }
@@ -129,6 +171,11 @@ namespace Host
             System.Collections.IList items = (System.Collections.IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(element));
             for (int i = 0; i < count; i++)
             {
+                if (element != typeof(GameObject) && !typeof(Component).IsAssignableFrom(element))
+                {
+                    items.Add(Activator.CreateInstance(element, true));  // an asset (Sprite ...)
+                    continue;
+                }
                 GameObject go = GameObject.CreateSceneObject(name + i);
                 go.transform.SetParent(parent, false);
                 items.Add(element == typeof(GameObject) ? go : element == typeof(Transform) ? go.transform : (object)go.AddComponent(element));
@@ -161,38 +208,85 @@ namespace Host
         }
 
         /// <summary>
-        /// A tap on the button named handler of the object named target: on a screen it goes through
-        /// the screen's navigation to the handler of that name, elsewhere to the public method that
-        /// the button's listener names.
+        /// A tap on the control named handler of the object named target: on a screen it goes through
+        /// the screen's navigation to the handler of that name, elsewhere (or where the screen has a
+        /// public method of that name) to the public method that the button's listener names. A
+        /// button is clicked, a toggle flipped; a dropdown takes value as its option index and an
+        /// input field takes value as its text. A control that is not interactable ignores the tap.
         /// </summary>
-        public void Tap(string target, string handler)
+        public void Tap(string target, string handler, string value = null)
         {
             MonoBehaviour behaviour = Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(b => b.GetType().Name == target);
             if (behaviour == null)
                 throw new ArgumentException("No active " + target);
             ScreenBase screen = behaviour as ScreenBase;
-            if (screen == null)
+            NavigationItem item = screen == null ? null : GetField<List<NavigationItem>>(screen.navigation, "items").FirstOrDefault(i => i.name == handler);
+            if (item == null && (screen == null || behaviour.GetType().GetMethod(handler) != null))
             {
                 behaviour.GetType().GetMethod(handler).Invoke(behaviour, null);
                 return;
             }
-            NavButton(screen, handler).GetComponent<Button>().onClick.Invoke();
-        }
-
-        // The screen's navigation button named handler, made on first use.
-        private static NavigationItem NavButton(ScreenBase screen, string handler)
-        {
-            List<NavigationItem> items = GetField<List<NavigationItem>>(screen.navigation, "items");
-            NavigationItem item = items.FirstOrDefault(i => i.name == handler);
             if (item == null)
             {
-                GameObject button = new GameObject(handler, typeof(RectTransform));
-                button.transform.SetParent(screen.transform, false);
-                button.AddComponent<Button>();
-                item = button.AddComponent<UINavItemUGUI>();
-                items.Add(item);
+                MethodInfo method = screen.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+                if (method == null)
+                    throw new ArgumentException(target + " has no handler " + handler);
+                Type parameter = method.GetParameters().Length == 1 ? method.GetParameters()[0].ParameterType : null;
+                Type control = parameter == typeof(bool) ? typeof(Toggle) : parameter == typeof(int) ? typeof(Dropdown)
+                    : parameter == typeof(string) ? typeof(InputField) : typeof(Button);
+                item = AddSceneButton(screen, handler, control);
                 screen.navigation.Init();
             }
+            Selectable selectable = item.GetComponent<Selectable>();
+            if (!selectable.IsInteractable())
+            {
+                Console.WriteLine("host: " + target + " " + handler + " is not interactable");
+                return;
+            }
+            if (selectable is Toggle toggle)
+            {
+                toggle.isOn = !toggle.isOn;
+            }
+            else if (selectable is Dropdown dropdown)
+            {
+                dropdown.value = int.Parse(value);
+            }
+            else if (selectable is InputField field)
+            {
+                field.text = value ?? "";
+                field.onEndEdit.Invoke(field.text);
+            }
+            else
+            {
+                ((Button)selectable).onClick.Invoke();
+            }
+        }
+
+        /// <summary>
+        /// The texts that the object named target shows: one line per active Text below it, after the
+        /// name of the object holding it.
+        /// </summary>
+        public string Show(string target)
+        {
+            MonoBehaviour behaviour = Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(b => b.GetType().Name == target);
+            if (behaviour == null)
+                throw new ArgumentException("No active " + target);
+            return string.Join(Environment.NewLine, behaviour.gameObject.GetComponentsInChildren<Text>()
+                .Where(t => t.text != "").Select(t => target + " " + t.gameObject.name + ": " + t.text));
+        }
+
+        /// <summary>
+        /// A control as Unity's UI menu makes it (an image, the control, a child text), made one of
+        /// the screen's navigation items under the name of its handler.
+        /// </summary>
+        private static NavigationItem AddSceneButton(ScreenBase screen, string handler, Type control)
+        {
+            GameObject button = new GameObject(handler, typeof(RectTransform), typeof(Image), control);
+            button.transform.SetParent(screen.transform, false);
+            GameObject text = new GameObject("Text", typeof(RectTransform), typeof(Text));
+            text.transform.SetParent(button.transform, false);
+            NavigationItem item = button.AddComponent<UINavItemUGUI>();
+            GetField<List<NavigationItem>>(screen.navigation, "items").Add(item);
             return item;
         }
 

@@ -8,8 +8,8 @@ namespace Host
 {
     /// <summary>
     /// dotnet run --project host: starts the game and runs frames in real time. Each line read from
-    /// standard input is a tap "ScreenName HandlerName", "back" (the Android back key for one
-    /// frame), "wait seconds" or "quit".
+    /// standard input is a tap "ScreenName HandlerName [value]", "back" (the Android back key for one
+    /// frame), "show ScreenName" (the texts it shows), "wait seconds" or "quit".
     /// </summary>
     public static class Program
     {
@@ -41,10 +41,12 @@ namespace Host
                             break;
                         if (parts[0] == "wait")
                             waitUntil = clock.Elapsed.TotalSeconds + float.Parse(parts[1]);
+                        else if (parts[0] == "show")
+                            Console.WriteLine(host.Show(parts[1]));
                         else if (parts[0] == "back")
                             Input.SetKeyDownForNextFrame(KeyCode.Escape);
                         else
-                            host.Tap(parts[0], parts[1]);
+                            host.Tap(parts[0], parts[1], parts.Length > 2 ? string.Join(" ", parts, 2, parts.Length - 2) : null);
                     }
                     catch (Exception e)
                     {

@@ -81,6 +81,7 @@ namespace Game.Tests
                 game.SignInToMenu();
                 UserRecord user = User(game);
                 user.Packs.Add(new PackRecord { Id = game.Host.Server.State.NextId++, PackType = BackEndManager.PackType.NORMAL });
+                user.MissionsFinished = 4;
                 Refresh(game);
                 game.Host.Tap("MissionsScreen", "BtnBack");
                 game.Host.Tap("MenuScreen", "BtnCards");
@@ -246,13 +247,7 @@ namespace Game.Tests
         private static MissionsScreen ReturnToMenu(TestGame game)
         {
             MissionsScreen old = game.Screen<MissionsScreen>();
-            GameObject popup = AppLauncher.instance.facebookPopup.gameObject;
-            game.Until(() => !popup.activeSelf);
             Core.instance.EnterNewScene(new MenuScene());
-            game.Until(() => popup.activeSelf || (game.Screen<MissionsScreen>() != old && game.Screen<MissionsScreen>().isOpen));
-            // In the session of the first start the sign-in popup is shown again (firstAppStart stays set).
-            if (popup.activeSelf)
-                game.Host.Tap("FacebookLoginPopup", "continueWithoutFacebookButton");
             game.Until(() => game.Screen<MissionsScreen>() != old && game.Screen<MissionsScreen>().isOpen);
             return game.Screen<MissionsScreen>();
         }
@@ -272,7 +267,7 @@ namespace Game.Tests
         }
 
         // Signed in with the given gold, store onboarding flag and missions finished, from the menu into the store.
-        private static StoreScreen OpenStore(TestGame game, int gold, int onboardingStore, int missionsFinished = 0)
+        private static StoreScreen OpenStore(TestGame game, int gold, int onboardingStore, int missionsFinished = 4)
         {
             game.SignInToMenu();
             UserRecord user = User(game);
