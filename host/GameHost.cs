@@ -58,6 +58,11 @@ namespace Host
             AppLauncher launcher = new GameObject("AppLauncher").AddComponent<AppLauncher>();
             launcher.facebookPopup.gameObject.SetActive(false);
             launcher.popupMainInitErrors.gameObject.SetActive(false);
+            if (Environment.GetEnvironmentVariable("GAME_DEVELOPER_MODE") == "1")
+            {
+                launcher.DeveloperMode = true;
+                launcher.ReleaseMode = false;
+            }
         }
 
         /// <summary>
