@@ -8,7 +8,8 @@ namespace Host
 {
     /// <summary>
     /// dotnet run --project host: starts the game and runs frames in real time. Each line read from
-    /// standard input is a tap "ScreenName HandlerName", "back" (the Android back key for one
+    /// standard input is a tap "ScreenName HandlerName" (the target may also be an object's name),
+    /// "click ObjectName", "drag ObjectName > TargetName", "back" (the Android back key for one
     /// frame), "wait seconds" or "quit".
     /// </summary>
     public static class Program
@@ -43,8 +44,12 @@ namespace Host
                             waitUntil = clock.Elapsed.TotalSeconds + float.Parse(parts[1]);
                         else if (parts[0] == "back")
                             Input.SetKeyDownForNextFrame(KeyCode.Escape);
+                        else if (parts[0] == "click")
+                            host.Click(command.Substring(6).Trim());
+                        else if (parts[0] == "drag")
+                            host.Drag(command.Substring(5, command.IndexOf(" > ") - 5).Trim(), command.Substring(command.IndexOf(" > ") + 3).Trim());
                         else
-                            host.Tap(parts[0], parts[1]);
+                            host.Tap(string.Join(" ", parts, 0, parts.Length - 1), parts[parts.Length - 1]);
                     }
                     catch (Exception e)
                     {

@@ -88,6 +88,8 @@ namespace UnityEngine
             c.depth = level;
             components.Add(c);
             Serial.Fill(c, this, level);
+            if (placeholder)
+                SceneManagement.SceneManager.sceneDataBuilder?.Invoke(c);
             if (c is MonoBehaviour mb)
                 World.RefreshBehaviour(mb);
             return c;

@@ -15,6 +15,10 @@ namespace UnityEngine.SceneManagement
         // Stand-in hook, set by the host or a test: called with the scene's name to make its objects.
         public static Action<string> sceneBuilder;
 
+        // Stand-in hook, set by the host: called with each component made on a placeholder (blank scene
+        // data), after its placeholders and before its Awake, to add the scene data the host knows.
+        public static Action<Component> sceneDataBuilder;
+
         private static readonly List<(string name, LoadSceneMode mode, AsyncOperation operation)> pending = new List<(string, LoadSceneMode, AsyncOperation)>();
 
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single)
