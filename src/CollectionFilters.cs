@@ -146,7 +146,7 @@ public class CollectionFilters : MonoBehaviour
     {
         Debug.Log("Pressed crafting button");
         // Hidden before the callback runs; it comes back only on init or on changeState to
-        // inCollection.
+        // Collection.
         createCardButton.SetActive(false);
         craftingButton();
     }
