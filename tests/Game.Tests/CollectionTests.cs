@@ -196,7 +196,7 @@ namespace Game.Tests
             using (TestGame game = new TestGame())
             {
                 // The Thunderguard starter deck: 28 cards, 44 slots.
-                UserRecord user = OpenCollection(game, 1, u =>
+                OpenCollection(game, 1, u =>
                 {
                     u.Collection.Add(new CardEntry { Id = "THU_Colossus", Quantity = 2 });
                     u.Collection.Add(new CardEntry { Id = "MANIO_FUEGO", Quantity = 1 });
@@ -240,7 +240,6 @@ namespace Game.Tests
                 game.Host.Drag("Card ARMADURAS_CORAZA1", "insideDeck");
                 Assert.Equal(Loc("DeckCollection/MazoEstaCompleto"), error());
                 Assert.Equal("32 /32|58 /60", counts());
-
             }
         }
 
