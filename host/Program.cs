@@ -8,8 +8,9 @@ namespace Host
 {
     /// <summary>
     /// dotnet run --project host: starts the game and runs frames in real time. Each line read from
-    /// standard input is a tap "ScreenName HandlerName [value]", "back" (the Android back key for one
-    /// frame), "show ScreenName" (the texts it shows), "wait seconds" or "quit".
+    /// standard input is a tap "ScreenName HandlerName [value]" (the target may also be an object's
+    /// name: "Object Name HandlerName"), "click ObjectName", "drag ObjectName > TargetName", "back" (the
+    /// Android back key for one frame), "show ScreenName" (the texts it shows), "wait seconds" or "quit".
     /// </summary>
     public static class Program
     {
@@ -45,8 +46,12 @@ namespace Host
                             Console.WriteLine(host.Show(parts[1]));
                         else if (parts[0] == "back")
                             Input.SetKeyDownForNextFrame(KeyCode.Escape);
+                        else if (parts[0] == "click")
+                            host.Click(command.Substring(6).Trim());
+                        else if (parts[0] == "drag")
+                            host.Drag(command.Substring(5, command.IndexOf(" > ") - 5).Trim(), command.Substring(command.IndexOf(" > ") + 3).Trim());
                         else
-                            host.Tap(parts[0], parts[1], parts.Length > 2 ? string.Join(" ", parts, 2, parts.Length - 2) : null);
+                            host.TapLine(parts);
                     }
                     catch (Exception e)
                     {
