@@ -59,6 +59,9 @@ public class FXController : MonoBehaviour
 
         timerID = Core.instance.timer.StartTimerId(time * welvalin.util.Singleton<AppLauncher>.instance.TimeMultiplierForAnimations, this, (TimerClass cacheAction) =>
         {
+            // The timer has fired, so its id is dropped: stopping it from executeCallback would free
+            // its slot for a timer the callback starts, which the spent timer then clears.
+            (cacheAction.context as FXController).timerID = 0;
             (cacheAction.context as FXController).executeCallback();
         });
     }

@@ -110,6 +110,14 @@ public class OverkillSkill : BaseSkill
     }
     private void OnCompleteTriggerPowerArea(E_SkillTriggerType trigger)
     {
+        // On a simulation board nothing is removed, sorted or summoned on the table: the skill
+        // completes at once.
+        if (_simulationBoard != null)
+        {
+            OnCompleteTriggerCallback();
+            return;
+        }
+
         // Dead cards are removed first so the row sort and the summon see the board without them.
         BoardController.instance.DeleteAllDeadCardsFromField();
 
@@ -131,13 +139,6 @@ public class OverkillSkill : BaseSkill
     }
     private void SpawnCard()
     {
-
-        // On a simulation board nothing is summoned and the skill completes at once.
-        if (_simulationBoard != null)
-        {
-            OnCompleteTriggerCallback();
-            return;
-        }
 
         _spawnSkill = new SpawnCardSkill(E_SkillType.SPAWN_CARD.ToString(),
         E_SkillTriggerType.BATTLECRY.ToString(),

@@ -108,6 +108,7 @@ namespace obsaren.game {
             {
                 // clean if any previous data
                 _cardsFromDDBB.Clear();
+                _allCards.Clear(); cards.Clear(); cardsName.Clear(); cardsSkillsName.Clear();
 
                  if (ParseDataFromJson(response))
                 {

@@ -135,6 +135,7 @@ namespace obsaren.game
                 Debug.Log("Session UUID loaded from disk ");
                 userData.SetSessionUUID(_session.Session_UUID);
                 BackEndManager.Instance.SetSessionUUID(_session.Session_UUID);
+                firstAppStart = false;
             }
             else
             {

@@ -52,7 +52,6 @@ namespace obsaren.game
 			//copy cementeries
 			foreach (var c in _rivalCementery)
 			{
-				var newCard = CreateNewCard(c, c.positionId, c.who, c.placementRow);
 				// The pile stores the result of Clone, not the source entry, so picks from this
 				// pile leave the caller's list unchanged.
 				rivalCementery.Add(c.Clone());
@@ -60,7 +59,6 @@ namespace obsaren.game
 
 			foreach (var c in _localCementery)
 			{
-				var newCard = CreateNewCard(c, c.positionId, c.who, c.placementRow);
 				localCementery.Add(c.Clone());
 			}
 
