@@ -86,6 +86,17 @@ namespace Host
         public static readonly Dictionary<string, int> SceneListSizes = new Dictionary<string, int>
         {
             { "MissionsScreen.missionButtons", 3 },
+            { "SelectDeckView.slot", 7 },
+        };
+
+        /// <summary>
+        /// Components the scene's objects carry beyond blanks ("Class.field" -> component), wired
+        /// as scene data in turn: the deck list's item prefab, the game-type dropdown's navigation item.
+        /// </summary>
+        public static readonly Dictionary<string, Type> SceneComponents = new Dictionary<string, Type>
+        {
+            { "SelectDeckScreen.itemPrefab", typeof(SelectDeckView) },
+            { "SelectDeckScreen.typeOfGameDropdown", typeof(UINavItemUGUI) },
         };
 
         /// <summary>
@@ -110,6 +121,10 @@ namespace Host
                     else if (SceneListSizes.TryGetValue(type.Name + "." + field.Name, out int count))
                     {
                         field.SetValue(component, SceneList(field.FieldType, field.Name, count, component.transform));
+                    }
+                    else if (SceneComponents.TryGetValue(type.Name + "." + field.Name, out Type part) && field.GetValue(component) is Object holder)
+                    {
+                        WireSceneData((holder as GameObject ?? ((Component)holder).gameObject).AddComponent(part), screens);
                     }
                 }
             }
@@ -155,17 +170,19 @@ namespace Host
         /// <summary>
         /// A tap on the button named handler of the object named target: on a screen it goes through
         /// the screen's navigation to the handler of that name, elsewhere to the public method that
-        /// the button's listener names.
+        /// the button's listener names, its parameters left empty (a pointer event); there value picks
+        /// which of the active objects of that type, 0 the first made.
         /// </summary>
-        public void Tap(string target, string handler)
+        public void Tap(string target, string handler, string value = null)
         {
-            MonoBehaviour behaviour = Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(b => b.GetType().Name == target);
+            MonoBehaviour behaviour = Object.FindObjectsOfType<MonoBehaviour>().Where(b => b.GetType().Name == target).ElementAtOrDefault(value == null ? 0 : int.Parse(value));
             if (behaviour == null)
                 throw new ArgumentException("No active " + target);
             ScreenBase screen = behaviour as ScreenBase;
             if (screen == null)
             {
-                behaviour.GetType().GetMethod(handler).Invoke(behaviour, null);
+                MethodInfo method = behaviour.GetType().GetMethod(handler);
+                method.Invoke(behaviour, new object[method.GetParameters().Length]);
                 return;
             }
             List<NavigationItem> items = GetField<List<NavigationItem>>(screen.navigation, "items");

@@ -44,7 +44,7 @@ namespace Host
                         else if (parts[0] == "back")
                             Input.SetKeyDownForNextFrame(KeyCode.Escape);
                         else
-                            host.Tap(parts[0], parts[1]);
+                            host.Tap(parts[0], parts[1], parts.Length > 2 ? string.Join(" ", parts, 2, parts.Length - 2) : null);
                     }
                     catch (Exception e)
                     {
