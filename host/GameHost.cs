@@ -126,6 +126,17 @@ namespace Host
             { "DeckBlockView.slot", 7 },
             { "CollectionInsideDeck.slot", 4 },
             { "CollectionFiltersScreen.slotToggle", 4 },
+            { "SelectDeckView.slot", 7 },
+        };
+
+        /// <summary>
+        /// Components the scene's objects carry beyond blanks ("Class.field" -> component), wired
+        /// as scene data in turn: the deck list's item prefab, the game-type dropdown's navigation item.
+        /// </summary>
+        public static readonly Dictionary<string, Type> SceneComponents = new Dictionary<string, Type>
+        {
+            { "SelectDeckScreen.itemPrefab", typeof(SelectDeckView) },
+            { "SelectDeckScreen.typeOfGameDropdown", typeof(UINavItemUGUI) },
         };
 
         /// <summary>
@@ -232,6 +243,8 @@ namespace Host
                         field.SetValue(component, SceneList(field.FieldType, field.Name, count, component.transform));
                     else if (SceneObjectNames.TryGetValue(key, out string name) && field.GetValue(component) is Object named)
                         (named as GameObject ?? ((Component)named).gameObject).name = name;
+                    else if (SceneComponents.TryGetValue(key, out Type part) && field.GetValue(component) is Object holder)
+                        (holder as GameObject ?? ((Component)holder).gameObject).AddComponent(part);
                 }
                 foreach (KeyValuePair<string, string> pair in SceneObjectNames.Where(p => p.Key.StartsWith(type.Name + ".")))
                 {
@@ -315,20 +328,26 @@ namespace Host
         /// <summary>
         /// A tap on the control named handler of the object named target: on a screen it goes through
         /// the screen's navigation to the handler of that name, elsewhere (or where the screen has a
-        /// public method of that name) to the public method that the button's listener names. A
-        /// button is clicked, a toggle flipped; a dropdown takes value as its option index and an
-        /// input field takes value as its text. A control that is not interactable ignores the tap.
+        /// public method of that name) to the public method that the button's listener names, its
+        /// parameters left empty (a pointer event); there value picks which of the active objects of
+        /// that type, 0 the first made. A button is clicked, a toggle flipped; a dropdown takes value
+        /// as its option index and an input field takes value as its text. A control that is not
+        /// interactable ignores the tap.
         /// </summary>
         public void Tap(string target, string handler, string value = null)
         {
-            MonoBehaviour behaviour = Object.FindObjectsOfType<MonoBehaviour>().FirstOrDefault(b => b.GetType().Name == target || (b.name == target && b.GetType().GetMethod(handler) != null));
+            List<MonoBehaviour> found = Object.FindObjectsOfType<MonoBehaviour>().Where(b => b.GetType().Name == target || (b.name == target && b.GetType().GetMethod(handler) != null)).ToList();
+            MonoBehaviour behaviour = found.FirstOrDefault();
+            if (value != null && behaviour != null && !(behaviour is ScreenBase))
+                behaviour = found.ElementAtOrDefault(int.Parse(value));
             if (behaviour == null)
                 throw new ArgumentException("No active " + target);
             ScreenBase screen = behaviour as ScreenBase;
             NavigationItem item = screen == null ? null : GetField<List<NavigationItem>>(screen.navigation, "items").FirstOrDefault(i => i.name == handler);
             if (item == null && (screen == null || behaviour.GetType().GetMethod(handler) != null))
             {
-                behaviour.GetType().GetMethod(handler).Invoke(behaviour, null);
+                MethodInfo method = behaviour.GetType().GetMethod(handler);
+                method.Invoke(behaviour, new object[method.GetParameters().Length]);
                 return;
             }
             if (item == null)
