@@ -140,5 +140,9 @@ public class Tutorial0 : MonoBehaviour {
         ts.isPassBoutInstruction = true;
         clientGame.GetTutorialController().AddTutorialStep(ts);
     }
+    public void T0Step6()
+    {
+        ControllerTut.SetPassBoutLocal(true);
+    }
     #endregion
 }
