@@ -101,6 +101,9 @@ namespace Host
                 SetField(target, to[1], GetField<object>(source, from[1]));
             }
             StoreScene.Build(screens);
+            // The developer menu's scene also holds the forced board's loading check.
+            if (sceneName == "Launcher_Menu")
+                new GameObject("test_load_cards").AddComponent<test_load_cards>();
         }
 
         /// <summary>
@@ -141,7 +144,8 @@ namespace Host
 
         /// <summary>
         /// Buttons that the game's code reaches through a field ("Class.field" -> the handler it calls). Each
-        /// is one of the screen's navigation items, named after its handler.
+        /// is one of the screen's navigation items, named after its handler (a field that calls none: after
+        /// the field).
         /// </summary>
         public static readonly Dictionary<string, string> SceneButtons = new Dictionary<string, string>
         {
@@ -156,6 +160,7 @@ namespace Host
             { "UserOptionsScreen.playservicesBtnGO", "BtnPlayServices" },
             { "LoginForcedPopupScreen.UsernameInput", "BtnChangeName" },
             { "LoginForcedPopupScreen.ButtonContinue", "BtnAccept" },
+            { "MenuScreen_test.inputField", "inputField" },
         };
 
         /// <summary>
@@ -379,6 +384,11 @@ namespace Host
             {
                 field.text = value ?? "";
                 field.onEndEdit.Invoke(field.text);
+            }
+            else if (selectable is TMPro.TMP_InputField tmpField)
+            {
+                tmpField.text = value ?? "";
+                tmpField.onEndEdit.Invoke(tmpField.text);
             }
             else
             {

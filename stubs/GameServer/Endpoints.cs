@@ -110,7 +110,7 @@ namespace GameServer
                 foreach (DeckRecord d in Starter.Decks)
                 {
                     int faction = FactionId(d.FactionEnum);
-                    u.Decks.Add(new DeckRecord { Id = NextId(), FactionId = faction, FactionEnum = d.FactionEnum, Hero = d.Hero, Name = d.Name, Cards = Copy(d.Cards) });
+                    u.Decks.Add(new DeckRecord { Id = State.NextDeckId++, FactionId = faction, FactionEnum = d.FactionEnum, Hero = d.Hero, Name = d.Name, Cards = Copy(d.Cards) });
                 }
                 u.CardAvatar = u.Decks.Count > 0 ? u.Decks[0].Hero : "";
                 for (int i = 0; i < 3; i++)
@@ -432,7 +432,7 @@ namespace GameServer
             if (u.Decks.Count >= MaxDecks || faction == 0 || factionEnum == null || hero == null || cards == null || CheckDeck(u, faction, cards, false) != null)
                 return Fail;
             string name = Get(f, "name").Trim();
-            DeckRecord deck = new DeckRecord { Id = NextId(), FactionId = faction, FactionEnum = factionEnum, Hero = hero, Name = name != "" ? name : factionEnum, Cards = cards };
+            DeckRecord deck = new DeckRecord { Id = State.NextDeckId++, FactionId = faction, FactionEnum = factionEnum, Hero = hero, Name = name != "" ? name : factionEnum, Cards = cards };
             u.Decks.Add(deck);
             return new { Success = 1, Deck = deck };
         }

@@ -9,6 +9,7 @@ namespace GameServer
         public int Maintenance;
         public int ApiVersion = 1;     // config/checkapiversion: 1 current, 2 update offered, 3 update required
         public int NextId = 1;
+        public int NextDeckId = 1;     // decks are numbered apart, as a table's rows are: the first user's first deck is deck 1
         public List<UserRecord> Users = new List<UserRecord>();
         public List<GameRecord> Games = new List<GameRecord>();
         public List<string> UsedReceipts = new List<string>();
