@@ -91,14 +91,13 @@ public class TimerClass {
 				//reset our interval
 				timer = Time.time;
 				//execute
-				UInt32 firingId = idTimer;
 				if (cachedDelegateAction != null) {
 					// This runs before StopTimer, so the callback still sees its context and id.
+					// Anything it sets on this same timer is cleared right after.
 					cachedDelegateAction(this);
 				}
-				//stop our timer, unless the callback stopped it and the pool handed it to a new timer
-				if (idTimer == firingId)
-					StopTimer();
+				//stop our timer
+				StopTimer();
 			}
 		}
 	}
