@@ -21,6 +21,8 @@ namespace Host
 
         public GameServer.Server Server { get; private set; }
 
+        public Photon.Cloud.RelayServer Relay { get; private set; }
+
         /// <summary>
         /// Starts the server stand-in on this machine unless GAME_SERVER_URL already names one, then
         /// makes the launch scene's objects.
@@ -34,6 +36,19 @@ namespace Host
                 Server = GameServer.Server.Start(port, Path.Combine(dataDir, "server"));
                 Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
             }
+            // The Photon stand-in's relay: on PHOTON_PORT unless one listens there already (another
+            // host's); without PHOTON_PORT on a free port, which this process's clients then use.
+            string photonPort = Environment.GetEnvironmentVariable("PHOTON_PORT");
+            try
+            {
+                Relay = Photon.Cloud.RelayServer.Start(int.TryParse(photonPort, out int rp) ? rp : 0);
+                if (string.IsNullOrEmpty(photonPort))
+                    Environment.SetEnvironmentVariable("PHOTON_PORT", Relay.Port.ToString());
+            }
+            catch (System.Net.Sockets.SocketException)
+            {
+                Console.WriteLine("host: a Photon relay already listens on " + photonPort);
+            }
             SceneManager.sceneBuilder = BuildScene;
             BuildLaunchScene();
         }
@@ -43,6 +58,8 @@ namespace Host
             if (Server != null)
                 Server.Stop();
             EngineLoop.Reset();
+            if (Relay != null)
+                Relay.Stop();
         }
 
         /// <summary>

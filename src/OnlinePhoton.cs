@@ -96,10 +96,6 @@ public class OnlinePhoton : Photon.PunBehaviour
     public override void OnConnectionFail(DisconnectCause cause)
     {
         base.OnConnectionFail(cause);
-        // IS_ONLINE_GAME is set false right before it is checked, so this check cannot pass and
-        // the branch below never runs.
-        Globals.AddValue(E_GlobalsToCheck.IS_ONLINE_GAME, false);
-        Globals.AddValue(E_GlobalsToCheck.RIVAL_DISCONNECTED, false);
         if (Globals.CheckForValue(E_GlobalsToCheck.IS_ONLINE_GAME)) //meaning it is initializes and it is actualling playing / not in the menu or in the game
         {
             LogGenerator.Log("-----");
@@ -112,6 +108,8 @@ public class OnlinePhoton : Photon.PunBehaviour
                 OnDisconnectedByNetWorkError();
             }
         }
+        Globals.AddValue(E_GlobalsToCheck.IS_ONLINE_GAME, false);
+        Globals.AddValue(E_GlobalsToCheck.RIVAL_DISCONNECTED, false);
     }
 
     //in case the user quit

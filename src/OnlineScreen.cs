@@ -576,7 +576,7 @@ OnlineScreen : ScreenBase
 		}
 
 		//random the same for both
-		UserDataController.instance.randomSeed = PhotonNetwork.room.Name.GetHashCode();
+		UserDataController.instance.randomSeed = BitConverter.ToInt32(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(PhotonNetwork.room.Name)), 0);
 
 		GameObject onlineGO = new GameObject ("PhotonOnlineGO");
 		onlineGO.AddComponent<OnlinePhoton>();

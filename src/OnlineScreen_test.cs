@@ -271,7 +271,7 @@ public class OnlineScreen_test : ScreenBase
 
         // Both clients take the seed from the same room name, so they start from a matching value
         // without exchanging one.
-        UserDataController.instance.randomSeed = PhotonNetwork.room.Name.GetHashCode();
+        UserDataController.instance.randomSeed = BitConverter.ToInt32(System.Security.Cryptography.MD5.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes(PhotonNetwork.room.Name)), 0);
         GameObject connectionGO = new GameObject("PhotonOnlineGO");
         connectionGO.AddComponent<OnlinePhoton>();
         connectionGO.GetComponent<OnlinePhoton>().Init(UserDataController.instance.playerIdOnline);

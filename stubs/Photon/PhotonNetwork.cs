@@ -171,6 +171,19 @@ public static class PhotonNetwork
             PhotonLink.SendMonoMessage("OnConnectedToMaster");
     }
 
+    // The engine was reset (a test ended): the app quits, so its connection goes without callbacks.
+    internal static void Reset()
+    {
+        if (link != null)
+            link.Close();
+        link = null;
+        room = null;
+        insideLobby = false;
+        OnEventCall = null;
+        PhotonLink.Item stale;
+        while (PhotonLink.Queue.TryDequeue(out stale)) { }
+    }
+
     // Runs on the main thread (PhotonMono.Update): handles what the relay sent since the last frame.
     internal static void Dispatch()
     {

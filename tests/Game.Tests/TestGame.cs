@@ -22,6 +22,7 @@ namespace Game.Tests
             DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", DataDir);
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", serverUrl);
+            Environment.SetEnvironmentVariable("PHOTON_PORT", null);
             EngineLoop.Reset();
             Host.Start();
         }

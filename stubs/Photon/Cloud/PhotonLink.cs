@@ -123,5 +123,11 @@ namespace Photon.Cloud
         {
             PhotonNetwork.Dispatch();
         }
+
+        // Only an engine reset destroys this kept object.
+        void OnDestroy()
+        {
+            PhotonNetwork.Reset();
+        }
     }
 }
