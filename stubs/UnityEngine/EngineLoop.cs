@@ -117,8 +117,9 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            foreach (GameObject go in objects.ToArray())
-                if (go.transform.parent is null)
+            // Objects made while the others go (a singleton asked for in OnDisable) go as well.
+            for (GameObject[] roots; (roots = objects.FindAll(g => !g.destroyed && g.transform.parent is null).ToArray()).Length > 0; )
+                foreach (GameObject go in roots)
                     DestroyNow(go);
             objects.Clear();
             coroutines.Clear();
