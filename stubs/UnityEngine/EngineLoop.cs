@@ -117,12 +117,10 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            // A few passes: objects made by OnDestroy/OnDisable of the others (a singleton asked for
-            // while its own object is gone) go too, instead of outliving the world.
-            for (int pass = 0; pass < 3 && objects.Exists(g => !g.destroyed); pass++)
-                foreach (GameObject go in objects.ToArray())
-                    if (go.transform.parent is null)
-                        DestroyNow(go);
+            // Objects made while the others go (a singleton asked for in OnDisable) go as well.
+            for (GameObject[] roots; (roots = objects.FindAll(g => !g.destroyed && g.transform.parent is null).ToArray()).Length > 0; )
+                foreach (GameObject go in roots)
+                    DestroyNow(go);
             objects.Clear();
             coroutines.Clear();
             invokes.Clear();
