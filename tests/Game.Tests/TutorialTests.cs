@@ -282,11 +282,6 @@ namespace Game.Tests
             game.Until(() => GameHost.GetField<GameObject>(game.Screen<ResultingScreen>(), "buttonContinue").activeSelf);
             game.Host.Tap("ResultingScreen", "ButtonContinue");
             game.Until(() => game.Screen<MissionsScreen>().isOpen, 60);
-            // The menu's buttons that MenuScreen finds by name when it opens again (a host that
-            // gives the menu scene its buttons already made them).
-            foreach (string name in new[] { "BtnUserBackground", "BtnMissions", "BtnCards", "BtnNews", "BtnFriends", "BtnRanking", "BtnAddFriends", "BtnStore" })
-                if (GameObject.Find(name) == null)
-                    new GameObject(name).AddComponent<Button>();
             MissionItemUI[] missions = Object.FindObjectsOfType<MissionItemUI>();
             game.Host.Tap("MissionItemUI", "OnPointerDown", Array.FindIndex(missions, m => m.OnClickDone != null).ToString());
             int deck = UserDataController.instance.userData.decks[0].Id;
