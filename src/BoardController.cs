@@ -1010,6 +1010,8 @@ public class BoardController : MonoBehaviour
 		{
 			CardController tmpCard = _cardsDeadQueue.Dequeue();
 
+			// Out of its row first, as for a new bout, so its removal is not reported as a second death.
+			tmpCard.RemoveCardFromRow();
 			tmpCard.RemoveCardFromBoard(null);
 		}
 	}

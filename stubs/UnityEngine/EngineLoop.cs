@@ -117,9 +117,12 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            foreach (GameObject go in objects.ToArray())
-                if (go.transform.parent is null)
-                    DestroyNow(go);
+            // A few passes: objects made by OnDestroy/OnDisable of the others (a singleton asked for
+            // while its own object is gone) go too, instead of outliving the world.
+            for (int pass = 0; pass < 3 && objects.Exists(g => !g.destroyed); pass++)
+                foreach (GameObject go in objects.ToArray())
+                    if (go.transform.parent is null)
+                        DestroyNow(go);
             objects.Clear();
             coroutines.Clear();
             invokes.Clear();
