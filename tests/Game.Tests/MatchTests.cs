@@ -7,6 +7,8 @@ using Host;
 using obsaren.game;
 using UnityEngine;
 using Xunit;
+using static E_CardWho;
+using static E_Row;
 using Object = UnityEngine.Object;
 
 namespace Game.Tests
@@ -18,7 +20,9 @@ namespace Game.Tests
     /// </summary>
     public class MatchTests
     {
-        static readonly string[] Quiet = Enumerable.Repeat("MANIO_HIELO", 10).ToArray();
+        static readonly string[] Quiet = Ten("MANIO_HIELO");
+
+        static string[] Ten(string id) => Enumerable.Repeat(id, 10).ToArray();
 
         [Fact]
         public void BotMatchRunsFromTheDeckTapToTheResultsAndBackToTheMenu()
@@ -32,23 +36,22 @@ namespace Game.Tests
                 while (!ResultsOpen(game))
                 {
                     game.Until(() => ResultsOpen(game) || LocalCanPlay() || Offered() != null, 120);
-                    CardController unit = Row(E_Row.LOCAL_HAND).FirstOrDefault(c => !c.CheckIsSpell());
+                    CardController unit = Row(LOCAL_HAND).FirstOrDefault(c => !c.CheckIsSpell());
                     if (Offered() != null)
                         Touch(Offered());
                     else if (ResultsOpen(game))
                         break;
-                    else if (unit != null && Row(E_Row.LOCAL_FIELD).Count < 2 && ++played > 0)
+                    else if (unit != null && Row(LOCAL_FIELD).Count < 2 && ++played > 0)
                         Drag(game, unit);
                     else
                         Pass(game);
                 }
-                GameRecord record = game.Host.Server.State.Games.Last();
-                game.Until(() => record.Finished == 1);
+                GameRecord record = Finished(game);
                 // games/update for every card the local side played, games/finish with the rounds.
                 Assert.Equal(played, user.CardsPlayed.Values.Sum());
                 Assert.Equal(1, user.GamesPlayedIA);
                 string result = record.P1.Rounds > record.P2.Rounds ? "UI/VICTORIA" : record.P1.Rounds < record.P2.Rounds ? "UI/DERROTA" : "UI/EMPATE";
-                Assert.Equal(I2.Loc.ScriptLocalization.Get(result).ToUpper(), game.Screen<ResultingScreen>().labelResult.text);
+                AssertResult(game, result);
                 Assert.Equal(result == "UI/VICTORIA", user.Gold > gold);
                 game.Until(() => game.Screen<ResultingScreen>().buttonContinue.activeSelf, 30);
                 game.Host.Tap("ResultingScreen", "ButtonContinue");
@@ -83,14 +86,14 @@ namespace Game.Tests
         {
             using (TestGame game = new TestGame())
             {
-                StartMatch(game, Enumerable.Repeat("MER_Wolf", 10).ToArray(), Quiet);
-                Drag(game, Row(E_Row.LOCAL_HAND)[0]);
+                StartMatch(game, Ten("MER_Wolf"), Quiet);
+                Drag(game, Row(LOCAL_HAND)[0]);
                 game.Until(LocalCanPlay);
-                Drag(game, Row(E_Row.LOCAL_HAND)[0]);
-                game.Until(() => Board.boardUI.GetCurrentPlayerScore() == 6);
-                Put(game, "LEONES_REY", E_CardWho.RIVAL);
-                Assert.Equal(7, Board.boardUI.GetCurrentRivalScore());
-                game.Until(() => GameHost.GetField<UnityEngine.UI.Text>(Board.boardUI.scoresUI, "scorePlayerTXT").text == "6");
+                Drag(game, Row(LOCAL_HAND)[0]);
+                game.Until(() => UI.GetCurrentPlayerScore() == 6);
+                Put(game, "LEONES_REY", RIVAL);
+                Assert.Equal(7, UI.GetCurrentRivalScore());
+                game.Until(() => GameHost.GetField<UnityEngine.UI.Text>(UI.scoresUI, "scorePlayerTXT").text == "6");
             }
         }
 
@@ -99,16 +102,16 @@ namespace Game.Tests
         {
             using (TestGame game = new TestGame())
             {
-                StartMatch(game, Quiet, Enumerable.Repeat("MER_Wolf", 10).ToArray());
-                Put(game, "LEONES_REY", E_CardWho.LOCAL);
-                int before = Row(E_Row.RIVAL_FIELD).Count;
+                StartMatch(game, Quiet, Ten("MER_Wolf"));
+                Put(game, "LEONES_REY", LOCAL);
+                int before = Row(RIVAL_FIELD).Count;
                 Pass(game);
                 bool localPlayed = false;
                 game.Until(() => { localPlayed |= LocalCanPlay(); return Bout > 1; }, 60);
                 // The bot played wolf after wolf alone until its 9 passed the 7, then passed.
                 Assert.False(localPlayed);
                 Assert.True(before <= 1);
-                Assert.Equal(9, Board.boardUI.GetRivalScoreForBout(0));
+                Assert.Equal(9, UI.GetRivalScoreForBout(0));
                 Assert.Equal(E_Turn.RIVAL, Board.GetCurrentTurnState());
             }
         }
@@ -119,19 +122,16 @@ namespace Game.Tests
             using (TestGame game = new TestGame())
             {
                 StartMatch(game, Quiet, Quiet);
-                Put(game, "THU_Lancer", E_CardWho.LOCAL);
-                Put(game, "MER_Wolf", E_CardWho.RIVAL);
+                Put(game, "THU_Lancer", LOCAL);
+                Put(game, "MER_Wolf", RIVAL);
                 bool localEnds = LogicController.CheckIfUserOrRivalPassed();
                 Assert.Equal(!localEnds, EndBout(game));
-                Put(game, "MER_Captain", E_CardWho.LOCAL);
-                Put(game, "MER_Wolf", E_CardWho.RIVAL);
+                Put(game, "MER_Captain", LOCAL);
+                Put(game, "MER_Wolf", RIVAL);
                 EndBout(game);
                 game.Until(() => ResultsOpen(game));
                 Assert.Equal(2, Bout);
-                GameRecord record = game.Host.Server.State.Games.Last();
-                game.Until(() => record.Finished == 1);
-                Assert.Equal(new[] { 3, 5, 0, 1 }, new[] { record.P1.Round1, record.P1.Round2, record.P1.Round3, record.P1.Rounds });
-                Assert.Equal(new[] { 3, 3, 0, 0 }, new[] { record.P2.Round1, record.P2.Round2, record.P2.Round3, record.P2.Rounds });
+                Assert.Equal(new[] { 3, 5, 0, 1, 3, 3, 0, 0 }, Rounds(Finished(game)));
             }
         }
 
@@ -141,23 +141,20 @@ namespace Game.Tests
             using (TestGame game = new TestGame())
             {
                 StartMatch(game, Quiet, Quiet);
-                Put(game, "MER_Captain", E_CardWho.LOCAL);
-                Put(game, "THU_Lancer", E_CardWho.RIVAL);
+                Put(game, "MER_Captain", LOCAL);
+                Put(game, "THU_Lancer", RIVAL);
                 Assert.True(EndBout(game));
-                Put(game, "MER_Hound", E_CardWho.LOCAL);
-                Put(game, "LEG_Centurio", E_CardWho.RIVAL);
+                Put(game, "MER_Hound", LOCAL);
+                Put(game, "LEG_Centurio", RIVAL);
                 Assert.False(EndBout(game));
                 Assert.Equal(3, Bout);
-                Put(game, "MER_Enforcers", E_CardWho.LOCAL);
-                Put(game, "LEONES_MELENA", E_CardWho.RIVAL);
+                Put(game, "MER_Enforcers", LOCAL);
+                Put(game, "LEONES_MELENA", RIVAL);
                 EndBout(game);
                 // One bout each and a tie: 5 + 2 + 4 = 11 against 3 + 6 + 4 = 13.
                 game.Until(() => ResultsOpen(game));
-                Assert.Equal(I2.Loc.ScriptLocalization.Get("UI/DERROTA").ToUpper(), game.Screen<ResultingScreen>().labelResult.text);
-                GameRecord record = game.Host.Server.State.Games.Last();
-                game.Until(() => record.Finished == 1);
-                Assert.Equal(new[] { 5, 2, 4, 1 }, new[] { record.P1.Round1, record.P1.Round2, record.P1.Round3, record.P1.Rounds });
-                Assert.Equal(new[] { 3, 6, 4, 1 }, new[] { record.P2.Round1, record.P2.Round2, record.P2.Round3, record.P2.Rounds });
+                AssertResult(game, "UI/DERROTA");
+                Assert.Equal(new[] { 5, 2, 4, 1, 3, 6, 4, 1 }, Rounds(Finished(game)));
             }
         }
 
@@ -167,13 +164,13 @@ namespace Game.Tests
             using (TestGame game = new TestGame())
             {
                 StartMatch(game, Quiet, Quiet);
-                Put(game, "THU_Colossus", E_CardWho.LOCAL);
-                Put(game, "MER_Wolf", E_CardWho.LOCAL);
-                Put(game, "LEG_Centurio", E_CardWho.RIVAL);
+                Put(game, "THU_Colossus", LOCAL);
+                Put(game, "MER_Wolf", LOCAL);
+                Put(game, "LEG_Centurio", RIVAL);
                 EndBout(game);
-                Assert.Equal(new[] { "THU_Colossus" }, Row(E_Row.LOCAL_FIELD).Select(c => c.GetId()));
-                Assert.Empty(Row(E_Row.RIVAL_FIELD));
-                Assert.Equal(new[] { "MER_Wolf" }, Board.GetCementery(E_CardWho.LOCAL).Select(c => c.id));
+                Assert.Equal(new[] { "THU_Colossus" }, Row(LOCAL_FIELD).Select(c => c.GetId()));
+                Assert.Empty(Row(RIVAL_FIELD));
+                Assert.Equal(new[] { "MER_Wolf" }, Board.GetCementery(LOCAL).Select(c => c.id));
             }
         }
 
@@ -182,11 +179,11 @@ namespace Game.Tests
         {
             using (TestGame game = new TestGame())
             {
-                StartMatch(game, Enumerable.Repeat("THU_BlasterM", 10).ToArray(), Quiet);
-                CardController wolf = Put(game, "MER_Wolf", E_CardWho.RIVAL);
-                CardController rey = Put(game, "LEONES_REY", E_CardWho.RIVAL);
+                StartMatch(game, Ten("THU_BlasterM"), Quiet);
+                CardController wolf = Put(game, "MER_Wolf", RIVAL);
+                CardController rey = Put(game, "LEONES_REY", RIVAL);
                 PlayOn(game, rey);
-                game.Until(() => Board.boardUI.GetCurrentRivalScore() == 8);
+                game.Until(() => UI.GetCurrentRivalScore() == 8);
                 Assert.Equal(new[] { 3, 5 }, new[] { wolf.GetHP(), rey.GetHP() });
             }
         }
@@ -196,8 +193,8 @@ namespace Game.Tests
         {
             using (TestGame game = new TestGame())
             {
-                StartMatch(game, Enumerable.Repeat("MER_MPlayer", 10).ToArray(), Quiet);
-                CardController wolf = Put(game, "MER_Wolf", E_CardWho.LOCAL);
+                StartMatch(game, Ten("MER_MPlayer"), Quiet);
+                CardController wolf = Put(game, "MER_Wolf", LOCAL);
                 PlayOn(game, wolf);
                 game.Until(() => wolf.GetActiveAttributes().Contains(E_AttributeType.DIVINE_SHIELD));
             }
@@ -209,14 +206,14 @@ namespace Game.Tests
             using (TestGame game = new TestGame())
             {
                 // The card goes back only to a hand with room: the bot's wolf makes it.
-                StartMatch(game, Enumerable.Repeat("ESTRUCTURA_MOTOVOLADORA", 10).ToArray(), Quiet.Skip(1).Concat(new[] { "MER_Wolf" }).ToArray());
-                if (Row(E_Row.RIVAL_HAND).Count == 10)
+                StartMatch(game, Ten("ESTRUCTURA_MOTOVOLADORA"), Quiet.Skip(1).Append("MER_Wolf").ToArray());
+                if (Row(RIVAL_HAND).Count == 10)
                     EndBout(game);
-                CardController rey = Put(game, "LEONES_REY", E_CardWho.RIVAL);
+                CardController rey = Put(game, "LEONES_REY", RIVAL);
                 PlayOn(game, rey);
-                game.Until(() => Row(E_Row.RIVAL_HAND).Contains(rey));
-                Assert.Equal(10, Row(E_Row.RIVAL_HAND).Count);
-                Assert.DoesNotContain(rey, Row(E_Row.RIVAL_FIELD));
+                game.Until(() => Row(RIVAL_HAND).Contains(rey));
+                Assert.Equal(10, Row(RIVAL_HAND).Count);
+                Assert.DoesNotContain(rey, Row(RIVAL_FIELD));
             }
         }
 
@@ -225,11 +222,11 @@ namespace Game.Tests
         {
             using (TestGame game = new TestGame())
             {
-                StartMatch(game, Enumerable.Repeat("MER_ATroops", 10).ToArray(), Quiet);
-                Drag(game, Row(E_Row.LOCAL_HAND)[0]);
-                game.Until(() => Row(E_Row.LOCAL_FIELD).Count == 2 && LocalCanPlay());
-                Assert.Equal(new[] { "MER_ATroops", "MER_Wolf" }, Row(E_Row.LOCAL_FIELD).Select(c => c.GetId()).OrderBy(i => i));
-                Assert.Equal(6, Board.boardUI.GetCurrentPlayerScore());
+                StartMatch(game, Ten("MER_ATroops"), Quiet);
+                Drag(game, Row(LOCAL_HAND)[0]);
+                game.Until(() => Row(LOCAL_FIELD).Count == 2 && LocalCanPlay());
+                Assert.Equal(new[] { "MER_ATroops", "MER_Wolf" }, Row(LOCAL_FIELD).Select(c => c.GetId()).OrderBy(i => i));
+                Assert.Equal(6, UI.GetCurrentPlayerScore());
             }
         }
 
@@ -238,11 +235,11 @@ namespace Game.Tests
         {
             using (TestGame game = new TestGame())
             {
-                StartMatch(game, Enumerable.Repeat("LEG_Treason", 10).ToArray(), Quiet);
-                CardController rey = Put(game, "LEONES_REY", E_CardWho.RIVAL);
+                StartMatch(game, Ten("LEG_Treason"), Quiet);
+                CardController rey = Put(game, "LEONES_REY", RIVAL);
                 PlayOn(game, rey);
-                game.Until(() => Row(E_Row.LOCAL_FIELD).Count + Row(E_Row.RIVAL_FIELD).Count == 2 && LocalCanPlay());
-                Assert.All(Row(E_Row.LOCAL_FIELD).Concat(Row(E_Row.RIVAL_FIELD)), c => Assert.Equal("LEONES_REY", c.GetId()));
+                game.Until(() => Row(LOCAL_FIELD).Count + Row(RIVAL_FIELD).Count == 2 && LocalCanPlay());
+                Assert.All(Row(LOCAL_FIELD).Concat(Row(RIVAL_FIELD)), c => Assert.Equal("LEONES_REY", c.GetId()));
             }
         }
 
@@ -251,11 +248,11 @@ namespace Game.Tests
         {
             using (TestGame game = new TestGame())
             {
-                StartMatch(game, Enumerable.Repeat("MER_Alchemist", 10).ToArray(), Quiet);
-                CardController rey = Put(game, "LEONES_REY", E_CardWho.RIVAL);
+                StartMatch(game, Ten("MER_Alchemist"), Quiet);
+                CardController rey = Put(game, "LEONES_REY", RIVAL);
                 PlayOn(game, rey);
                 game.Until(() => rey.GetId() == "MER_Wolf" && LocalCanPlay());
-                Assert.Equal(3, Board.boardUI.GetCurrentRivalScore());
+                Assert.Equal(3, UI.GetCurrentRivalScore());
             }
         }
 
@@ -264,16 +261,16 @@ namespace Game.Tests
         {
             using (TestGame game = new TestGame())
             {
-                StartMatch(game, Enumerable.Repeat("THU_BorisS", 10).ToArray(), Quiet);
-                Put(game, "MER_Wolf", E_CardWho.RIVAL);
-                Put(game, "MER_Hound", E_CardWho.RIVAL);
-                Drag(game, Row(E_Row.LOCAL_HAND)[0]);
+                StartMatch(game, Ten("THU_BorisS"), Quiet);
+                Put(game, "MER_Wolf", RIVAL);
+                Put(game, "MER_Hound", RIVAL);
+                Drag(game, Row(LOCAL_HAND)[0]);
                 game.Until(LocalCanPlay, 60);
                 // Both cards die (3 + 2 damage) and a Boris is summoned with 5 + 5, where the card's
                 // rows say (the rival's field).
-                CardController summoned = Row(E_Row.LOCAL_FIELD).Concat(Row(E_Row.RIVAL_FIELD)).Single(c => c.GetHP() == 10);
+                CardController summoned = Row(LOCAL_FIELD).Concat(Row(RIVAL_FIELD)).Single(c => c.GetHP() == 10);
                 Assert.Equal("THU_BorisS", summoned.GetId());
-                Assert.Equal(new[] { "MER_Hound", "MER_Wolf" }, Board.GetCementery(E_CardWho.RIVAL).Select(c => c.id).OrderBy(i => i));
+                Assert.Equal(new[] { "MER_Hound", "MER_Wolf" }, Board.GetCementery(RIVAL).Select(c => c.id).OrderBy(i => i));
             }
         }
 
@@ -283,11 +280,11 @@ namespace Game.Tests
             using (TestGame game = new TestGame())
             {
                 // Fire (4 damage) is worth more than a wolf; on the 7 king it takes 4, on the wolf 3.
-                StartMatch(game, Quiet, new[] { "MER_SFire" }.Concat(Enumerable.Repeat("MER_Wolf", 9)).ToArray());
-                CardController rey = Put(game, "LEONES_REY", E_CardWho.LOCAL);
-                CardController wolf = Put(game, "MER_Wolf", E_CardWho.LOCAL);
+                StartMatch(game, Quiet, Ten("MER_Wolf").Skip(1).Append("MER_SFire").ToArray());
+                CardController rey = Put(game, "LEONES_REY", LOCAL);
+                CardController wolf = Put(game, "MER_Wolf", LOCAL);
                 Pass(game);
-                game.Until(() => !Row(E_Row.RIVAL_HAND).Any(c => c.GetId() == "MER_SFire") && Board.boardUI.GetCurrentPlayerScore() < 10, 30);
+                game.Until(() => !Row(RIVAL_HAND).Any(c => c.GetId() == "MER_SFire") && UI.GetCurrentPlayerScore() < 10, 30);
                 Assert.Equal(new[] { 3, 3 }, new[] { rey.GetHP(), wolf.GetHP() });
             }
         }
@@ -300,13 +297,11 @@ namespace Game.Tests
                 StartMatch(game, Quiet, Quiet);
                 UserRecord user = game.Host.Server.State.Users[0];
                 int gold = user.Gold;
-                Put(game, "LEONES_REY", E_CardWho.RIVAL);
+                Put(game, "LEONES_REY", RIVAL);
                 Board.ForceWinner(E_PlayerType.LOCAL);
                 Assert.True(game.Screen<ResultingScreen>().isOpen);
-                Assert.Equal(I2.Loc.ScriptLocalization.Get("UI/VICTORIA").ToUpper(), game.Screen<ResultingScreen>().labelResult.text);
-                GameRecord record = game.Host.Server.State.Games.Last();
-                game.Until(() => record.Finished == 1);
-                Assert.Equal(new[] { 3, 0 }, new[] { record.P1.Rounds, record.P2.Rounds });
+                AssertResult(game, "UI/VICTORIA");
+                Assert.Equal(new[] { 0, 0, 0, 3, 0, 0, 0, 0 }, Rounds(Finished(game)));
                 Assert.Equal(1, user.GamesWonIA);
                 Assert.True(user.Gold > gold);
             }
@@ -314,28 +309,32 @@ namespace Game.Tests
 
         // ---- the match as the player sees it ----
 
-        static BoardController Board { get { return BoardController.instance; } }
-        static int Bout { get { return Board.GetCurrentBout(); } }
+        static BoardController Board => BoardController.instance;
+        static BoardUI UI => Board.boardUI;
+        static int Bout => Board.GetCurrentBout();
+        static bool InMatch => Object.FindObjectOfType<BoardController>() != null && Board.GetGameClient() != null;
 
-        static bool InMatch
+        static ClientController Controller(string side) => GameHost.GetField<ClientController>(Board.GetGameClient(), side);
+
+        static List<CardController> Row(E_Row row) => LogicController.GetCardsFromRow(row);
+
+        // The server's record of the match once games/finish has reached it.
+        static GameRecord Finished(TestGame game)
         {
-            get { return Object.FindObjectOfType<BoardController>() != null && Board.GetGameClient() != null; }
+            GameRecord record = game.Host.Server.State.Games.Last();
+            game.Until(() => record.Finished == 1);
+            return record;
         }
 
-        static ClientController Controller(string side)
+        // Each side's three bout scores and bouts won, as games/finish reported them.
+        static int[] Rounds(GameRecord g) => new[] { g.P1.Round1, g.P1.Round2, g.P1.Round3, g.P1.Rounds, g.P2.Round1, g.P2.Round2, g.P2.Round3, g.P2.Rounds };
+
+        static void AssertResult(TestGame game, string term)
         {
-            return GameHost.GetField<ClientController>(Board.GetGameClient(), side);
+            Assert.Equal(I2.Loc.ScriptLocalization.Get(term).ToUpper(), game.Screen<ResultingScreen>().labelResult.text);
         }
 
-        static List<CardController> Row(E_Row row)
-        {
-            return LogicController.GetCardsFromRow(row);
-        }
-
-        static bool ResultsOpen(TestGame game)
-        {
-            return InMatch && game.Screen<ResultingScreen>().isOpen;
-        }
+        static bool ResultsOpen(TestGame game) => InMatch && game.Screen<ResultingScreen>().isOpen;
 
         static bool LocalCanPlay()
         {
@@ -353,9 +352,7 @@ namespace Game.Tests
                     new GameObject(name).AddComponent<UnityEngine.UI.Button>();
         }
 
-        /// <summary>
-        /// A tap on the starter deck in SelectDeckScreen's list.
-        /// </summary>
+        // A tap on the starter deck in SelectDeckScreen's list.
         static void TapDeck(TestGame game)
         {
             int deck = UserDataController.instance.userData.decks[0].Id;
@@ -364,12 +361,10 @@ namespace Game.Tests
             view().OnPointerUp(null);
         }
 
-        /// <summary>
-        /// Signs in, takes the mission to SelectDeckScreen and taps the starter deck; the shuffled
-        /// decks that games/new answered may be swapped for the given lists before the board deals
-        /// them (the last ten of a list make the hand); a chosen rival leads LEG_FrancesOA, whose
-        /// freeze the bot finds worth nothing. Returns once the local side may play.
-        /// </summary>
+        // Signs in, takes the mission to SelectDeckScreen and taps the starter deck; the shuffled decks
+        // that games/new answered may be swapped for the given lists before the board deals them (the last
+        // ten of a list make the hand); a chosen rival leads LEG_FrancesOA, whose freeze the bot finds
+        // worth nothing. Returns once the local side may play.
         static void StartMatch(TestGame game, string[] local = null, string[] rival = null)
         {
             SignIn(game);
@@ -383,12 +378,10 @@ namespace Game.Tests
             game.Until(LocalCanPlay, 60);
         }
 
-        /// <summary>
-        /// A card of the catalogue spawned onto its owner's field, as the skills spawn cards.
-        /// </summary>
+        // A card of the catalogue spawned onto its owner's field, as the skills spawn cards.
         static CardController Put(TestGame game, string id, E_CardWho who)
         {
-            E_Row row = who == E_CardWho.LOCAL ? E_Row.LOCAL_FIELD : E_Row.RIVAL_FIELD;
+            E_Row row = who == LOCAL ? LOCAL_FIELD : RIVAL_FIELD;
             CardController card = LogicController.CreateNewCard(UserDataController.instance.cardsDDBB.GetCard(id), Row(row).Count, who, row);
             bool done = false;
             Board.SpawnCardAt(card, Row(row).Count, row, who, () => done = true);
@@ -397,10 +390,8 @@ namespace Game.Tests
             return card;
         }
 
-        /// <summary>
-        /// The pass button; returns at the next bout's first local turn (or the results) and tells
-        /// whether the local side starts that bout.
-        /// </summary>
+        // The pass button; returns at the next bout's first local turn (or the results) and tells whether
+        // the local side starts that bout.
         static bool EndBout(TestGame game)
         {
             int bout = Bout;
@@ -416,38 +407,30 @@ namespace Game.Tests
             game.Host.Tap("TurnsAndBoutUI", "PassBoutButton");
         }
 
-        /// <summary>
-        /// A card that a skill offers the local player as its target.
-        /// </summary>
+        // A card that a skill offers the local player as its target.
         static CardController Offered()
         {
-            return !InMatch ? null : Row(E_Row.LOCAL_FIELD).Concat(Row(E_Row.RIVAL_FIELD))
+            return !InMatch ? null : Row(LOCAL_FIELD).Concat(Row(RIVAL_FIELD))
                 .FirstOrDefault(c => c.CheckIfTargetIsEnabled() && GameHost.GetField<Action<CardController>>(c, "onTouchedAsTarget") != null);
         }
 
-        /// <summary>
-        /// A finger on a card: Unity sends the card OnMouseDown.
-        /// </summary>
+        // A finger on a card: Unity sends the card OnMouseDown.
         static void Touch(CardController card)
         {
             typeof(CardController).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(card, null);
         }
 
-        /// <summary>
-        /// Drags the hand's first card onto the field and touches the target its skill offers.
-        /// </summary>
+        // Drags the hand's first card onto the field and touches the target its skill offers.
         static void PlayOn(TestGame game, CardController target)
         {
-            Drag(game, Row(E_Row.LOCAL_HAND)[0]);
+            Drag(game, Row(LOCAL_HAND)[0]);
             game.Until(() => target.CheckIfTargetIsEnabled());
             Touch(target);
         }
 
-        /// <summary>
-        /// The local side drags a card from its hand onto its row as a finger would: pressed on the
-        /// card (what the controller's ray pick does), moved past the drag threshold to the right of
-        /// the field, released; the controller's own drag states play it.
-        /// </summary>
+        // The local side drags a card from its hand onto its row as a finger would: pressed on the card
+        // (what the controller's ray pick does), moved past the drag threshold to the right of the field,
+        // released; the controller's own drag states play it.
         static void Drag(TestGame game, CardController card)
         {
             ClientControllerLocal local = (ClientControllerLocal)Controller("_clientControllerLocal");
