@@ -12,8 +12,9 @@ namespace Game.Tests
 {
     /// <summary>
     /// The gameplay scene's own objects beyond the screens the host gives every scene: the board
-    /// with a row per E_Row (its odd and even pivots holding the grid positions), the spawn points,
-    /// the card prefab of the pool and the drag placeholder card, the match client.
+    /// with a row per hand and field (its odd and even pivots holding the grid positions; the spawn
+    /// points stay blank), the pool's card prefab (renderers, power counter, dissolve on its root)
+    /// and the drag placeholder card, the match client, the rows' FX anchors, the score counters.
     /// </summary>
     public static class BoardScene
     {
