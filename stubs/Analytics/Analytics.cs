@@ -1,15 +1,12 @@
-// Stand-in for the analytics SDKs (GameAnalyticsSDK, Amplitude, AppsFlyer): each call is kept in AnalyticsRecord.Calls and printed as one Debug line; nothing is sent.
+// Stand-in for the analytics SDKs (GameAnalyticsSDK, Amplitude, AppsFlyer): each call is printed as one Debug line; nothing is sent.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public static class AnalyticsRecord
+internal static class AnalyticsRecord
 {
-    public static readonly List<string> Calls = new List<string>();
-
     internal static void Add(string call)
     {
-        lock (Calls) Calls.Add(call);
         Debug.Log("[Analytics] " + call);
     }
 

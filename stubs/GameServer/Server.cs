@@ -65,18 +65,6 @@ namespace GameServer
             return s;
         }
 
-        // Settings: GAME_SERVER_PORT (default 0 = free port), GAME_SERVER_DATA (default DefaultDataDir);
-        // sets GAME_SERVER_URL for this process so that BackEndManager talks to it.
-        public static Server StartFromSettings()
-        {
-            int port;
-            int.TryParse(Environment.GetEnvironmentVariable("GAME_SERVER_PORT"), out port);
-            string dir = Environment.GetEnvironmentVariable("GAME_SERVER_DATA");
-            Server s = Start(port, string.IsNullOrEmpty(dir) ? DefaultDataDir : dir);
-            Environment.SetEnvironmentVariable("GAME_SERVER_URL", s.Url);
-            return s;
-        }
-
         public void Stop()
         {
             try { listener.Stop(); listener.Close(); } catch (ObjectDisposedException) { }

@@ -149,8 +149,11 @@ namespace Game.Tests
                 game.Until(() => user.Decks.Count == 4 && Text(panel, "cardCount") == "2 /32");
                 Assert.Equal("THUND CUSTOM copy", user.Decks[3].Name);
                 Assert.Equal(Cards(deck), Cards(user.Decks[3]));
-                game.Host.Tap("CollectionFilters", "BtnBack");
+                // The server's state changes before the game has its reply: wait for the game's side.
+                game.Until(() => UserDataController.instance.userData.decks.Count == 4);
                 game.Host.RunFrames(1f);
+                game.Host.Tap("CollectionFilters", "BtnBack");
+                game.Until(() => GameObject.Find("Deck THUND CUSTOM copy") != null);
 
                 game.Host.Tap("Deck THUND CUSTOM copy", "BtnDelete");
                 Accept(game);
