@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Host;
 using obsaren.game;
 using TMPro;
@@ -96,6 +97,26 @@ namespace Game.Tests
                 GameHost.SetField(cards, pivot, pivotTransform);
             }
             return cards;
+        }
+
+        /// <summary>
+        /// The local side drags a card from its hand onto its row as a finger would: pressed on the
+        /// card (what the controller's ray pick does), moved past the drag threshold to the right of
+        /// the field, released; the controller's own drag states play it.
+        /// </summary>
+        public static void Drag(TestGame game, ClientControllerLocal local, CardController card)
+        {
+            FieldInfo state = typeof(ClientControllerLocal).GetField("_interactionState", BindingFlags.Instance | BindingFlags.NonPublic);
+            Input.mousePosition = card.GetCurrentPosition();
+            GameHost.SetField(local, "selectedCard", card);
+            GameHost.SetField(local, "_cardSelectedInitPosition", Input.mousePosition);
+            typeof(ClientControllerLocal).GetMethod("OnTouch", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(local, new object[] { card });
+            state.SetValue(local, Enum.Parse(state.FieldType, "SELECTED_CARD"));
+            Input.mousePosition = new Vector3(3f, 0f, 3f);
+            game.Until(() => state.GetValue(local).ToString() == "DRAGGING_CARD");
+            game.Host.RunFrames(0.2f);
+            Input.SetMouseButtonUpForNextFrame(0);
+            game.Until(() => state.GetValue(local).ToString() == "NONE");
         }
     }
 }

@@ -179,24 +179,9 @@ namespace Game.Tests
             return local != null && GameHost.GetField<bool>(local, "_enableControls") && GameHost.GetField<object>(local, "_interactionState").ToString() == "NONE";
         }
 
-        /// <summary>
-        /// A finger drags a card of the hand onto the local field: pressed on the card, moved past
-        /// the drag threshold, released; the local controller's own drag states play it.
-        /// </summary>
         private static void Drag(TestGame game, CardController card)
         {
-            ClientControllerLocal local = Local;
-            FieldInfo state = typeof(ClientControllerLocal).GetField("_interactionState", BindingFlags.Instance | BindingFlags.NonPublic);
-            Input.mousePosition = card.GetCurrentPosition();
-            GameHost.SetField(local, "selectedCard", card);
-            GameHost.SetField(local, "_cardSelectedInitPosition", Input.mousePosition);
-            typeof(ClientControllerLocal).GetMethod("OnTouch", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(local, new object[] { card });
-            state.SetValue(local, Enum.Parse(state.FieldType, "SELECTED_CARD"));
-            Input.mousePosition = new Vector3(3f, 0f, 3f);
-            game.Until(() => state.GetValue(local).ToString() == "DRAGGING_CARD");
-            game.Host.RunFrames(0.2f);
-            Input.SetMouseButtonUpForNextFrame(0);
-            game.Until(() => state.GetValue(local).ToString() == "NONE");
+            BoardScene.Drag(game, Local, card);
         }
 
         private static CardController PlainCard(E_Row hand)
