@@ -916,6 +916,7 @@ public class MenuScreen : ScreenBase
         {
 			var name = PlayerName.GetComponent<Text>().text;
 			name += UserDataController.instance.userData.lastReferedNickname.ToUpper();
+			PlayerName.GetComponent<Text>().text = name;
 
 			layerTopAlpha.DOFade(1, 0.5f);
 			NewFriendAlertAlpha.DOFade(1, 0.5f);

@@ -167,9 +167,10 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void ReferralFromTheConversionFileIsSentOnce()
+        public void ReferralFromTheConversionFileIsSentOnceAndTheInviterIsToldTheFriendsName()
         {
-            using (TestGame game = new TestGame())
+            TestGame game = new TestGame();
+            try
             {
                 UserRecord inviter = new UserRecord { Id = 90, Static_UUID = "inviter-uuid", Nickname = "Inviter" };
                 game.Host.Server.State.Users.Add(inviter);
@@ -182,6 +183,16 @@ namespace Game.Tests
                 Assert.Equal("inviter-uuid", game.Host.Server.State.Users[1].Referer);
                 Assert.False(File.Exists(file));
                 Assert.Equal(1, Singleton<UserDataController>.instance.appInternalConfig.loadConversionDone);
+
+                // The invitee's own next launch, with a friend of its own signed up through its link.
+                UserRecord invitee = game.Host.Server.State.Users[1];
+                game = Relaunch(game, u => invitee.LastReferedNickname = "Friend");
+                MenuScreen menu = ToMenu(game);
+                Assert.EndsWith("FRIEND", menu.PlayerName.GetComponent<Text>().text);
+            }
+            finally
+            {
+                game.Dispose();
             }
         }
 
