@@ -118,9 +118,15 @@ namespace Host
                 SetField(target, to[1], GetField<object>(source, from[1]));
             }
             StoreScene.Build(screens);
+            // The deck list's item is a prefab: an asset, out of the scene.
+            SelectDeckScreen decks = screens.OfType<SelectDeckScreen>().First();
+            Object.Destroy(GetField<GameObject>(decks, "itemPrefab"));
+            SetField(decks, "itemPrefab", Resources.Load<SelectDeckView>("SelectDeckItem").gameObject);
             // The developer menu's scene also holds the forced board's loading check.
             if (sceneName == "Launcher_Menu")
                 new GameObject("test_load_cards").AddComponent<test_load_cards>();
+            if (sceneName.StartsWith("Gameplay"))
+                BoardScene.Build();
         }
 
         /// <summary>
@@ -151,11 +157,10 @@ namespace Host
 
         /// <summary>
         /// Components the scene's objects carry beyond blanks ("Class.field" -> component), wired
-        /// as scene data in turn: the deck list's item prefab, the game-type dropdown's navigation item.
+        /// as scene data in turn: the game-type dropdown's navigation item.
         /// </summary>
         public static readonly Dictionary<string, Type> SceneComponents = new Dictionary<string, Type>
         {
-            { "SelectDeckScreen.itemPrefab", typeof(SelectDeckView) },
             { "SelectDeckScreen.typeOfGameDropdown", typeof(UINavItemUGUI) },
         };
 
@@ -476,6 +481,17 @@ namespace Host
             data.pointerCurrentRaycast = new RaycastResult { gameObject = SceneObject(target) };
             go.GetComponent<IDragHandler>()?.OnDrag(data);
             go.GetComponent<IEndDragHandler>()?.OnEndDrag(data);
+        }
+
+        /// <summary>
+        /// The finger moved onto a board card named by its id (or an object of that name), pressed
+        /// there when press is set; it is lifted with Input's button up.
+        /// </summary>
+        public void Pointer(string name, bool press)
+        {
+            Input.mousePosition = BoardScene.PointAt(name);
+            if (press)
+                Input.SetMouseButtonDownForNextFrame(0);
         }
 
         private static GameObject SceneObject(string name)

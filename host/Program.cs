@@ -10,7 +10,9 @@ namespace Host
     /// dotnet run --project host: starts the game and runs frames in real time. Each line read from
     /// standard input is a tap "ScreenName HandlerName [value]" (the target may also be an object's
     /// name: "Object Name HandlerName"), "click ObjectName", "drag ObjectName > TargetName", "back" (the
-    /// Android back key for one frame), "show ScreenName" (the texts it shows), "wait seconds" or "quit".
+    /// Android back key for one frame), "press Name" / "move Name" / "release" (the finger on a board card
+    /// named by its id, or on an object), "board" (the cards on the board), "show ScreenName" (the texts it
+    /// shows), "wait seconds" or "quit".
     /// </summary>
     public static class Program
     {
@@ -48,6 +50,12 @@ namespace Host
                             Input.SetKeyDownForNextFrame(KeyCode.Escape);
                         else if (parts[0] == "click")
                             host.Click(command.Substring(6).Trim());
+                        else if (parts[0] == "press" || parts[0] == "move")
+                            host.Pointer(command.Substring(parts[0].Length + 1).Trim(), parts[0] == "press");
+                        else if (parts[0] == "release")
+                            Input.SetMouseButtonUpForNextFrame(0);
+                        else if (parts[0] == "board")
+                            Console.WriteLine(BoardScene.Show());
                         else if (parts[0] == "drag")
                             host.Drag(command.Substring(5, command.IndexOf(" > ") - 5).Trim(), command.Substring(command.IndexOf(" > ") + 3).Trim());
                         else

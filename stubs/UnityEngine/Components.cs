@@ -68,12 +68,40 @@ namespace UnityEngine
     public class Collider : Component
     {
         public bool enabled { get; set; } = true;
+
+        internal virtual bool Hit(Ray ray, out float distance) { distance = 0; return false; }
     }
 
     public class BoxCollider : Collider
     {
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
+
+        // The box placed and scaled with its transform (not turned); the distance along the ray to
+        // where it enters the box, 0 from inside.
+        internal override bool Hit(Ray ray, out float distance)
+        {
+            Vector3 scale = transform.lossyScale;
+            Vector3 mid = transform.position + new Vector3(center.x * scale.x, center.y * scale.y, center.z * scale.z);
+            float[] o = { ray.origin.x - mid.x, ray.origin.y - mid.y, ray.origin.z - mid.z };
+            float[] d = { ray.direction.x, ray.direction.y, ray.direction.z };
+            float[] half = { Mathf.Abs(size.x * scale.x) / 2, Mathf.Abs(size.y * scale.y) / 2, Mathf.Abs(size.z * scale.z) / 2 };
+            float near = 0, far = float.MaxValue;
+            for (int i = 0; i < 3; i++)
+            {
+                if (d[i] == 0)
+                {
+                    if (Mathf.Abs(o[i]) > half[i])
+                        near = float.MaxValue;
+                    continue;
+                }
+                float a = (-half[i] - o[i]) / d[i], b = (half[i] - o[i]) / d[i];
+                near = System.Math.Max(near, System.Math.Min(a, b));
+                far = System.Math.Min(far, System.Math.Max(a, b));
+            }
+            distance = near;
+            return near <= far;
+        }
     }
 
     public class Canvas : Behaviour
@@ -137,16 +165,34 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Transform transform { get { return null; } }
+        public Collider collider { get; internal set; }
+        public float distance { get; internal set; }
+        public Transform transform { get { return collider is null ? null : collider.transform; } }
     }
 
-    // No physics: rays hit nothing.
+    // Rays hit the enabled colliders of active objects on a layer in the mask: the nearest one.
     public static class Physics
     {
+        public const int IgnoreRaycastLayer = 2;
+
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
             hitInfo = default;
-            return false;
+            foreach (Collider c in World.ActiveComponents(typeof(Collider)))
+                if (c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0 && c.Hit(ray, out float distance)
+                    && distance <= maxDistance && (hitInfo.collider is null || distance < hitInfo.distance))
+                    hitInfo = new RaycastHit { collider = c, distance = distance };
+            return !(hitInfo.collider is null);
+        }
+
+        // A press sends OnMouseDown to the scripts of the object whose collider is under the pointer, as
+        // Unity does before the frame's Update.
+        internal static void SendMouseDown()
+        {
+            if (Input.GetMouseButtonDown(0) && Raycast(Camera.main.ScreenPointToRay(Input.mousePosition), out RaycastHit hit, float.MaxValue, ~(1 << IgnoreRaycastLayer)))
+                foreach (Component c in hit.collider.gameObject.components.ToArray())
+                    if (c is MonoBehaviour b && b.live)
+                        Messages.Send(b, "OnMouseDown");
         }
     }
 }

@@ -87,6 +87,7 @@ namespace UnityEngine
             Time.timeSinceLevelLoad += seconds;
             Time.realtimeSinceStartup += seconds;
             Input.BeginFrame();
+            Physics.SendMouseDown();
 
             foreach (MonoBehaviour b in LiveBehaviours())
                 if (b.live && !b.started)

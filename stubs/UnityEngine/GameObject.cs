@@ -17,6 +17,7 @@ namespace UnityEngine
         public Transform transform { get; }
         public GameObject gameObject { get { return this; } }
         public string tag { get; set; } = "Untagged";
+        public int layer { get; set; }
 
         public GameObject() : this("New Game Object") { }
 

@@ -156,7 +156,7 @@ namespace UnityEngine
         {
             var go = new GameObject(original.name)
             {
-                tag = original.tag, placeholder = original.placeholder, depth = original.depth, isAsset = parent is null
+                tag = original.tag, layer = original.layer, placeholder = original.placeholder, depth = original.depth, isAsset = parent is null
             };
             if (!original.activeSelf)
                 go.SetActive(false);

@@ -20,7 +20,6 @@ namespace Game.Tests
             {
                 AppLauncher.instance.DeveloperMode = true;
                 AppLauncher.instance.ReleaseMode = false;
-                BoardScene.BuildOnGameplayLoad();
                 game.Until(() => AppLauncher.instance.facebookPopup.gameObject.activeSelf);
                 game.Host.Tap("FacebookLoginPopup", "continueWithoutFacebookButton");
                 game.Until(() => game.Screen<MenuScreen_test>().isOpen);

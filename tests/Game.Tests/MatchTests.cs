@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using GameServer;
 using Host;
 using obsaren.game;
@@ -38,11 +37,11 @@ namespace Game.Tests
                     game.Until(() => ResultsOpen(game) || LocalCanPlay() || Offered() != null, 120);
                     CardController unit = Row(LOCAL_HAND).FirstOrDefault(c => !c.CheckIsSpell());
                     if (Offered() != null)
-                        Touch(Offered());
+                        game.Touch(Offered());
                     else if (ResultsOpen(game))
                         break;
                     else if (unit != null && Row(LOCAL_FIELD).Count < 2 && ++played > 0)
-                        Drag(game, unit);
+                        game.Drag(unit);
                     else
                         Pass(game);
                 }
@@ -92,9 +91,9 @@ namespace Game.Tests
             using (TestGame game = new TestGame())
             {
                 StartMatch(game, Ten("MER_Wolf"), Quiet);
-                Drag(game, Row(LOCAL_HAND)[0]);
+                game.Drag(Row(LOCAL_HAND)[0]);
                 game.Until(LocalCanPlay);
-                Drag(game, Row(LOCAL_HAND)[0]);
+                game.Drag(Row(LOCAL_HAND)[0]);
                 game.Until(() => UI.GetCurrentPlayerScore() == 6);
                 Put(game, "LEONES_REY", RIVAL);
                 Assert.Equal(7, UI.GetCurrentRivalScore());
@@ -228,7 +227,7 @@ namespace Game.Tests
             using (TestGame game = new TestGame())
             {
                 StartMatch(game, Ten("MER_ATroops"), Quiet);
-                Drag(game, Row(LOCAL_HAND)[0]);
+                game.Drag(Row(LOCAL_HAND)[0]);
                 game.Until(() => Row(LOCAL_FIELD).Count == 2 && LocalCanPlay());
                 Assert.Equal(new[] { "MER_ATroops", "MER_Wolf" }, Row(LOCAL_FIELD).Select(c => c.GetId()).OrderBy(i => i));
                 Assert.Equal(6, UI.GetCurrentPlayerScore());
@@ -269,7 +268,7 @@ namespace Game.Tests
                 StartMatch(game, Ten("THU_BorisS"), Quiet);
                 Put(game, "MER_Wolf", RIVAL);
                 Put(game, "MER_Hound", RIVAL);
-                Drag(game, Row(LOCAL_HAND)[0]);
+                game.Drag(Row(LOCAL_HAND)[0]);
                 game.Until(LocalCanPlay, 60);
                 // Both cards die (3 + 2 damage) and a Boris is summoned with 5 + 5, where the card's
                 // rows say (the rival's field).
@@ -349,7 +348,6 @@ namespace Game.Tests
 
         static void SignIn(TestGame game)
         {
-            BoardScene.BuildOnGameplayLoad();
             game.SignInToMenu();
         }
 
@@ -415,23 +413,12 @@ namespace Game.Tests
                 .FirstOrDefault(c => c.CheckIfTargetIsEnabled() && GameHost.GetField<Action<CardController>>(c, "onTouchedAsTarget") != null);
         }
 
-        // A finger on a card: Unity sends the card OnMouseDown.
-        static void Touch(CardController card)
-        {
-            typeof(CardController).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(card, null);
-        }
-
         // Drags the hand's first card onto the field and touches the target its skill offers.
         static void PlayOn(TestGame game, CardController target)
         {
-            Drag(game, Row(LOCAL_HAND)[0]);
+            game.Drag(Row(LOCAL_HAND)[0]);
             game.Until(() => target.CheckIfTargetIsEnabled());
-            Touch(target);
-        }
-
-        static void Drag(TestGame game, CardController card)
-        {
-            BoardScene.Drag(game, (ClientControllerLocal)Controller("_clientControllerLocal"), card);
+            game.Touch(target);
         }
     }
 }

@@ -5,7 +5,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Threading;
 using GameServer;
@@ -127,7 +126,6 @@ namespace Game.Tests
                 dataDir = first.DataDir;
             }
             TestGame game = new TestGame(dataDir);
-            BoardScene.BuildOnGameplayLoad();
             game.Until(() => Core.instance != null && Core.instance.screens != null && game.Screen<MissionsScreen>().isOpen);
             return game;
         }
@@ -179,11 +177,6 @@ namespace Game.Tests
             return local != null && GameHost.GetField<bool>(local, "_enableControls") && GameHost.GetField<object>(local, "_interactionState").ToString() == "NONE";
         }
 
-        private static void Drag(TestGame game, CardController card)
-        {
-            BoardScene.Drag(game, Local, card);
-        }
-
         private static CardController PlainCard(E_Row hand)
         {
             return LogicController.GetCardsFromRow(hand).First(c => !c.CheckIsSpell() && !c.CheckForTargetSkills());
@@ -204,7 +197,7 @@ namespace Game.Tests
 
                 // The local card goes out as the rival's card on the rival's field, same position.
                 CardController card = PlainCard(E_Row.LOCAL_HAND);
-                Drag(game, card);
+                game.Drag(card);
                 game.Until(() => rival.Get("event", OnlinePhoton.E_ActionCodes.CARD_PLAYED) != null, 5);
                 JObject played = rival.Get("event", OnlinePhoton.E_ActionCodes.CARD_PLAYED);
                 Assert.Equal(card.GetId(), (string)Rival.Value(played, "ID"));
@@ -270,7 +263,7 @@ namespace Game.Tests
             using (TestGame game = Veteran())
             using (Rival rival = Meet(game))
             {
-                Drag(game, PlainCard(E_Row.LOCAL_HAND));
+                game.Drag(PlainCard(E_Row.LOCAL_HAND));
                 game.Until(() => rival.Get("event", OnlinePhoton.E_ActionCodes.SYNC_TURNS) != null, 10);
                 rival.Raise(OnlinePhoton.E_ActionCodes.SYNC_TURNS, 1);
                 game.Until(() => !BoardController.instance.CheckLocalTurn(), 10);

@@ -43,6 +43,39 @@ namespace Game.Tests
             Until(() => welvalin.core.Core.instance.screens.GetScreen<MissionsScreen>().isOpen);
         }
 
+        /// <summary>
+        /// A board card as the host's typed lines name it: its id, then its row (LOCAL_HERO or RIVAL_HERO
+        /// for a leader).
+        /// </summary>
+        public static string Name(CardController card)
+        {
+            string row = card.GetRow() == E_Row.HERO ? (card.who == E_CardWho.LOCAL ? "LOCAL_HERO" : "RIVAL_HERO") : card.GetRow().ToString();
+            return card.GetId() + " " + row;
+        }
+
+        /// <summary>
+        /// The host's "press", "move LocalField" and "release": the finger drags the card onto the
+        /// player's field.
+        /// </summary>
+        public void Drag(CardController card)
+        {
+            Host.Pointer(Name(card), true);
+            Host.RunFrames(0.1f);
+            Host.Pointer("LocalField", false);
+            Host.RunFrames(0.3f);
+            Input.SetMouseButtonUpForNextFrame(0);
+            Host.RunFrames(0.3f);
+        }
+
+        /// <summary>The host's "press" and "release" on a card: Unity sends the card OnMouseDown.</summary>
+        public void Touch(CardController card)
+        {
+            Host.Pointer(Name(card), true);
+            Host.RunFrames(0.1f);
+            Input.SetMouseButtonUpForNextFrame(0);
+            Host.RunFrames(0.1f);
+        }
+
         public T Screen<T>() where T : welvalin.ui.ScreenBase
         {
             return welvalin.core.Core.instance.screens.GetScreen<T>();

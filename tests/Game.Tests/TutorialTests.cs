@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using GameServer;
 using Host;
 using obsaren.game;
@@ -114,16 +113,13 @@ namespace Game.Tests
             TestGame game = new TestGame();
             try
             {
-                BoardScene.BuildOnGameplayLoad();
-                Action<string> built = SceneManager.sceneBuilder;
-                SceneManager.sceneBuilder = name => { built(name); if (name.StartsWith("Gameplay")) BuildTutorialScene(); };
                 AppLauncher.instance.DeveloperMode = true;
                 AppLauncher.instance.ReleaseMode = false;
                 game.Until(() => AppLauncher.instance.facebookPopup.gameObject.activeSelf);
                 game.Host.Tap("FacebookLoginPopup", "continueWithoutFacebookButton");
                 game.Until(() => game.Screen<MenuScreen_test>().isOpen);
                 game.Host.Server.State.Users[0].Decks[0].Id = 1;
-                GameHost.GetField<TMPro.TMP_InputField>(game.Screen<MenuScreen_test>(), "inputField").text = board;
+                game.Host.Tap("MenuScreen_test", "inputField", board);
                 game.Host.Tap("MenuScreen_test", "CustomGame");
                 NextBoard(game, null);
             }
@@ -133,36 +129,6 @@ namespace Game.Tests
                 throw;
             }
             return game;
-        }
-
-        /// <summary>
-        /// The gameplay scene's tutorial objects: the board's TutorialController with the five
-        /// scripts pointing back at it and at the match client, and the objects the scripts find by
-        /// name; the pass button is the one the controller locks.
-        /// </summary>
-        static void BuildTutorialScene()
-        {
-            BoardController board = Object.FindObjectOfType<BoardController>();
-            TutorialController tutorial = board._tutorial;
-            ClientGame client = board.GetGameClient();
-            SceneRef(tutorial, "clientGame", client);
-            foreach (MonoBehaviour script in new MonoBehaviour[] { tutorial.tutorial0, tutorial.tutorial1, tutorial.tutorial2, tutorial.tutorial3, tutorial.tutorial4 })
-            {
-                SceneRef(script, "ControllerTut", tutorial);
-                SceneRef(script, "clientGame", client);
-            }
-            tutorial.Canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(1280, 720);
-            foreach (string name in new[] { "LocalField", "LocalHand", "RivalHand", "RivalModule", "ImageRival", "ImageLocal" })
-                new GameObject(name);
-            board._boardUI.turnsUI.EndBoutButtonTR.gameObject.name = "PassBoutButton";
-        }
-
-        static void SceneRef(object owner, string field, Component value)
-        {
-            Component placeholder = GameHost.GetField<Component>(owner, field);
-            placeholder.gameObject.SetActive(false);
-            Object.Destroy(placeholder.gameObject);
-            GameHost.SetField(owner, field, value);
         }
 
         static void NextBoard(TestGame game, TutorialController last)
@@ -182,7 +148,7 @@ namespace Game.Tests
 
         static CardController Hand(string id)
         {
-            return LogicController.GetCardsFromRow(E_Row.LOCAL_HAND).Last(c => c.GetId() == id);
+            return LogicController.GetCardsFromRow(E_Row.LOCAL_HAND).First(c => c.GetId() == id);
         }
 
         static ClientControllerLocal Local
@@ -221,9 +187,9 @@ namespace Game.Tests
             {
                 game.Until(() => Blocking() != null || Target() != null || CanMove(), 60);
                 if (Blocking() != null)
-                    Blocking().OnMessageTouched();
+                    game.Host.Tap("TutorialMessage", "OnMessageTouched", Array.IndexOf(Object.FindObjectsOfType<TutorialMessage>(), Blocking()).ToString());
                 else if (Target() != null)
-                    typeof(CardController).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(Target(), null);
+                    game.Touch(Target());
                 else
                     return;
                 game.Host.RunFrames(0.3f);
@@ -258,23 +224,13 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A finger on the card (what the controller's ray pick finds), moved off the hand, lifted:
-        /// the controller's own states take it from there. True when the card was played.
+        /// The host's finger drags the card off the hand; true when the card was played.
         /// </summary>
         static bool Drag(TestGame game, CardController card)
         {
-            ClientControllerLocal local = Local;
-            FieldInfo state = typeof(ClientControllerLocal).GetField("_interactionState", BindingFlags.Instance | BindingFlags.NonPublic);
-            Input.mousePosition = card.GetCurrentPosition();
-            GameHost.SetField(local, "selectedCard", card);
-            GameHost.SetField(local, "_cardSelectedInitPosition", Input.mousePosition);
-            state.SetValue(local, Enum.Parse(state.FieldType, "SELECTED_CARD"));
-            Input.mousePosition = new Vector3(3f, 0f, 3f);
-            game.Host.RunFrames(0.3f);
-            Input.SetMouseButtonUpForNextFrame(0);
-            game.Until(() => state.GetValue(local).ToString() == "NONE");
+            game.Drag(card);
             game.Host.RunFrames(0.2f);
-            return card == BoardController.instance.LocalHero ? GameHost.GetField<bool>(local, "_heroUsed") : !LogicController.GetCardsFromRow(E_Row.LOCAL_HAND).Contains(card);
+            return card == BoardController.instance.LocalHero ? GameHost.GetField<bool>(Local, "_heroUsed") : !LogicController.GetCardsFromRow(E_Row.LOCAL_HAND).Contains(card);
         }
 
         static void StartMission(TestGame game)
@@ -286,7 +242,7 @@ namespace Game.Tests
             game.Host.Tap("MissionItemUI", "OnPointerDown", Array.FindIndex(missions, m => m.OnClickDone != null).ToString());
             int deck = UserDataController.instance.userData.decks[0].Id;
             game.Until(() => Object.FindObjectsOfType<SelectDeckView>().Any(v => v.Id == deck));
-            Object.FindObjectsOfType<SelectDeckView>().First(v => v.Id == deck).OnPointerUp(null);
+            game.Host.Tap("SelectDeckView", "OnPointerUp", Object.FindObjectsOfType<SelectDeckView>().ToList().FindIndex(v => v.Id == deck).ToString());
         }
     }
 }

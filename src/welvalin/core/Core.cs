@@ -10,7 +10,8 @@ namespace welvalin.core
 {
     /// <summary>
     /// The game's core, kept across scenes: timers updated every frame, the current scene's screens,
-    /// sound, save files, and the loading screen shown between scenes.
+    /// sound, save files, and the loading screen shown between scenes. Like any static reference, instance
+    /// outlives the object: it compares equal to null once destroyed, and what it held stays readable.
     /// </summary>
     public class Core : MonoBehaviour
     {
@@ -52,12 +53,6 @@ namespace welvalin.core
         private void Update()
         {
             timer.UpdateTimers();
-        }
-
-        private void OnDestroy()
-        {
-            if (instance == this)
-                instance = null;
         }
 
         public void EnterNewScene(Scene scene)
