@@ -101,6 +101,42 @@ namespace Game.Tests
             }
         }
 
+        /// <summary>
+        /// A hand card dragged off the hand and released back over it (the field collider) stays in
+        /// the hand; quitting in the middle of the match logs no exception.
+        /// </summary>
+        [Fact]
+        public void ACardReleasedOverTheHandGoesBackAndQuittingMidMatchIsClean()
+        {
+            TestGame game = new TestGame();
+            StartMatch(game, Ten("MER_Wolf"), Quiet);
+            CardController card = Row(LOCAL_HAND)[0];
+            game.Host.Pointer(TestGame.Name(card), true);
+            game.Host.RunFrames(0.1f);
+            game.Host.Pointer("LocalField", false);
+            game.Host.RunFrames(0.2f);
+            game.Host.Pointer("LocalHand", false);
+            game.Host.RunFrames(0.2f);
+            Input.SetMouseButtonUpForNextFrame(0);
+            game.Host.RunFrames(1f);
+            Assert.Contains(card, Row(LOCAL_HAND));
+            Assert.Empty(Row(LOCAL_FIELD));
+            Assert.True(LocalCanPlay());
+
+            System.IO.TextWriter console = Console.Out;
+            System.IO.StringWriter log = new System.IO.StringWriter();
+            Console.SetOut(log);
+            try
+            {
+                game.Dispose();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            Assert.DoesNotContain("Exception", log.ToString());
+        }
+
         [Fact]
         public void AfterOneSidePassesTheOtherPlaysOnUntilItPasses()
         {
