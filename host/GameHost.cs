@@ -118,10 +118,11 @@ namespace Host
                 SetField(target, to[1], GetField<object>(source, from[1]));
             }
             StoreScene.Build(screens);
-            // The deck list's item is a prefab: an asset, out of the scene.
+            // The deck list's item is a prefab: an asset, out of the scene; the match kinds (bot, online).
             SelectDeckScreen decks = screens.OfType<SelectDeckScreen>().First();
             Object.Destroy(GetField<GameObject>(decks, "itemPrefab"));
             SetField(decks, "itemPrefab", Resources.Load<SelectDeckView>("SelectDeckItem").gameObject);
+            GetField<Dropdown>(decks, "typeOfGameDropdown").AddOptions(new List<string> { "IA", "ONLINE" });
             // The developer menu's scene also holds the forced board's loading check.
             if (sceneName == "Launcher_Menu")
                 new GameObject("test_load_cards").AddComponent<test_load_cards>();

@@ -252,18 +252,14 @@ namespace Game.Tests
             return game.Screen<MissionsScreen>();
         }
 
-        // A tap on a mission; returns the match kind handed to the deck choice (0 bot, 1 online).
+        // A tap on a mission; returns the match kind the deck choice opens with, as its mode list shows
+        // it (0 bot, 1 online).
         private static int StartMission(TestGame game, MissionItemUI slot)
         {
-            // The deck screen's mode list as the scene holds it. The deck screen's own opening is
-            // the match job's and may still fail here, after the mode is handed on.
+            game.Host.Tap("MissionItemUI", "OnPointerDown", Array.IndexOf(UnityEngine.Object.FindObjectsOfType<MissionItemUI>(), slot).ToString());
             SelectDeckScreen decks = game.Screen<SelectDeckScreen>();
-            Dropdown mode = GameHost.GetField<Dropdown>(decks, "typeOfGameDropdown");
-            if (mode.GetComponent<welvalin.ui.NavigationItem>() == null)
-                mode.gameObject.AddComponent<welvalin.ui.UINavItemUGUI>();
-            GameHost.SetField(decks, "typeOfGameSelectedID", -1);
-            Record.Exception(() => slot.OnPointerDown(null));
-            return GameHost.GetField<int>(decks, "typeOfGameSelectedID");
+            game.Until(() => decks.isOpen);
+            return GameHost.GetField<Dropdown>(decks, "typeOfGameDropdown").value;
         }
 
         // Signed in with the given gold, store onboarding flag and missions finished, from the menu into the store.
