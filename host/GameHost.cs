@@ -52,6 +52,17 @@ namespace Host
             {
                 Console.WriteLine("host: a Photon relay already listens on " + photonPort);
             }
+            // GAME_SIGNED_IN: the user signs in to Play Games, and to Facebook when the game asks, as
+            // this id, with the Facebook friends that FACEBOOK_FRIENDS names ("id=First Last,...").
+            string signedIn = Environment.GetEnvironmentVariable("GAME_SIGNED_IN");
+            if (!string.IsNullOrEmpty(signedIn))
+            {
+                Facebook.Unity.FB.SetLoggedInForTest(signedIn, "token");
+                Facebook.Unity.FB.LogOut();
+                Facebook.Unity.FB.SetFriendsForTest((Environment.GetEnvironmentVariable("FACEBOOK_FRIENDS") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries)
+                    .Select(f => f.Split('=')).ToDictionary(f => f[0].Trim(), f => f[1].Trim()));
+                Social.SetSignedInForTest(signedIn);
+            }
             SceneManager.sceneBuilder = BuildScene;
             SceneManager.sceneDataBuilder = BuildSceneData;
             BuildLaunchScene();
@@ -178,6 +189,9 @@ namespace Host
             { "LoginForcedPopupScreen.UsernameInput", "BtnChangeName" },
             { "LoginForcedPopupScreen.ButtonContinue", "BtnAccept" },
             { "MenuScreen_test.inputField", "inputField" },
+            { "ZoomCardScreen.createButton", "BtnCreate" },
+            { "ZoomCardScreen.breakButton", "BtnFuse" },
+            { "ShareModalVIew.BtnShareFacebookInv", "BtnShareFacebookInvite" },
         };
 
         /// <summary>
@@ -192,7 +206,8 @@ namespace Host
 
         /// <summary>
         /// Names of scene objects that the game's code finds by name ("Class.member" -> name): a field's
-        /// object gets the name; for a public handler, a button of that name calls it.
+        /// object gets the name (named after a public handler, its control calls it); for a public
+        /// handler, a button of that name calls it.
         /// </summary>
         public static readonly Dictionary<string, string> SceneObjectNames = new Dictionary<string, string>
         {
@@ -201,6 +216,7 @@ namespace Host
             { "CollectionFilters.createCardButton", "BtnCrafting" },
             { "CollectionDecks.BtnAcceptBottomElement", "BtnAcceptBottomElement" },
             { "CollectionInsideDeck.BtnAcceptBottomElement", "BtnAcceptBottomElement" },
+            { "CreateDeckInputNameScreen.deckNameInput", "OnValueChange" },
         };
 
         /// <summary>
@@ -264,9 +280,24 @@ namespace Host
                     if (SceneListSizes.TryGetValue(key, out int count))
                         field.SetValue(component, SceneList(field.FieldType, field.Name, count, component.transform));
                     else if (SceneObjectNames.TryGetValue(key, out string name) && field.GetValue(component) is Object named)
-                        (named as GameObject ?? ((Component)named).gameObject).name = name;
+                    {
+                        GameObject go = named as GameObject ?? ((Component)named).gameObject;
+                        go.name = name;
+                        MethodInfo call = type.GetMethod(name);
+                        if (call != null && call.GetParameters().Length == 0)
+                            go.GetComponent<Button>().onClick.AddListener(() => call.Invoke(component, null));
+                        else if (call != null)
+                            go.GetComponent<InputField>().onEndEdit.AddListener(text => call.Invoke(component, new object[] { text }));
+                    }
                     else if (SceneComponents.TryGetValue(key, out Type part) && field.GetValue(component) is Object holder)
                         (holder as GameObject ?? ((Component)holder).gameObject).AddComponent(part);
+                    // A component made once the scene is built (on first use) gets its links too.
+                    else if (field.GetValue(component) is ScreenBase blank && listedScreen == null && Object.FindObjectOfType<ScreensController>() is ScreensController scene
+                        && GetField<List<ScreenBase>>(scene, "screensList") is List<ScreenBase> screens && screens.FirstOrDefault(s => field.FieldType.IsInstanceOfType(s)) is ScreenBase listed && listed != blank)
+                    {
+                        Object.Destroy(blank.gameObject);
+                        field.SetValue(component, listed);
+                    }
                 }
                 foreach (KeyValuePair<string, string> pair in SceneObjectNames.Where(p => p.Key.StartsWith(type.Name + ".")))
                 {
@@ -353,26 +384,29 @@ namespace Host
         /// public method of that name) to the public method that the button's listener names, its
         /// parameters left empty (a pointer event); there value picks which of the active objects of
         /// that type, 0 the first made. A button is clicked, a toggle flipped; a dropdown takes value
-        /// as its option index and an input field takes value as its text. A control that is not
-        /// interactable ignores the tap.
+        /// as its option index and an input field takes value as its text. A control of the object
+        /// named after the handler (SceneObjectNames; on a screen, for a public handler) takes the tap
+        /// and the value. A control that is not interactable ignores the tap.
         /// </summary>
         public void Tap(string target, string handler, string value = null)
         {
             List<MonoBehaviour> found = Object.FindObjectsOfType<MonoBehaviour>().Where(b => b.GetType().Name == target || (b.name == target && b.GetType().GetMethod(handler) != null)).ToList();
             MonoBehaviour behaviour = found.FirstOrDefault();
-            if (value != null && behaviour != null && !(behaviour is ScreenBase))
+            Selectable named = behaviour == null || (behaviour is ScreenBase && behaviour.GetType().GetMethod(handler) == null) ? null
+                : behaviour.GetComponentsInChildren<Selectable>().FirstOrDefault(s => s.name == handler && s.transform.parent == behaviour.transform);
+            if (value != null && behaviour != null && !(behaviour is ScreenBase) && named == null)
                 behaviour = found.ElementAtOrDefault(int.Parse(value));
             if (behaviour == null)
                 throw new ArgumentException("No active " + target);
             ScreenBase screen = behaviour as ScreenBase;
             NavigationItem item = screen == null ? null : GetField<List<NavigationItem>>(screen.navigation, "items").FirstOrDefault(i => i.name == handler);
-            if (item == null && (screen == null || behaviour.GetType().GetMethod(handler) != null))
+            if (item == null && named == null && (screen == null || behaviour.GetType().GetMethod(handler) != null))
             {
                 MethodInfo method = behaviour.GetType().GetMethod(handler);
                 method.Invoke(behaviour, new object[method.GetParameters().Length]);
                 return;
             }
-            if (item == null)
+            if (item == null && named == null)
             {
                 MethodInfo method = screen.GetType().GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
                 if (method == null)
@@ -383,7 +417,7 @@ namespace Host
                 item = AddSceneButton(screen, handler, control);
                 screen.navigation.Init();
             }
-            Selectable selectable = item.GetComponent<Selectable>();
+            Selectable selectable = item != null ? item.GetComponent<Selectable>() : named;
             if (!selectable.IsInteractable())
             {
                 Console.WriteLine("host: " + target + " " + handler + " is not interactable");

@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK (Facebook.Unity): never signed in unless a test's own call signs in; Graph calls answer the user's own profile and the friends a test gave, else errors; shares cancel.
+// Stand-in for the Facebook SDK (Facebook.Unity): never signed in unless a test's own call or the host's sign-in setting signs in; Graph calls answer the user's own profile and the friends a test gave, else errors; shares cancel.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
@@ -64,7 +64,7 @@ namespace Facebook.Unity
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
         public static string ClientToken { get { return string.Empty; } }
 
-        /// <summary>Test only: lets Facebook sign in as this user (signed in now, and again on later logins). Null signs out for good.</summary>
+        /// <summary>Test or host setting only: lets Facebook sign in as this user (signed in now, and again on later logins). Null signs out for good.</summary>
         public static void SetLoggedInForTest(string userId, string token)
         {
             testUserId = userId;
@@ -75,7 +75,7 @@ namespace Facebook.Unity
                 SignIn(new string[0]);
         }
 
-        /// <summary>Test only: the signed-in user's friends, each "id" to "first last" name.</summary>
+        /// <summary>Test or host setting only: the signed-in user's friends, each "id" to "first last" name.</summary>
         public static void SetFriendsForTest(Dictionary<string, string> friends)
         {
             testFriends = new List<object>();

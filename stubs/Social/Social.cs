@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Social and UnityEngine.SocialPlatforms: never signed in unless a test's own call signs in; no achievements.
+// Stand-in for UnityEngine.Social and UnityEngine.SocialPlatforms: never signed in unless a test's own call or the host's sign-in setting signs in; no achievements.
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -58,7 +58,7 @@ namespace UnityEngine
 
         public static ILocalUser localUser { get { return user; } }
 
-        /// <summary>Test only: signs the local user in with this id (now, and on later Authenticate calls). Null signs out for good.</summary>
+        /// <summary>Test or host setting only: signs the local user in with this id (now, and on later Authenticate calls). Null signs out for good.</summary>
         public static void SetSignedInForTest(string id)
         {
             user.testId = id;

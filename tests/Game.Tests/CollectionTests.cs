@@ -51,7 +51,7 @@ namespace Game.Tests
         // The faction dropdown jumps to that faction's first page; the page buttons turn one page.
         static void FactionPage(TestGame game, int index, bool nextPage = false)
         {
-            Field<Dropdown>(Field<object>(game.Screen<CollectionScreen>(), "filters"), "factionSelector").value = index;
+            game.Host.Tap("CollectionFilters", "BtnFaction", index.ToString());
             game.Host.RunFrames(1f);
             if (nextPage)
             {
@@ -118,11 +118,12 @@ namespace Game.Tests
                 game.Until(() => game.Screen<CreateDeckSelectFactionScreen>().isOpen);
                 game.Host.Click("Faction THUNDERGUARD");
                 game.Until(() => game.Screen<CreateDeckInputNameScreen>().isOpen);
+                game.Host.Tap("CreateDeckInputNameScreen", "OnValueChange", "Storm Riders!");
                 game.Host.Tap("CreateDeckInputNameScreen", "BtnAccept");
                 game.Until(() => user.Decks.Count == 3 && Text(panel, "cardCount") == "0 /32");
                 game.Host.RunFrames(1f);
                 DeckRecord deck = user.Decks[2];
-                Assert.Equal("THUND CUSTOM|1|THU_HTesla", deck.Name + "|" + deck.FactionId + "|" + deck.Hero);
+                Assert.Equal("STORM RIDERS|1|THU_HTesla", deck.Name + "|" + deck.FactionId + "|" + deck.Hero);
                 Assert.Equal("3 /8", Text(decks, "decksCountText"));
 
                 // Cards dragged from the grid into the deck, and one back out.
@@ -142,23 +143,23 @@ namespace Game.Tests
                 game.Until(() => deckZoom.GetComponent<CanvasGroup>().alpha == 0f);
 
                 game.Host.Tap("CollectionInsideDeck", "BtnAcceptBottomElement");
-                game.Until(() => Cards(deck) == "MER_Wolf-1,THU_Lancer-1" && GameObject.Find("Deck THUND CUSTOM") != null);
+                game.Until(() => Cards(deck) == "MER_Wolf-1,THU_Lancer-1" && GameObject.Find("Deck STORM RIDERS") != null);
                 Assert.Equal(Loc("DeckCollection/AlertTopMazoUpdated"), Field<GameObject>(panel, "alertText").GetComponentInChildren<Text>().text);
 
-                game.Host.Tap("Deck THUND CUSTOM", "BtnCopy");
+                game.Host.Tap("Deck STORM RIDERS", "BtnCopy");
                 game.Until(() => user.Decks.Count == 4 && Text(panel, "cardCount") == "2 /32");
-                Assert.Equal("THUND CUSTOM copy", user.Decks[3].Name);
+                Assert.Equal("STORM RIDERS copy", user.Decks[3].Name);
                 Assert.Equal(Cards(deck), Cards(user.Decks[3]));
                 // The server's state changes before the game has its reply: wait for the game's side.
                 game.Until(() => UserDataController.instance.userData.decks.Count == 4);
                 game.Host.RunFrames(1f);
                 game.Host.Tap("CollectionFilters", "BtnBack");
-                game.Until(() => GameObject.Find("Deck THUND CUSTOM copy") != null);
+                game.Until(() => GameObject.Find("Deck STORM RIDERS copy") != null);
 
-                game.Host.Tap("Deck THUND CUSTOM copy", "BtnDelete");
+                game.Host.Tap("Deck STORM RIDERS copy", "BtnDelete");
                 Accept(game);
                 game.Until(() => user.Decks.Count == 3 && Text(decks, "decksCountText") == "3 /8");
-                Assert.Null(GameObject.Find("Deck THUND CUSTOM copy"));
+                Assert.Null(GameObject.Find("Deck STORM RIDERS copy"));
             }
         }
 
@@ -251,7 +252,7 @@ namespace Game.Tests
         {
             using (TestGame game = new TestGame())
             {
-                OpenCollection(game, 1, u =>
+                UserRecord user = OpenCollection(game, 1, u =>
                 {
                     u.Dust = 50;
                     u.Collection.RemoveAll(c => c.Id == "MER_SFire");
@@ -272,6 +273,17 @@ namespace Game.Tests
                 Assert.Equal("False True True", buttons("Card MER_Wolf"));        // two copies already
                 Assert.Equal("False True True", buttons("Card MER_Captain"));     // 100 dust, 50 held
                 Assert.Equal("True False True", buttons("Placeholder MER_SFire")); // none to break
+                // A tap on a disabled button is refused: no alert, nothing sent.
+                foreach (string[] tap in new[] { new[] { "Card MER_Captain", "BtnCreate" }, new[] { "Placeholder MER_SFire", "BtnFuse" } })
+                {
+                    game.Host.Click(tap[0]);
+                    game.Until(() => zoom.isOpen);
+                    game.Host.Tap("ZoomCardScreen", tap[1]);
+                    game.Host.RunFrames(1f);
+                    Assert.False(game.Screen<AlertScreen>().isOpen, tap[1]);
+                    game.Host.Tap("ZoomCardScreen", "BtnBack");
+                }
+                Assert.Equal("50 1 False", user.Dust + " " + Owned(user, "MER_Captain").Quantity + " " + user.Collection.Exists(c => c.Id == "MER_SFire"));
 
                 game.Host.Tap("CollectionFilters", "BtnBack");
                 FactionPage(game, 3);

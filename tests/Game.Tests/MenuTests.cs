@@ -222,42 +222,60 @@ namespace Game.Tests
             }
         }
 
+        // With the host's sign-in setting: two friends play, each profile opens in turn; the options show both links.
         [Fact]
         public void FriendsComeFromFacebookAndShowTheirProfiles()
         {
-            using (TestGame game = Launch(u => u.MissionsFinished = 4))
+            Environment.SetEnvironmentVariable("GAME_SIGNED_IN", "fb-me");
+            Environment.SetEnvironmentVariable("FACEBOOK_FRIENDS", "fb-ana=Ana Smith,fb-bob=Bob Jones");
+            try
             {
-                try
+                using (TestGame game = Launch(u => u.MissionsFinished = 4))
                 {
                     UserRecord ana = new UserRecord { Id = 92, Static_UUID = "ana", Nickname = "Ana", Trophies = 200, Fbui = "fb-ana", MissionsFinished = 7 };
                     ana.CardsPlayed["MER_Wolf"] = 3;
                     game.Host.Server.State.Users.Add(ana);
+                    game.Host.Server.State.Users.Add(new UserRecord { Id = 93, Static_UUID = "bob", Nickname = "Bob", Fbui = "fb-bob", MissionsFinished = 5 });
                     ToMenu(game);
-                    // Not signed in to Facebook: the link panel.
+                    // Not signed in to Facebook yet: the link panel.
                     game.Host.Tap("MenuScreen", "BtnFriends");
                     FriendsScreen friends = game.Screen<FriendsScreen>();
                     Assert.Equal(1f, Field<GameObject>(friends, "LinkFbAccount").GetComponent<CanvasGroup>().alpha);
 
-                    FB.SetLoggedInForTest("fb-me", "token");
-                    FB.LogOut();
-                    FB.SetFriendsForTest(new Dictionary<string, string> { { "fb-ana", "Ana Smith" }, { "fb-bob", "Bob Jones" } });
                     game.Host.Tap("FriendsScreen", "BtnFacebookLogin");
                     List<UsersListItem> rows = Field<List<UsersListItem>>(friends, "userItemsList");
                     game.Until(() => rows.Count == 2);
                     Assert.Equal("fb-me", game.Host.Server.State.Users[0].Fbui);
-                    Assert.Equal(new[] { "Ana", "Bob Jones" }, new[] { rows[0].userName.text, rows[1].userName.text });
+                    Assert.Equal(new[] { "Ana", "Bob" }, new[] { rows[0].userName.text, rows[1].userName.text });
                     Assert.Equal(new[] { 200, 0 }, new[] { rows[0].CurrentElo, rows[1].CurrentElo });
 
-                    // The first friend's profile opens beside the list.
+                    // The first friend's profile opens beside the list; a tap on a row opens its own
+                    // (item 0 is the screen's own blank row).
                     ProfileUser profile = Field<GameObject>(friends, "prefabUserProfile").GetComponent<ProfileUser>();
                     game.Until(() => Field<Text>(profile, "MissionsFinished").text == "7");
                     Assert.Equal("Rank 2", Field<Text>(profile, "UserCurrentRankText").text);
                     Assert.Equal("MER_Wolf", Field<List<TopCardsMini>>(profile, "topCardShownPrefabList")[0].cardShownID);
+                    game.Host.RunFrames(1f); // the list takes taps again once the profile has popped in
+                    game.Host.Tap("UsersListItem", "OnPointerUp", "2");
+                    game.Until(() => Field<Text>(profile, "MissionsFinished").text == "5");
+                    game.Host.RunFrames(1f);
+                    game.Host.Tap("UsersListItem", "OnPointerUp", "1");
+                    game.Until(() => Field<Text>(profile, "MissionsFinished").text == "7");
+
+                    game.Host.Tap("FriendsScreen", "BtnBack");
+                    game.Host.Tap("MenuScreen", "BtnUserBackground");
+                    UserOptionsScreen options = game.Screen<UserOptionsScreen>();
+                    Func<string, string> label = name => Field<GameObject>(options, name).GetComponentInChildren<Text>().text;
+                    Assert.Equal(Field<string>(options, "labelConnected"), label("facebookBtnGO"));
+                    Assert.Equal(Field<string>(options, "labelConnected"), label("playservicesBtnGO"));
                 }
-                finally
-                {
-                    FB.SetLoggedInForTest(null, null);
-                }
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GAME_SIGNED_IN", null);
+                Environment.SetEnvironmentVariable("FACEBOOK_FRIENDS", null);
+                FB.SetLoggedInForTest(null, null);
+                Social.SetSignedInForTest(null);
             }
         }
 
@@ -271,6 +289,7 @@ namespace Game.Tests
                 ShareModalVIew share = game.Screen<ShareModalVIew>();
                 Assert.True(share.isOpen);
                 Assert.False(Field<GameObject>(share, "BtnShareFacebookInv").GetComponent<Button>().interactable);
+                Assert.DoesNotContain("[Facebook] ShareLink", Log(() => game.Host.Tap("ShareModalVIew", "BtnShareFacebookInvite")));
                 string log = Log(() =>
                 {
                     game.Host.Tap("ShareModalVIew", "BtnShareMain");
