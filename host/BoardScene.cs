@@ -111,8 +111,8 @@ namespace Host
 
         /// <summary>
         /// The board's TutorialController with the five scripts pointing back at it and at the match
-        /// client, the objects the scripts find by name (the rows above among them); the pass button
-        /// is the one the controller locks.
+        /// client, the objects the scripts find by name (the rows above among them; the pass button is
+        /// the screen's PassBoutButton, GameHost.SceneButtons).
         /// </summary>
         static void BuildTutorial(BoardController board)
         {
@@ -127,7 +127,6 @@ namespace Host
             tutorial.Canvas.GetComponent<RectTransform>().sizeDelta = new Vector2(1280, 720);
             foreach (string name in new[] { "RivalModule", "ImageRival", "ImageLocal" })
                 new GameObject(name).transform.SetParent(board.transform, false);
-            board._boardUI.turnsUI.EndBoutButtonTR.gameObject.name = "PassBoutButton";
         }
 
         static void SceneRef(object owner, string field, Component value)

@@ -198,6 +198,7 @@ namespace Host
             { "ZoomCardScreen.createButton", "BtnCreate" },
             { "ZoomCardScreen.breakButton", "BtnFuse" },
             { "ShareModalVIew.BtnShareFacebookInv", "BtnShareFacebookInvite" },
+            { "TurnsAndBoutUI.EndBoutButtonTR", "PassBoutButton" },
         };
 
         /// <summary>
@@ -259,7 +260,7 @@ namespace Host
                                 Object.Destroy(placeholder is Component c ? c.gameObject : placeholder);
                             Type control = typeof(Selectable).IsAssignableFrom(field.FieldType) ? field.FieldType : typeof(Button);
                             NavigationItem item = AddSceneButton(screen, handler, control);
-                            field.SetValue(component, field.FieldType == typeof(GameObject) ? item.gameObject : (object)item.GetComponent<Selectable>());
+                            field.SetValue(component, field.FieldType == typeof(GameObject) ? item.gameObject : field.FieldType == typeof(Transform) ? item.transform : (object)item.GetComponent<Selectable>());
                         }
                     }
                 }
