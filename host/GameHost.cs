@@ -199,6 +199,13 @@ namespace Host
             { "ZoomCardScreen.breakButton", "BtnFuse" },
             { "ShareModalVIew.BtnShareFacebookInv", "BtnShareFacebookInvite" },
             { "TurnsAndBoutUI.EndBoutButtonTR", "PassBoutButton" },
+            { "ZoomCardScreen.backButton", "BtnBack" },
+            { "PackOpenScreen.BackMenuBtn", "BtnBackMenu" },
+            { "PackOpenScreen.BtnCardsAcceptGo", "BtnCardsAccept" },
+            { "OnlineScreen.ButtonBack", "BtnBack" },
+            { "StoreScreen.ButtonBack", "BtnBack" },
+            { "RewardModalScreen.buttonContinue", "buttonContinuePressed" },
+            { "ShareModalVIew.BtnShMain", "BtnShareMain" },
         };
 
         /// <summary>
@@ -260,6 +267,8 @@ namespace Host
                                 Object.Destroy(placeholder is Component c ? c.gameObject : placeholder);
                             Type control = typeof(Selectable).IsAssignableFrom(field.FieldType) ? field.FieldType : typeof(Button);
                             NavigationItem item = AddSceneButton(screen, handler, control);
+                            if (field.FieldType == typeof(GameObject))
+                                item.gameObject.AddComponent<CanvasGroup>();   // the code may fade a button it holds as an object
                             field.SetValue(component, field.FieldType == typeof(GameObject) ? item.gameObject : field.FieldType == typeof(Transform) ? item.transform : (object)item.GetComponent<Selectable>());
                         }
                     }
