@@ -418,7 +418,7 @@ namespace Host
             NavigationItem item = screen == null ? null : GetField<List<NavigationItem>>(screen.navigation, "items").FirstOrDefault(i => i.name == handler);
             if (item == null && named == null && (screen == null || behaviour.GetType().GetMethod(handler) != null))
             {
-                MethodInfo method = behaviour.GetType().GetMethod(handler);
+                MethodInfo method = behaviour.GetType().GetMethod(handler) ?? throw new ArgumentException(target + " has no handler " + handler);
                 method.Invoke(behaviour, new object[method.GetParameters().Length]);
                 return;
             }
