@@ -391,9 +391,8 @@ namespace Game.Tests
         static void TapDeck(TestGame game)
         {
             int deck = UserDataController.instance.userData.decks[0].Id;
-            Func<SelectDeckView> view = () => Object.FindObjectsOfType<SelectDeckView>().FirstOrDefault(v => v.Id == deck);
-            game.Until(() => view() != null);
-            view().OnPointerUp(null);
+            game.Until(() => Object.FindObjectsOfType<SelectDeckView>().Any(v => v.Id == deck));
+            game.Host.Tap("SelectDeckView", "OnPointerUp", Object.FindObjectsOfType<SelectDeckView>().ToList().FindIndex(v => v.Id == deck).ToString());
         }
 
         // Signs in, takes the mission to SelectDeckScreen and taps the starter deck; the shuffled decks

@@ -150,7 +150,7 @@ namespace Game.Tests
             using (TestGame game = new TestGame())
             {
                 StoreScreen store = OpenStore(game, 50, 1);
-                GameHost.GetField<List<BtnPackItem>>(store, "PacksList").Single(p => p.id == 3).OnPointerDown(null);
+                game.Host.Tap("BtnPackItem", "OnPointerDown", UnityEngine.Object.FindObjectsOfType<BtnPackItem>().ToList().FindIndex(p => p.id == 3).ToString());
                 game.Host.Tap("StoreScreen", "BtnConfirmBuy");
                 game.Host.RunFrames(1);
 
