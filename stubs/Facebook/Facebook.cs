@@ -1,4 +1,4 @@
-// Stand-in for the Facebook SDK (Facebook.Unity): never signed in unless a test's own call or the host's sign-in setting signs in; Graph calls answer the user's own profile and the friends a test gave, else errors; shares cancel.
+// Stand-in for the Facebook SDK (Facebook.Unity): never signed in unless a test's own call or the host's sign-in setting signs in; Graph calls answer the user's own profile and the friends a test or the host's setting gave, else errors; shares cancel.
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json;
