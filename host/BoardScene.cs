@@ -20,7 +20,7 @@ namespace Host
     /// </summary>
     public static class BoardScene
     {
-        const int CardsLayer = 8, FieldColliderLayer = 10;
+        const int CardsLayer = 8, FieldColliderLayer = 10, IgnoreRaycastLayer = 2;
 
         static readonly Dictionary<E_Row, string> RowNames = new Dictionary<E_Row, string>
         {
@@ -82,7 +82,7 @@ namespace Host
             GameHost.SetField(counter, "pow", GameHost.GetField<TextMeshPro>(ui, "healthText"));
             GameHost.SetField(ui, "allRenderObjects", new[] { ui.card3DFrame, ui.card3DImg, ui.cardBaseMesh });
             card.AddComponent<BeautifulDissolves.Dissolve>();
-            card.AddComponent<CardController>().GetDragCollider().gameObject.layer = Physics.IgnoreRaycastLayer;
+            card.AddComponent<CardController>().GetDragCollider().gameObject.layer = IgnoreRaycastLayer;
             return card;
         }
 

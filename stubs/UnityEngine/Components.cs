@@ -77,30 +77,15 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public Vector3 size { get; set; } = Vector3.one;
 
-        // The box placed and scaled with its transform (not turned); the distance along the ray to
-        // where it enters the box, 0 from inside.
+        // The box placed and scaled with its transform (not turned), met by the camera's ray (along z):
+        // the distance to where the ray enters it, 0 from inside.
         internal override bool Hit(Ray ray, out float distance)
         {
             Vector3 scale = transform.lossyScale;
             Vector3 mid = transform.position + new Vector3(center.x * scale.x, center.y * scale.y, center.z * scale.z);
-            float[] o = { ray.origin.x - mid.x, ray.origin.y - mid.y, ray.origin.z - mid.z };
-            float[] d = { ray.direction.x, ray.direction.y, ray.direction.z };
-            float[] half = { Mathf.Abs(size.x * scale.x) / 2, Mathf.Abs(size.y * scale.y) / 2, Mathf.Abs(size.z * scale.z) / 2 };
-            float near = 0, far = float.MaxValue;
-            for (int i = 0; i < 3; i++)
-            {
-                if (d[i] == 0)
-                {
-                    if (Mathf.Abs(o[i]) > half[i])
-                        near = float.MaxValue;
-                    continue;
-                }
-                float a = (-half[i] - o[i]) / d[i], b = (half[i] - o[i]) / d[i];
-                near = System.Math.Max(near, System.Math.Min(a, b));
-                far = System.Math.Min(far, System.Math.Max(a, b));
-            }
-            distance = near;
-            return near <= far;
+            Vector3 half = new Vector3(Mathf.Abs(size.x * scale.x) / 2, Mathf.Abs(size.y * scale.y) / 2, Mathf.Abs(size.z * scale.z) / 2);
+            distance = System.Math.Max(0, mid.z - half.z - ray.origin.z);
+            return Mathf.Abs(ray.origin.x - mid.x) <= half.x && Mathf.Abs(ray.origin.y - mid.y) <= half.y && mid.z + half.z >= ray.origin.z;
         }
     }
 
@@ -165,15 +150,15 @@ namespace UnityEngine
 
     public struct RaycastHit
     {
-        public Collider collider { get; internal set; }
-        public float distance { get; internal set; }
+        internal Collider collider;
+        internal float distance;
         public Transform transform { get { return collider is null ? null : collider.transform; } }
     }
 
     // Rays hit the enabled colliders of active objects on a layer in the mask: the nearest one.
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 2;
+        private const int IgnoreRaycastLayer = 2;
 
         public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
