@@ -145,7 +145,7 @@ namespace Host
         public static Vector3 PointAt(string name)
         {
             string[] parts = name.Split(' ');
-            CardController card = Cards().FirstOrDefault(c => c.Value.GetId() == parts[0] && (parts.Length == 1 || c.Key == parts[1])).Value;
+            CardController card = Cards().FirstOrDefault(c => c.Value.GetId() == parts[0] && (parts.Length == 1 || c.Key == parts[1]) || c.Key == name && name.EndsWith("_HERO")).Value;
             if (card != null)
                 return card.transform.position;
             GameObject go = GameObject.Find(name);

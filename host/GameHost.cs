@@ -399,7 +399,8 @@ namespace Host
         /// the screen's navigation to the handler of that name, elsewhere (or where the screen has a
         /// public method of that name) to the public method that the button's listener names, its
         /// parameters left empty (a pointer event); there value picks which of the active objects of
-        /// that type, 0 the first made. A button is clicked, a toggle flipped; a dropdown takes value
+        /// that type, 0 the first made, or is the argument of a handler that takes one bool (a page
+        /// button's next or previous). A button is clicked, a toggle flipped; a dropdown takes value
         /// as its option index and an input field takes value as its text. A control of the object
         /// named after the handler (SceneObjectNames; on a screen, for a public handler) takes the tap
         /// and the value. A control that is not interactable ignores the tap.
@@ -410,7 +411,9 @@ namespace Host
             MonoBehaviour behaviour = found.FirstOrDefault();
             Selectable named = behaviour == null || (behaviour is ScreenBase && behaviour.GetType().GetMethod(handler) == null) ? null
                 : behaviour.GetComponentsInChildren<Selectable>().FirstOrDefault(s => s.name == handler && s.transform.parent == behaviour.transform);
-            if (value != null && behaviour != null && !(behaviour is ScreenBase) && named == null)
+            MethodInfo direct = behaviour?.GetType().GetMethod(handler);
+            bool argument = direct != null && direct.GetParameters().Length == 1 && direct.GetParameters()[0].ParameterType == typeof(bool) && value != null;
+            if (value != null && behaviour != null && !(behaviour is ScreenBase) && named == null && !argument)
                 behaviour = found.ElementAtOrDefault(int.Parse(value));
             if (behaviour == null)
                 throw new ArgumentException("No active " + target);
@@ -419,7 +422,7 @@ namespace Host
             if (item == null && named == null && (screen == null || behaviour.GetType().GetMethod(handler) != null))
             {
                 MethodInfo method = behaviour.GetType().GetMethod(handler) ?? throw new ArgumentException(target + " has no handler " + handler);
-                method.Invoke(behaviour, new object[method.GetParameters().Length]);
+                method.Invoke(behaviour, argument ? new object[] { bool.Parse(value) } : new object[method.GetParameters().Length]);
                 return;
             }
             if (item == null && named == null)

@@ -31,6 +31,7 @@ namespace Host
 
             Stopwatch clock = Stopwatch.StartNew();
             double waitUntil = 0;
+            long frames = 0;
             while (true)
             {
                 if (clock.Elapsed.TotalSeconds >= waitUntil && lines.TryTake(out string command))
@@ -70,7 +71,9 @@ namespace Host
                 {
                     break;
                 }
-                Thread.Sleep(15);
+                // Paced to the frame time, so the game's clock keeps to the wall clock.
+                frames++;
+                Thread.Sleep(Math.Max(0, (int)(frames * GameHost.FrameTime * 1000 - clock.ElapsedMilliseconds)));
                 EngineLoop.Tick(GameHost.FrameTime);
             }
             host.Stop();

@@ -55,7 +55,7 @@ namespace Game.Tests
             game.Host.RunFrames(1f);
             if (nextPage)
             {
-                Field<CollectionBigCardGrid>(game.Screen<CollectionScreen>(), "bigCardGrid").changePage(true);
+                game.Host.TapLine("CollectionBigCardGrid changePage true".Split(' '));
                 game.Host.RunFrames(1f);
             }
         }
@@ -174,7 +174,7 @@ namespace Game.Tests
                 Assert.Equal(0, phase());
                 Assert.False(open("BtnBack") || open("BtnCrafting"));
 
-                Field<CollectionBigCardGrid>(game.Screen<CollectionScreen>(), "bigCardGrid").changePage(true);
+                game.Host.TapLine("CollectionBigCardGrid changePage true".Split(' '));
                 game.Host.RunFrames(1f);
                 Assert.Equal(1, phase());
                 game.Host.Click("Deck Thunder Guard");

@@ -44,13 +44,14 @@ namespace Game.Tests
         }
 
         /// <summary>
-        /// A board card as the host's typed lines name it: its id, then its row (LOCAL_HERO or RIVAL_HERO
-        /// for a leader).
+        /// A board card as the host's typed lines name it: its id, then its row; a leader LOCAL_HERO or
+        /// RIVAL_HERO.
         /// </summary>
         public static string Name(CardController card)
         {
-            string row = card.GetRow() == E_Row.HERO ? (card.who == E_CardWho.LOCAL ? "LOCAL_HERO" : "RIVAL_HERO") : card.GetRow().ToString();
-            return card.GetId() + " " + row;
+            if (card.GetRow() == E_Row.HERO)
+                return card.who == E_CardWho.LOCAL ? "LOCAL_HERO" : "RIVAL_HERO";
+            return card.GetId() + " " + card.GetRow();
         }
 
         /// <summary>
