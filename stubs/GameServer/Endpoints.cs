@@ -168,7 +168,7 @@ namespace GameServer
             {
                 x.Trophies, RankId = rank.Id, x.GamesPlayedOnline, x.GamesWonOnline, TopPlayedFactionId = faction,
                 TopPlayedCard1 = top[0], TopPlayedCard2 = top[1], TopPlayedCard3 = top[2], TopPlayedCard4 = top[3], TopPlayedCard5 = top[4], TopPlayedCard6 = top[5],
-                CollectionSize = x.Collection.Sum(c => c.Quantity), x.MissionsFinished, x.GamesPlayedIA, x.GamesWonIA,
+                CollectionSize = x.Collection.Count, x.MissionsFinished, x.GamesPlayedIA, x.GamesWonIA,
                 Session_UUID = "", x.Static_UUID, x.Nickname, x.CardAvatar, FacebookUserId = x.Fbui, RankName = "Rank_" + rank.Id,
                 TopPlayedFaction = FactionEnum(faction) ?? "", x.SignupDate, LastOnlineGames = LastGames(x, true),
             };

@@ -234,6 +234,8 @@ namespace Game.Tests
                 {
                     UserRecord ana = new UserRecord { Id = 92, Static_UUID = "ana", Nickname = "Ana", Trophies = 200, Fbui = "fb-ana", MissionsFinished = 7 };
                     ana.CardsPlayed["MER_Wolf"] = 3;
+                    ana.Collection.Add(new CardEntry { Id = "MER_Wolf", Quantity = 3 });
+                    ana.Collection.Add(new CardEntry { Id = "THU_Lancer", Quantity = 1 });
                     game.Host.Server.State.Users.Add(ana);
                     game.Host.Server.State.Users.Add(new UserRecord { Id = 93, Static_UUID = "bob", Nickname = "Bob", Fbui = "fb-bob", MissionsFinished = 5 });
                     ToMenu(game);
@@ -254,6 +256,8 @@ namespace Game.Tests
                     ProfileUser profile = Field<GameObject>(friends, "prefabUserProfile").GetComponent<ProfileUser>();
                     game.Until(() => Field<Text>(profile, "MissionsFinished").text == "7");
                     Assert.Equal("Rank 2", Field<Text>(profile, "UserCurrentRankText").text);
+                    // Different cards owned, over the catalogue's.
+                    Assert.Equal("2/50", Field<Text>(profile, "CollectionStat").text);
                     Assert.Equal("MER_Wolf", Field<List<TopCardsMini>>(profile, "topCardShownPrefabList")[0].cardShownID);
                     game.Host.RunFrames(1f); // the list takes taps again once the profile has popped in
                     game.Host.Tap("UsersListItem", "OnPointerUp", "2");
