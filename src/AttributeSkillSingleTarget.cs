@@ -66,7 +66,9 @@ public class AttributeSkillSingleTarget: AttributeSkill, ITargeteable{
 			for (int i = 0; i < cards.Count; i++) {
 				// The casting card is never offered as its own target.
 				if (cards [i] != cardInprocess) {
-					cards [i].ShowAsPossibleTarget(OnCardTargetTouched);
+					if (cardInprocess.who != E_CardWho.RIVAL) {
+						cards [i].ShowAsPossibleTarget(OnCardTargetTouched);
+					}
 					_cardsTargets.Add (cards [i]);
 				}
 			}
