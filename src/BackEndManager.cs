@@ -241,9 +241,10 @@ public class BackEndManager : MonoBehaviour {
                 if (!string.IsNullOrEmpty(parameterResponse))
                 {
                     SessionData parsedResponse;
-                    parsedResponse = JsonUtility.FromJson<SessionData>(parameterResponse);
+                    try { parsedResponse = JsonUtility.FromJson<SessionData>(parameterResponse); }
+                    catch (ArgumentException) { parsedResponse = null; }
 
-                    if (parsedResponse.Success == 1)
+                    if (parsedResponse != null && parsedResponse.Success == 1)
                     {
                         //set the locally accessible uuid
                         _session_uuid = parsedResponse.Session_UUID;
