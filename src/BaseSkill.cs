@@ -23,7 +23,7 @@ public abstract class BaseSkill {
 	[SerializeField] protected string _skillTriggerTypeStr = string.Empty;
 	[SerializeField] protected string _skillTypeStr = string.Empty;
 	/// <summary>
-	/// Target list; copy constructors share it by reference instead of copying it.
+	/// Target list; copy constructors give each copy its own list.
 	/// </summary>
 	[SerializeField] protected List<CardController> _cardsTargets = new List<CardController>();
 
@@ -39,7 +39,7 @@ public abstract class BaseSkill {
 		this._skillType = sk._skillType;
 		this._skillTriggerTypeStr = sk._skillTriggerTypeStr;
 		this._skillTriggerType = sk._skillTriggerType;
-		this._cardsTargets = sk._cardsTargets;
+		this._cardsTargets = (sk._cardsTargets == null) ? null : new List<CardController>(sk._cardsTargets);
 		this._simulationBoard = sk._simulationBoard;
 		this._isSimulation = sk._isSimulation;
 		this._cardInProcess = sk._cardInProcess;
