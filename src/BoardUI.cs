@@ -784,6 +784,28 @@ public class BoardUI : ScreenBase
                     _resultsScreen.OpenScreen();
                 });
             }
+            else if (pwin == rwin)
+            {
+                _endgameInstruction = new EndGameInstruction(true, true, false);
+                scoresUI.SetBoutTie();
+
+                ResultingScreen.ResultData resultUser = SetResultData(UserDataController.instance.playerCardsFaction, UserDataController.instance.playerName,
+                    playerOldBoutScore, playerBoutScore, playerNewBoutScore, pw);
+
+                ResultingScreen.ResultData resultRival = SetResultData(UserDataController.instance.rivalCardsFaction, UserDataController.instance.rivalName,
+                        rivalOldBoutScore, rivalBoutScore, rivalNewBoutScore, rw);
+
+                InitNewBoutScores();
+                ResetVisualScoresForNewBout();
+                BoardController.instance.DeleteAllCardsForEndGame();
+                turnsUI.DisableControls();
+
+                Core.instance.timer.StartTimer(2f, this, (TimerClass cacheAction) =>
+                {
+                    _resultsScreen.Init(E_WinnerCondition.TIE, resultUser, resultRival, CheckReward);
+                    _resultsScreen.OpenScreen();
+                });
+            }
             else
             {
                 _endgameInstruction = new EndGameInstruction(true, false, false);
