@@ -195,8 +195,8 @@ public class BtnPackItem : MonoBehaviour, IPointerDownHandler
 
     public void focusPack()
     {
-        // Pulses alpha between the current value and 0.7 forever; hideFocusPack fades to 1 but
-        // does not kill this looping tween.
+        // Pulses alpha between the current value and 0.7 forever; hideFocusPack kills this
+        // looping tween and fades to 1.
         item.GetComponent<CanvasGroup>().DOFade(0.7f, 0.2f).SetLoops(-1, LoopType.Yoyo);
 
         handPointer.SetActive(true);
@@ -205,8 +205,10 @@ public class BtnPackItem : MonoBehaviour, IPointerDownHandler
 
     public void hideFocusPack()
     {
+        item.GetComponent<CanvasGroup>().DOKill();
         item.GetComponent<CanvasGroup>().DOFade(1f, 0.2f);
 
+        handPointer.GetComponent<RectTransform>().DOKill();
         handPointer.SetActive(false);
 
         Background.sprite = Resources.Load<Sprite>(backgroundSelected);
