@@ -911,6 +911,7 @@ public class CardController : MonoBehaviour
 		{
 			cardUI.HideAsPossibleTarget();
 			this._activeAsPossibleTarget = false;
+			ActiveColliderForDrag();
 			EnableColliderForDrag();
 		}
 	}
@@ -951,6 +952,7 @@ public class CardController : MonoBehaviour
 		{
 			cardUI.HideAsPossibleTargetRival();
 			this._activeAsPossibleTarget = false;
+			ActiveColliderForDrag();
 			EnableColliderForDrag();
 		}
 	}
