@@ -80,7 +80,7 @@ public class CardPreviewUI : MonoBehaviour
 			// left edge would fall below 0, it is shifted right by twice the overflow.
 			if( rectTransform.localPosition.x+(backgroundImagePopup.rectTransform.rect.width*0.5f) >= Screen.width*0.95f )
 			{
-				rectTransform.localPosition = new Vector3(rectTransform.localPosition.x - (backgroundImagePopup.rectTransform.rect.width*0.5f) + Mathf.Abs(outOfScreenSize * 2.0f), rectTransform.localPosition.y, 0);
+				rectTransform.localPosition = new Vector3(rectTransform.localPosition.x - (backgroundImagePopup.rectTransform.rect.width*0.5f) - Mathf.Abs(outOfScreenSize * 2.0f), rectTransform.localPosition.y, 0);
 
 			}
 			else if( rectTransform.localPosition.x-(backgroundImagePopup.rectTransform.rect.width*0.5f) < 0)
