@@ -406,7 +406,6 @@ public class CardUI : MonoBehaviour
                 if (!isShaking)
                 {
                     DoShakeCard();
-                    isShaking = false;
                 }
                 GameFXController.Instance.ShowSplashFX(_cardController, hp);
                 showMeshGlowFromFX(FXname);
@@ -584,6 +583,7 @@ public class CardUI : MonoBehaviour
     {
         Transform[] children = GetComponentsInChildren<Transform>();
         bool flag = true;
+        HashSet<Dissolve> cleared = new HashSet<Dissolve>();
         foreach (Transform child in children)
         {
             Dissolve dissolve = child.GetComponentInChildren<Dissolve>();
@@ -591,7 +591,8 @@ public class CardUI : MonoBehaviour
             {
                 // Old listeners are removed first. Otherwise callbacks from earlier dissolves
                 // would fire again when this one finishes.
-                dissolve.OnDissolveFinish.RemoveAllListeners();
+                if (cleared.Add(dissolve))
+                    dissolve.OnDissolveFinish.RemoveAllListeners();
                 dissolve.TriggerDissolve(time * AppLauncher.instance.TimeMultiplierForAnimations, percentage, speed * AppLauncher.instance.TimeMultiplierForAnimations);
                 if (flag)
                 {
@@ -613,6 +614,7 @@ public class CardUI : MonoBehaviour
     {
         Transform[] children = GetComponentsInChildren<Transform>();
         bool flag = true;
+        HashSet<Dissolve> cleared = new HashSet<Dissolve>();
         foreach (Transform child in children)
         {
             Dissolve dissolve = child.GetComponentInChildren<Dissolve>();
@@ -620,7 +622,8 @@ public class CardUI : MonoBehaviour
             {
                 // Old listeners are removed first, so only this call's onFinished is attached to
                 // the first Dissolve.
-                dissolve.OnDissolveFinish.RemoveAllListeners();
+                if (cleared.Add(dissolve))
+                    dissolve.OnDissolveFinish.RemoveAllListeners();
                 dissolve.TriggerReverseDissolve(time * AppLauncher.instance.TimeMultiplierForAnimations, percentage, speed * AppLauncher.instance.TimeMultiplierForAnimations);
                 if (flag)
                 {
