@@ -138,9 +138,9 @@ public class CloneTargetCardSkill : BaseSkill, ITargeteable
                 }
             }
 
-            // Assumes at least one entry is non-null; the caster itself is refused as a copy
+            // A list with no non-null entry is refused, and so is the caster itself as a copy
             // source.
-            if (target.uniqueId == cardInprocess.uniqueId)
+            if (target == null || target.uniqueId == cardInprocess.uniqueId)
             {
                 if (onCompleteSkillActions != null)
                     onCompleteSkillActions(_skillTriggerType);
@@ -154,10 +154,10 @@ public class CloneTargetCardSkill : BaseSkill, ITargeteable
             _skillFXPrefabName,
             1,
             E_CardContainer.VOID.ToString(),
-            _cardsTargets[0].GetId(),
+            target.GetId(),
             _ofTypeStr,
-            _cardsTargets[0].GetHP(),
-            _cardsTargets[0].GetActiveAttributes(), 
+            target.GetHP(),
+            target.GetActiveAttributes(), 
             _affectedRowsStr);
             if (sk.Execute(_cardInProcess, OnCompleteTriggerSpawnCard, simulationBoard))
             {
@@ -168,6 +168,7 @@ public class CloneTargetCardSkill : BaseSkill, ITargeteable
                         _cardsTargets[i].HideAsPossibleTarget();
                     }
                 }
+                _cardsTargets.Clear();
                 return true;
             }
             else
@@ -204,6 +205,7 @@ public class CloneTargetCardSkill : BaseSkill, ITargeteable
                                 _cardsTargets[i].HideAsPossibleTarget();
                             }
                         }
+                        _cardsTargets.Clear();
                         return true;
                     }
                     else
@@ -224,6 +226,7 @@ public class CloneTargetCardSkill : BaseSkill, ITargeteable
         {
             _cardsTargets[i].HideAsPossibleTarget();
         }
+        _cardsTargets.Clear();
         // The turn timer is stopped once a card is chosen so the turn cannot end while the copy
         // resolves.
         BoardController.instance.StopTurnTimer();
