@@ -223,12 +223,20 @@ public class CollectionDecks : MonoBehaviour {
             MPAnalytics.sendEvent("CollectionScreen", new Dictionary<string, object>() {
                         {"DeckAction","DeleteConfirmBtnPressed" }
                     });
-            BackEndManager.Instance.DeleteDeck(deckToDeleteId, OnDeleteDone);
+            int deletedId = deckToDeleteId;
+            BackEndManager.Instance.DeleteDeck(deletedId, response => withDeleteId(deletedId, () => OnDeleteDone(response)));
         }
         // Controls and particles come back whether or not the player accepted, before the server
         // has answered.
         enableControls();
         BigCardGrid.enableAllParticles();
+    }
+
+    private void withDeleteId(int deckId, Action action) {
+        int pendingId = deckToDeleteId;
+        deckToDeleteId = deckId;
+        action();
+        deckToDeleteId = pendingId;
     }
 
     private void OnCopyDeckAfterAlert(bool accepted) {
@@ -253,7 +261,8 @@ public class CollectionDecks : MonoBehaviour {
             MPAnalytics.sendEvent("CollectionScreen", new Dictionary<string, object>() {
                         {"DeckAction","DeletedDeckSuccessfully" }
                     });
-            BackEndManager.Instance.GetUser(deleteDeckView);
+            int deletedId = deckToDeleteId;
+            BackEndManager.Instance.GetUser(userResponse => withDeleteId(deletedId, () => deleteDeckView(userResponse)));
 
         } else {
             MPAnalytics.sendEvent("CollectionScreen", new Dictionary<string, object>() {
@@ -282,12 +291,14 @@ public class CollectionDecks : MonoBehaviour {
                     SoundsGamePool.instance.PlaySound(bomb);
                     // deck[i] is removed and the count refreshed only when the 0.5 s slide to
                     // x=300 finishes. Until then the row stays in the list.
-                    deck[i].transform.DOMoveX(300, 0.5f).OnComplete(() => {
-                        deck[i].destroy();
-                        Destroy(deck[i]);
-                        deck.RemoveAt(i);
+                    DeckBlockView row = deck[i];
+                    int removedId = deckToDeleteId;
+                    row.transform.DOMoveX(300, 0.5f).OnComplete(() => {
+                        row.destroy();
+                        Destroy(row);
+                        deck.Remove(row);
                         // Zero marks that no delete is pending.
-                        deckToDeleteId = 0;
+                        if (deckToDeleteId == removedId) deckToDeleteId = 0;
                         updateDeckNumbers();
                     });
                     break;
