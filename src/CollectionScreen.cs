@@ -62,7 +62,7 @@ public class CollectionScreen : ScreenBase {
         // slides panels back to these values.
         positionCollectionDeckDefault = collectionDecks.GetComponent<RectTransform>().position.x;
         positionInsideDeckDefault = collectionInsideDeck.GetComponent<RectTransform>().position.x;
-        positionCraftingDefault = collectionInsideDeck.GetComponent<RectTransform>().position.x;
+        positionCraftingDefault = crafting.GetComponent<RectTransform>().position.x;
     }
 
     #endregion
@@ -175,6 +175,7 @@ public class CollectionScreen : ScreenBase {
         commonQuantity.text = rarity[0].ToString();
         rareQuantity.text = rarity[1].ToString();
         epicQuantity.text = rarity[2].ToString();
+        legendaryQuantity.text = rarity[3].ToString();
     }
 
     #endregion
