@@ -65,6 +65,7 @@ public class DeckBlockView : MonoBehaviour, IPointerClickHandler, IDragHandler, 
         deckData = deck;
         numberOfCards = 0;
         numberOfSlots = 0;
+        countCardSlots = new int[7];
         
         //Contar cuantas cartas de pd hay y calcular su coste
         for (int i = 0; i < deck.Cards.Count; i++)
