@@ -53,8 +53,9 @@ public class DialogBasicTextComponent : MonoBehaviour, IDialogComponent {
     public void hide(Action onComplete)
     {
 		gameObject.GetComponent<CanvasGroup> ().DOFade (0.0f, 0.3f).OnComplete (() => {
-			// hidden is never set here, so a container waiting on allComponentsHidden does not
+			// hidden is set here, so a container waiting on allComponentsHidden can
 			// complete through this component.
+			hidden = true;
 			finished = true;
 			onComplete ();
 		});
