@@ -33,7 +33,7 @@ public class DialogMessage : MonoBehaviour, IPointerDownHandler
 
     public void hide()
     {
-        component.hide(() => {});
+        component.hide(() => { if (onComplete != null) onComplete(); });
     }
 
     public void OnPointerDown(PointerEventData eventData)
