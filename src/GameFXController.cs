@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.Events;
@@ -135,7 +136,7 @@ public class GameFXController : MonoBehaviour {
             ParticleSystem.ShapeModule shape = particleSystem.shape;
 
             //Adapt param fx from app to emit from shape in card
-            shape.shapeType = ParticleSystemShapeType.SkinnedMeshRenderer;
+            shape.shapeType = ParticleSystemShapeType.MeshRenderer;
             // Names containing EOT or DR emit from the superior light mesh. The check is
             // case-insensitive and substring-based, so any name containing "dr" matches.
             if (nameFX.ToUpper().Contains("EOT") || nameFX.ToUpper().Contains("DR")) shape.meshRenderer = affectedCard.SuperiorLight;
@@ -156,7 +157,7 @@ public class GameFXController : MonoBehaviour {
                 ParticleSystem.ShapeModule shapeEmitters = emtr.shape;
 
                 //Adapt param fx from app to emit from shape in card
-                shapeEmitters.shapeType = ParticleSystemShapeType.SkinnedMeshRenderer;
+                shapeEmitters.shapeType = ParticleSystemShapeType.MeshRenderer;
                 if (nameFX.ToUpper().Contains("EOT") || nameFX.ToUpper().Contains("DR")) shapeEmitters.meshRenderer = affectedCard.SuperiorLight;
                 else if (!isShield) shapeEmitters.meshRenderer = affectedCard.MeshGlow;
                 else shapeEmitters.meshRenderer = affectedCard.shieldMesh;
@@ -244,8 +245,8 @@ public class GameFXController : MonoBehaviour {
         if (fx != null) {
             ProjectileScript projectileController = fx.GetComponent<ProjectileScript>();
 
-            // With no caster, the object is never activated or set up here, so the callback is not
-            // registered.
+            // With no caster, the object starts from its current position and is still set up and
+            // activated here.
             if (caster != null) {
                 fx.transform.position = new Vector3(caster.transform.position.x, caster.transform.position.y + _heightFXAdjustment, caster.transform.position.z);
 
@@ -262,6 +263,9 @@ public class GameFXController : MonoBehaviour {
             }
             else {
                 //It belongs to the fx of the passives, masters or leaders, so we just launch the projectile to the specified row with no caster
+                fx.GetComponent<FXController>().SetUp(SkillFXFinishedEmmitingCallBack);
+                fx.SetActive(true);
+                fx.GetComponent<FXController>().InitFX();
             }
 
             //Projectile FXs
@@ -410,6 +414,10 @@ public class GameFXController : MonoBehaviour {
                 go.SetActive(true);
                 go.GetComponent<FXController>().InitFX();
             }
+            else if (!changeHeightFXOnce) {
+                changeHeightFXOnce = true;
+                if (SkillFXFinishedEmmitingCallBack != null) SkillFXFinishedEmmitingCallBack();
+            }
         }
     }
 
@@ -469,9 +477,8 @@ public class GameFXController : MonoBehaviour {
     }
 
     public void showCastedArea(GameObject fx, List<E_Row> affectedRows, System.Action SkillFXFinishedEmmitingCallBack=null) {
-        string name = fx.name;
-        // Reuses the instance's name as the pool key. A "(Clone)" suffix is not stripped here, so
-        // it becomes part of the prefab path.
+        string name = fx.name.Replace("(Clone)", string.Empty);
+        // Reuses the instance's name as the pool key, without any "(Clone)" suffix.
         Instance.ShowSkillFXArea(name, affectedRows, SkillFXFinishedEmmitingCallBack);
 
     }
@@ -610,9 +617,9 @@ public class GameFXController : MonoBehaviour {
     }
 
     public void configureShader(CardUI card, E_DissolveShadersPresets shader) {
-        Material[] _materials = card.GetComponentsInChildren<Material>();
-        // Materials accumulate across calls and are never removed except in OnDestroy, so each
-        // call also reapplies the preset to every earlier card's materials.
+        Material[] _materials = card.GetComponentsInChildren<Renderer>().SelectMany(r => r.materials).ToArray();
+        // Only this card's materials are kept, so the preset is applied to them alone.
+        mats.Clear();
         foreach (Material mat in _materials) { mats.Add(mat); }
         // The enum name is appended with no separator after "Shaders".
         Material preset = Resources.Load<Material>("Prefabs/SkillsFX/Shaders" + shader.ToString());

@@ -145,7 +145,7 @@ namespace UnityEngine
     public enum ParticleSystemShapeType
     {
         Sphere,
-        SkinnedMeshRenderer
+        MeshRenderer
     }
 
     public struct RaycastHit
