@@ -16,13 +16,14 @@ public class ImageImport : MonoBehaviour
         yield return www;
 
 
-        Rect rec = new Rect(0, 0, www.texture.width, www.texture.height);
+        Texture2D tex = www.texture;
+        Rect rec = new Rect(0, 0, tex.width, tex.height);
 
         // The target image may be destroyed during the download, so it is checked only after the
         // wait.
         if (Image_Container != null)
         {
-            Image_Container.sprite = Sprite.Create(www.texture, rec, new Vector2(0, 0), .01f);
+            Image_Container.sprite = Sprite.Create(tex, rec, new Vector2(0, 0), .01f);
         }
 
     }
