@@ -82,7 +82,7 @@ public class InternetErrorPopupScreen : ScreenBase
         OnScreenCloseDone = null;
 
         DisableControls();
-        icon.transform.DOKill();
+        icon.GetComponent<CanvasGroup>().DOKill();
         // The looping fade is killed and alpha set back to 0.8 so the next open starts the pulse
         // from the same point.
         icon.GetComponent<CanvasGroup>().alpha = 0.8f;
