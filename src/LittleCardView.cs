@@ -143,8 +143,10 @@ public class LittleCardView : MonoBehaviour,
 
             cardArtImage.sprite = Resources.Load<Sprite>(GameConstants.CardsPath + cardData.Id);
             cardArtImage.transform.localScale = new Vector3(1f, 3f, 1f);
-            // Adds to the current y rather than setting it, so the art moves on each id change.
+            // Restores the original offsets first, so the art is moved from its initial y on each id change.
             // With ImgVerticalFocus 10 it rises 20 units.
+            cardArtImage.rectTransform.offsetMax = new Vector2(cardArtImage.rectTransform.offsetMax.x, initOffsetMaxY);
+            cardArtImage.rectTransform.offsetMin = new Vector2(cardArtImage.rectTransform.offsetMin.x, initOffsetMinY);
             cardArtImage.rectTransform.localPosition = new Vector3(cardArtImage.rectTransform.localPosition.x, cardArtImage.rectTransform.localPosition.y + (cardData.ImgVerticalFocus * 2), cardArtImage.rectTransform.localPosition.z);
 
             string calculatedCardName = I2.Loc.ScriptLocalization.Get("Cards/" + cardData.Id);
