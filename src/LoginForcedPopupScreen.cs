@@ -207,6 +207,10 @@ public class LoginForcedPopupScreen : ScreenBase
     private void checkDoneModal(){
         if(Singleton<UserDataController>.instance.appInternalConfig.modalChangeNicknameShown == 2){
             Debug.Log("Modal yet show... redirect MENU");
+            OnScreenCloseDone = null;
+            gameSelected = true;
+            DisableControls();
+            CloseScreen();
             redirectMenu();
         }
     }
@@ -233,7 +237,11 @@ public class LoginForcedPopupScreen : ScreenBase
         // the keyboard opens on its own.
         Core.instance.timer.StartTimer(2f, this, (cacheAction) =>
         {
-            (cacheAction.context as LoginForcedPopupScreen).autoFocusInput();
+            LoginForcedPopupScreen popup = cacheAction.context as LoginForcedPopupScreen;
+            if (!popup.gameSelected)
+            {
+                popup.autoFocusInput();
+            }
         });
     }
 
