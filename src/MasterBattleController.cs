@@ -65,8 +65,8 @@ public class MasterBattleController : MonoBehaviour
     txtAlien.color = transparent;
     txtName.color = transparent;
     Reward.SetActive(false);
-    // A locked portrait ends fully transparent, with no fade back in.
-    this.gameObject.GetComponent<CanvasGroup>().DOFade(0, 0);
+    // A locked portrait stays visible, dimmed only by its half-alpha tint.
+    this.gameObject.GetComponent<CanvasGroup>().DOFade(1, 0);
   }
 
   public void SetDone(bool animated = false){
