@@ -167,6 +167,7 @@ public class MenuScreen_test : ScreenBase
         if (noInternet)
         {
             Debug.LogError("NO INTERNET WHEN ASKING FOR NEW GAME");
+            EnableControls();
         }
     }
 
