@@ -156,8 +156,8 @@ public class MissionItemUI : MonoBehaviour, IPointerDownHandler
         }
         else
         {
-            // Without animation, the card jumps straight to the completed look with a full bar,
-            // whatever the actual progression is.
+            // Without animation, the card jumps straight to its final look: the completed look with
+            // a full bar when completed, otherwise the current progression.
             showMissionAlreadyCompleted();
         }
     }
@@ -165,11 +165,18 @@ public class MissionItemUI : MonoBehaviour, IPointerDownHandler
     private void showMissionAlreadyCompleted()
     {
         this.gameObject.transform.localScale = Vector3.one;
-        progressSlider.value = 1f;
-        warningGO.SetActive(false);
-        completedFrameGO.SetActive(true);
-        completedGO.SetActive(true);
-        completedGO.transform.localScale = Vector3.one;
+        if (progression >= target)
+        {
+            progressSlider.value = 1f;
+            warningGO.SetActive(false);
+            completedFrameGO.SetActive(true);
+            completedGO.SetActive(true);
+            completedGO.transform.localScale = Vector3.one;
+        }
+        else
+        {
+            progressSlider.value = ((float)progression) / ((float)target);
+        }
 
         // A zero-delay timer defers the callback so the caller is notified asynchronously,
         // matching the animated path rather than re-entering the caller during ConfigureMission.
@@ -382,9 +389,8 @@ public class MissionItemUI : MonoBehaviour, IPointerDownHandler
     {
         Singleton<SoundsGamePool>.instance.PlaySound(ConfirmPack);
 
-        // The fade starts after twice the item delay and only reaches alpha 0.3, so it dims the
-        // card partway through the entrance.
-        this.gameObject.GetComponent<CanvasGroup>().DOFade(0.3f, animationItemTime / 2f).SetDelay(delayAnimationItemTime * 2);
+        // The fade starts after twice the item delay and brings the card to full opacity.
+        this.gameObject.GetComponent<CanvasGroup>().DOFade(1f, animationItemTime / 2f).SetDelay(delayAnimationItemTime * 2);
         this.gameObject.transform.DOScale(Vector3.one, animationItemTime).SetDelay(delayAnimationItemTime).SetEase(Ease.OutBounce).OnComplete(OnAnimateItemDone);
     }
 
