@@ -474,9 +474,8 @@ public class MissionsScreen : ScreenBase
             DateTime b = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds((double)this.timeStamp).ToLocalTime();
             DateTime now = DateTime.Now;
             TimeSpan timeSpan = b - now;
-            // The reload happens only when the rounded remainder is exactly zero. A tick that
-            // lands past zero shows a negative time and keeps counting.
-            if ((int)timeSpan.TotalHours == 0 && timeSpan.Minutes == 0 && timeSpan.Seconds == 0)
+            // The reload happens once the remainder has reached zero or gone past it.
+            if (timeSpan.TotalSeconds < 1.0)
             {
                 this.DisableControls();
                 welvalin.util.Singleton<GetUserHelper>.instance.GetUser(delegate (UserDataPersistence user)
@@ -541,12 +540,21 @@ public class MissionsScreen : ScreenBase
     private void ErrorNoDataReturned()
     {
         this.timerNextMissionTxt.text = string.Empty;
+        this.EnableControls();
         this.popupScreen.Init(ScriptLocalization.Get("Popup/NoMissions"), ScriptLocalization.Get("Popup/NoMissionsDesc"));
         this.popupScreen.OpenScreen();
         // The info popup closes itself after 3 seconds.
         welvalin.core.Core.instance.timer.StartTimer(3f, this, delegate (TimerClass cacheAction)
         {
-            (cacheAction.context as MissionsScreen).CloseInfoPopup();
+            MissionsScreen screen = cacheAction.context as MissionsScreen;
+            screen.CloseInfoPopup();
+            if (!screen.isClosing && screen.timerID == 0u)
+            {
+                screen.timerID = welvalin.core.Core.instance.timer.StartTimerId(1f, screen, delegate (TimerClass retryAction)
+                {
+                    (retryAction.context as MissionsScreen).UpdateTimer();
+                });
+            }
         });
     }
 
