@@ -40,6 +40,7 @@ public class ModalUpdateRank : MonoBehaviour {
     private ParticleSystem startAnimation;
 
     private float positionMoveAnimation;
+    private Tween bobTween;
 
     private string imagePath = "UI/UsersView/";
     private string RankPath = "UI/Rank/";
@@ -74,6 +75,7 @@ public class ModalUpdateRank : MonoBehaviour {
         this.GetComponent<CanvasGroup>().DOFade(0, 0.2f)
             .OnComplete(() => {
                     stopParticles();
+                    if (bobTween != null) { bobTween.Kill(); bobTween = null; }
 
                     this.gameObject.SetActive(false);
                     this.GetComponent<CanvasGroup>().blocksRaycasts = false;
@@ -210,7 +212,8 @@ public class ModalUpdateRank : MonoBehaviour {
         }
 
         // The bob repeats forever; it goes up for a promotion and down for a demotion.
-        Modal.transform
+        if (bobTween != null) bobTween.Kill();
+        bobTween = Modal.transform
             .DOMoveY(positionMoveAnimation, 2)
             .SetLoops(-1, LoopType.Yoyo);
 
@@ -220,6 +223,7 @@ public class ModalUpdateRank : MonoBehaviour {
     }
 
     private void flareAnimation() {
+        this.FlareImage.DOKill();
         this.FlareImage.DOFade(0.6f, 0.4f).SetLoops(-1, LoopType.Yoyo);
     }
 
