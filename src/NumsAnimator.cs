@@ -26,6 +26,7 @@ public class NumsAnimator : MonoBehaviour
     Tween scaleDown;
     Color color;
     Vector3 originalScaleCardPow;
+    bool originalScaleCardPowCaptured;
     int scoreTarget;
 
 
@@ -36,9 +37,13 @@ public class NumsAnimator : MonoBehaviour
     {
 
         targetPow = target;
-        // The scale is captured before the pulse starts; calling again mid-pulse captures an
-        // enlarged scale and the card stays bigger.
-        originalScaleCardPow = pow.rectTransform.localScale;
+        // The scale is captured once, before the first pulse starts, so a call mid-pulse keeps
+        // the resting size.
+        if (!originalScaleCardPowCaptured)
+        {
+            originalScaleCardPow = pow.rectTransform.localScale;
+            originalScaleCardPowCaptured = true;
+        }
         StopCoroutine("CountToPow");
         StartCoroutine("CountToPow", target);
 
