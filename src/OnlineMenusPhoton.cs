@@ -185,7 +185,7 @@ public class OnlineMenusPhoton : Photon.PunBehaviour
 		{
 				Debug.Log("joined room dev");
 				
-				PhotonNetwork.JoinOrCreateRoom(customRoomName, new RoomOptions() {MaxPlayers = 2, PlayerTtl = 35000}, null);
+				PhotonNetwork.JoinOrCreateRoom(customRoomName, new RoomOptions() {IsVisible = false, MaxPlayers = 2, PlayerTtl = 35000}, null);
 		}
 		else
 		{
