@@ -161,12 +161,16 @@ public class OverkillSkill : BaseSkill
         _spawnSkill = (SpawnCardSkill)skillstoApply.Dequeue();
 
         _newCardCreated = _spawnSkill.GetCardSpawnned();
-        // If nothing was summoned, no HP is set and the completion callback is never called.
+        // If nothing was summoned, no HP is set and the completion callback is called at once.
         if (_newCardCreated != null)
         {
             _newCardCreated.SetHP(OnCompleteTriggerCallback,
                 (int)(_powerSkill.GetTotalDamageDealt() * _amountPowerOverkill),string.Empty);
 
+        }
+        else
+        {
+            OnCompleteTriggerCallback();
         }
 
     }
