@@ -112,6 +112,7 @@ public class PackOpenScreen : ScreenBase
 
     bool hasCardIDs = false;
     bool dragInteractionEnabled = false;
+    bool packDragAccepted = false;
 
     float fastShakeTime = 0.5f;
     float shortDelayTime = 0.35f;
@@ -330,6 +331,7 @@ public class PackOpenScreen : ScreenBase
             // Locks drag interaction so a second drag cannot begin while this pack is in hand;
             // ResetDragablePack and the card handlers unlock it again.
             dragInteractionEnabled = false;
+            packDragAccepted = true;
         }
         else
         {
@@ -361,9 +363,12 @@ public class PackOpenScreen : ScreenBase
     {
         GameObject objReleased = eventData.pointerCurrentRaycast.gameObject;
 
+        bool dragWasAccepted = packDragAccepted;
+        packDragAccepted = false;
+
         // The cards are loaded into the pack animator on every release, even a missed drop, using
         // the list of the expansion picked last.
-        if (packsCounter > 0 && !isPackInOpenAnimation)
+        if (dragWasAccepted && packsCounter > 0 && !isPackInOpenAnimation)
         {
             DisableControls();
             if (currentExpansion == E_GameExpansions.VANILLA)
@@ -543,6 +548,7 @@ public class PackOpenScreen : ScreenBase
             }
             else
             {
+                BtnCardsAcceptGo.GetComponent<Button>().interactable = true;
                 MPAnalytics.sendEvent("PackScreen", new Dictionary<string, object>
                 {
                     { "Error", "SetAsOpened"}
@@ -551,6 +557,7 @@ public class PackOpenScreen : ScreenBase
         }
         else
         {
+            BtnCardsAcceptGo.GetComponent<Button>().interactable = true;
             MPAnalytics.sendEvent("PackScreen", new Dictionary<string, object>
             {
                 { "Error", "SetAsOpened"}
@@ -718,6 +725,11 @@ public class PackOpenScreen : ScreenBase
                 outcastPacksCount = packsLeft[i].Packs.Count;
             }
         }
+
+        if (currentExpansion == E_GameExpansions.VANILLA)
+            packsCounter = vanillaPacksCount;
+        else if (currentExpansion == E_GameExpansions.OUTCAST)
+            packsCounter = outcastPacksCount;
 
         if (vanillaPacksCount > 0)
         {
