@@ -47,7 +47,7 @@ public class PowerSkillArea : PowerSkill
         this._skillType = sk._skillType;
         this._skillTriggerTypeStr = sk._skillTriggerTypeStr;
         this._skillTriggerType = sk._skillTriggerType;
-        this._cardsTargets = sk._cardsTargets;
+        this._cardsTargets = sk._cardsTargets != null ? new List<CardController>(sk._cardsTargets) : null;
         this._simulationBoard = sk._simulationBoard;
         this._isSimulation = sk._isSimulation;
         this._cardInProcess = sk._cardInProcess;
@@ -98,8 +98,8 @@ public class PowerSkillArea : PowerSkill
             LogGenerator.Log("POWER SKILL AREA " + cardInprocess.GetId() + " In Row :" + cardInprocess.GetRow() + " At Pos: " + cardInprocess.GetPositionID());
         }
 
-        // Targets are rebuilt on every run; clones share this list with their source, so clearing
-        // here also empties it for them.
+        // Targets are rebuilt on every run; clones hold their own copy of this list, so clearing
+        // here does not affect their source.
         _cardsTargets.Clear();
         List<CardController> affectedCards = new List<CardController>();
         // The two-row case must come first, because either single-row check would also match it.
@@ -133,16 +133,15 @@ public class PowerSkillArea : PowerSkill
                     if (affectedCards.Count > 1)
                     {
                         _cardsTargets.AddRange(affectedCards);
-                        // Removes random cards other than the caster until the counter reaches the
-                        // starting count. With 3 other cards plus the caster, three draws succeed
+                        // Removes random cards other than the caster until no such card is left.
+                        // With 3 other cards plus the caster, three draws succeed
                         // and the caster alone stays; if the caster is not in the list the list
                         // empties and nothing is hit.
-                        for (int i = 0; i < _cardsTargets.Count;)
+                        while (_cardsTargets.Any(c => c.uniqueId != cardInprocess.uniqueId))
                         {
                             CardController cc = _cardsTargets[BoardController.instance.GetRandomNum(0, _cardsTargets.Count)];
                             if (cc.uniqueId != cardInprocess.uniqueId)
                             {
-                                i++;
                                 _cardsTargets.Remove(cc);
                             }
                         }
