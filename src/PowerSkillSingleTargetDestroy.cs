@@ -38,10 +38,10 @@ public class PowerSkillSingleTargetDestroy : Skill, ITargeteable
         _skillFXPrefabName = sk._skillFXPrefabName;
         _skillTriggerType = sk._skillTriggerType;
         _skillRequirements = sk._skillRequirements;
-        _cardsTargets = sk._cardsTargets;
+        _cardsTargets = new List<CardData>(sk._cardsTargets);
         _simulationBoard = sk._simulationBoard;
         _cardBeingProcessed = sk._cardBeingProcessed;
-        _resultsFromSkill = sk._resultsFromSkill;
+        _resultsFromSkill = new List<ResultsSkill>(sk._resultsFromSkill);
         _affectedRows = sk._affectedRows;
         currentCard = sk.currentCard;
     }
