@@ -351,6 +351,7 @@ public class ProfileUser : MonoBehaviour
 
         if (profileResponse.LastOnlineGames.Count == 0)
         {
+            CleanUpList();
             noLastGamesToShow();
         }
         else
