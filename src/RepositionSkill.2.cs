@@ -383,9 +383,13 @@ public class RepositionSkillArea : RepositionSkill
 
         // Simulation and fast mode move every target at once without FX. Otherwise the moves
         // happen inside the FX completion callback.
-        if (_isSimulation || Singleton<AppLauncher>.instance.FastModeGameplay)
+        if (_isSimulation)
         {
             ApplySkillEfectForAI();
+        }
+        else if (Singleton<AppLauncher>.instance.FastModeGameplay)
+        {
+            ApplyOneEffect();
         }
         else
         {
@@ -516,6 +520,7 @@ public class RepositionSkillArea : RepositionSkill
         _numRepositions++;
         if (_numRepositions < _cardsTargets.Count)
         {
+            ApplyOneEffect();
         }
         else
         {
@@ -872,6 +877,11 @@ public class RepositionSkillSingleTarget : RepositionSkill, ITargeteable
                
         _cardsTargets.Clear();
         _cardToMove = null;
+
+        if (_isSimulation)
+        {
+            SkillFinished();
+        }
     }
 
 
