@@ -256,8 +256,8 @@ public class ResultingScreen : ScreenBase
 	}
 
 	/// <summary>
-	/// Sets `result` to 1 for a win and 2 for a loss. A draw does not assign it, so it keeps its
-	/// earlier value, 0 on first use. setContentGold and setContentELO branch on this number, so
+	/// Sets `result` to 1 for a win, 2 for a loss and 0 for a draw. setContentGold and
+	/// setContentELO branch on this number, so
 	/// SetData must run before UsersData.
 	/// </summary>
 	void SetData ()
@@ -272,6 +272,7 @@ public class ResultingScreen : ScreenBase
 			labelResult.text = ScriptLocalization.Get ("UI/EMPATE");
 			winBackgroundParticles.SetActive (false);
 			loseBackgroundParticles.SetActive (false);
+			result = 0;
 		}
 		else {
 			labelResult.text = ScriptLocalization.Get ("UI/DERROTA");
@@ -314,6 +315,12 @@ public class ResultingScreen : ScreenBase
 	/// </summary>
 	void StyleRounds ()
 	{
+		round1User1Image.SetActive (true);
+		round1User2Image.SetActive (true);
+		round2User1Image.SetActive (true);
+		round2User2Image.SetActive (true);
+		round3User1Image.SetActive (true);
+		round3User2Image.SetActive (true);
 		if (user.scoreRound1 > rival.scoreRound1) {
 			round1User2Image.SetActive (false);
 		} else if (user.scoreRound1 < rival.scoreRound1) {
@@ -345,6 +352,8 @@ public class ResultingScreen : ScreenBase
 		// real 0-0 third round would also be hidden.
 		if (user.scoreRound3 == 0 && rival.scoreRound3 == 0) {
 			round3.SetActive (false);
+		} else {
+			round3.SetActive (true);
 		}
 
 		// Must run after the per-round badge logic, because it overrides labels and badges for the
@@ -577,13 +586,13 @@ public class ResultingScreen : ScreenBase
 	}
 
 	/// <summary>
-	/// `id` indexes the achievements table. If some progress is already known, the achievement is
+	/// `id` indexes the achievements table. If progress on this achievement is already known, it is
 	/// reported only when its entry is under 100 percent, so a finished one is not sent again. If
-	/// no progress is known, it is reported as soon as it is found in the table.
+	/// no progress on it is known, it is reported as soon as it is found in the table.
 	/// </summary>
 	void Unlock (int id)
 	{
-		if (Singleton<UserDataController>.instance.achievementsCompleted.Length > 0) {
+		if (Array.Exists (Singleton<UserDataController>.instance.achievementsCompleted, a => a.id == Singleton<UserDataController>.instance.achievements [id].id)) {
 			for (int i = 0; i < Singleton<UserDataController>.instance.achievementsCompleted.Length; i++) {
 				if (Singleton<UserDataController>.instance.achievementsCompleted [i].id == Singleton<UserDataController>.instance.achievements [id].id && Singleton<UserDataController>.instance.achievementsCompleted [i].percentCompleted < 100) {
 					Social.ReportProgress (Singleton<UserDataController>.instance.achievements [id].id, 100, (bool result) => {});
@@ -639,10 +648,10 @@ public class ResultingScreen : ScreenBase
 	/// </summary>
 	void ColorStyle ()
 	{
-		Color red200 = new Color (200, 0, 0, 255);
-		Color blue = new Color (62, 207, 255, 255);
-		Color white = new Color (255, 255, 255, 255);
-		Color red175 = new Color (255, 175, 175, 255);
+		Color red200 = new Color32 (200, 0, 0, 255);
+		Color blue = new Color32 (62, 207, 255, 255);
+		Color white = new Color32 (255, 255, 255, 255);
+		Color red175 = new Color32 (255, 175, 175, 255);
 		if (winnerCondition == E_WinnerCondition.USERWON) {
 			labelResult.color = white;
 			labelRounds.color = white;
