@@ -91,6 +91,7 @@ public class RewardModalScreen : ScreenBase {
 		cardToShow = Singleton<UserDataController>.instance.cardsDDBB.GetCardDDBBStructure(cardToReward);
 		currentCardId = cardToShow.Id;
 		card.GetComponent<BigCardView>().changeCardData(cardToShow);
+		card.transform.DOKill();
 
 		// Get the default text for the reward.
 		typeReward = "game";
@@ -198,7 +199,7 @@ public class RewardModalScreen : ScreenBase {
 		})
 			.OnComplete (delegate() {
 				// The yoyo float starts from the position reached by the 0.3 s move, offsetting by
-				// 10 units over 1.5 s. These loops are never killed in this class.
+				// 10 units over 1.5 s. show() kills these loops before the next showing.
 				card.transform.DOLocalMoveX (card.transform.localPosition.x + 10f, timeAnim * 5f).SetLoops (-1, LoopType.Yoyo);
 				card.transform.DOLocalMoveY (card.transform.localPosition.y + 10f, timeAnim * 5f).SetLoops (-1, LoopType.Yoyo);
 				// The continue button becomes usable only after the reveal finishes. pressed is
@@ -239,11 +240,13 @@ public class RewardModalScreen : ScreenBase {
 			DisableControls();
 			buttonContinue.GetComponent<Button>().interactable = false;
 			// A zero-duration fade hides the button immediately.
+			buttonContinue.GetComponent<CanvasGroup>().DOKill();
 			buttonContinue.GetComponent<CanvasGroup>().DOFade(0F, 0f);
 		}
 	}
 
 	private void animatePointerHand() {
+		PointerHand.transform.DOKill();
 		PointerHand.transform.DOScale(Vector3.one, 0.3f).SetDelay(3).SetEase(Ease.InBack).OnComplete (() => {
 			PointerHand.transform.DOScale(new Vector3(0.7f, 0.7f, 0.7f), 0.7f).SetLoops(-1, LoopType.Yoyo).SetEase(Ease.InBack);
 		});
@@ -253,6 +256,8 @@ public class RewardModalScreen : ScreenBase {
 
 		Debug.Log("Activate FX rewarding");
 
+		textLightTitle.GetComponent<CanvasGroup>().DOKill();
+		lensFlareTitle.GetComponent<CanvasGroup>().DOKill();
 		textLightTitle.GetComponent<CanvasGroup>().DOFade(0.7F, 1F).SetLoops(-1, LoopType.Yoyo);
 		lensFlareTitle.GetComponent<CanvasGroup>().DOFade(0.5F, 1.4F).SetLoops(-1, LoopType.Yoyo).SetDelay(0.4F);
 	}
@@ -263,6 +268,8 @@ public class RewardModalScreen : ScreenBase {
 		float circle2Time = 2f;
 		float circle3Time = 0.7f;
 
+		circle1.GetComponent<RectTransform>().DOKill();
+		circle2.GetComponent<RectTransform>().DOKill();
 		circle1.GetComponent<RectTransform>().DORotate(rotationAmmount, circle1Time).SetLoops(-1, LoopType.Yoyo);
 		circle2.GetComponent<RectTransform>().DORotate(rotationAmmount, circle2Time).SetLoops(-1, LoopType.Yoyo);
 	}
