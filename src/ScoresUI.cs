@@ -21,6 +21,9 @@ public class ScoresUI
     private List<ScoreClient> _scores = new List<ScoreClient>();
     private int _currentBout = -1;
 
+    private Sprite[] _roundDefaultSprites;
+    private Color[] _roundDefaultColors;
+
     class ScoreClient
     {
         public int scorePlayer;
@@ -170,6 +173,23 @@ public class ScoresUI
 
         int wonLocalBouts = GetLocalWonBouts();
         int wonRivalBouts = GetRivalWonBouts();
+
+        Image[] roundIcons = { round1Player, round2Player, round1Rival, round2Rival };
+        if (_roundDefaultSprites == null)
+        {
+            _roundDefaultSprites = new Sprite[roundIcons.Length];
+            _roundDefaultColors = new Color[roundIcons.Length];
+            for (int i = 0; i < roundIcons.Length; i++)
+            {
+                _roundDefaultSprites[i] = roundIcons[i].sprite;
+                _roundDefaultColors[i] = roundIcons[i].color;
+            }
+        }
+        for (int i = 0; i < roundIcons.Length; i++)
+        {
+            roundIcons[i].sprite = _roundDefaultSprites[i];
+            roundIcons[i].color = _roundDefaultColors[i];
+        }
 
         if (wonLocalBouts == 1)
         {
