@@ -418,6 +418,8 @@ public class SelectDeckScreen : ScreenBase
 		// popup stays up for the player.
 		if(numIntents >= maxIntents)
 		{
+			numIntents = 0;
+			gameSelected = false;
 			if(internetErrorPopupScr.isOpen)
 			{
 				internetErrorPopupScr.EnableControls();
