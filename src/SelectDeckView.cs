@@ -143,8 +143,9 @@ public class SelectDeckView : MonoBehaviour, IPointerUpHandler, IPointerDownHand
     }
 
     private void SetSlotsImages(DeckDataServer deck) {
-        // countCardSlots is never reset, so calling Configure again on the same view adds this
-        // deck's counts on top of the previous ones.
+        // countCardSlots is cleared first, so calling Configure again on the same view counts
+        // only this deck's cards.
+        Array.Clear(countCardSlots, 0, countCardSlots.Length);
         for (int i = 0; i < deck.Cards.Count; i++) {
             // Costs at or above the last slot index are all counted in the last slot, so with
             // seven counters a cost of 9 falls into index 6.
