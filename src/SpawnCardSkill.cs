@@ -354,8 +354,8 @@ public class SpawnCardSkill : BaseSkill
 
     /// <summary>
     /// Places one card, then hands off to CheckMoreSpawns. In live play that call comes from the
-    /// SpawnCardAt completion, so the cards go down one after another. This path never applies the
-    /// _health or _attributes overrides.
+    /// SpawnCardAt completion, so the cards go down one after another. In live play this path applies
+    /// the _health and _attributes overrides when _health is not -1.
     /// </summary>
     private void ApplyOneEffectOnly()
     {
@@ -403,7 +403,9 @@ public class SpawnCardSkill : BaseSkill
                         }
                         else
                         {
-                            cardInstance = LogicController.CreateNewCard(UserDataController.instance.cardsDDBB.GetRandomCard(_drawData.instigatorId, _cardInProcess.GetCardFaction(), _ofType), _targetPos, _targetWho, _drawData.to);
+                            cardInstance = _health != -1
+                                ? LogicController.CreateNewCard(UserDataController.instance.cardsDDBB.GetRandomCard(_drawData.instigatorId, _cardInProcess.GetCardFaction(), _ofType), _targetPos, _health, _attributes, _targetWho, _drawData.to)
+                                : LogicController.CreateNewCard(UserDataController.instance.cardsDDBB.GetRandomCard(_drawData.instigatorId, _cardInProcess.GetCardFaction(), _ofType), _targetPos, _targetWho, _drawData.to);
                         }
                     }
                     else
@@ -414,7 +416,9 @@ public class SpawnCardSkill : BaseSkill
                         }
                         else
                         {
-                            cardInstance = LogicController.CreateNewCard(UserDataController.instance.cardsDDBB.GetRandomUnitCard(_drawData.instigatorId, _cardInProcess.GetCardFaction(), _ofType), _targetPos, _targetWho, _drawData.to);
+                            cardInstance = _health != -1
+                                ? LogicController.CreateNewCard(UserDataController.instance.cardsDDBB.GetRandomUnitCard(_drawData.instigatorId, _cardInProcess.GetCardFaction(), _ofType), _targetPos, _health, _attributes, _targetWho, _drawData.to)
+                                : LogicController.CreateNewCard(UserDataController.instance.cardsDDBB.GetRandomUnitCard(_drawData.instigatorId, _cardInProcess.GetCardFaction(), _ofType), _targetPos, _targetWho, _drawData.to);
                         }
                     }
                 }
@@ -426,7 +430,9 @@ public class SpawnCardSkill : BaseSkill
                     }
                     else
                     {
-                        cardInstance = LogicController.CreateNewCard(UserDataController.instance.cardsDDBB.GetCard(_drawData.id), _targetPos, _targetWho, _drawData.to);
+                        cardInstance = _health != -1
+                            ? LogicController.CreateNewCard(UserDataController.instance.cardsDDBB.GetCard(_drawData.id), _targetPos, _health, _attributes, _targetWho, _drawData.to)
+                            : LogicController.CreateNewCard(UserDataController.instance.cardsDDBB.GetCard(_drawData.id), _targetPos, _targetWho, _drawData.to);
                     }
                 }
             }
@@ -446,7 +452,9 @@ public class SpawnCardSkill : BaseSkill
                 {
                     CardData cCard = BoardController.instance.GetCardFromCementery(_cardInProcess.who, _drawData.id, _ofType);
                     var nid = UserDataController.instance.cardsDDBB.GetCard(cCard.id);
-                    cardInstance = LogicController.CreateNewCard(nid, _targetPos, _cardInProcess.who, _drawData.to);
+                    cardInstance = _health != -1
+                        ? LogicController.CreateNewCard(nid, _targetPos, _health, _attributes, _cardInProcess.who, _drawData.to)
+                        : LogicController.CreateNewCard(nid, _targetPos, _cardInProcess.who, _drawData.to);
                 }
             }
             else if (_drawData.from == E_CardContainer.DECK)
@@ -466,7 +474,9 @@ public class SpawnCardSkill : BaseSkill
                             }
                             else
                             {
-                                cardInstance = LogicController.CreateNewCard(BoardController.instance.GetDeck(_cardInProcess.who).GetNextCard(), _targetPos, _targetWho, _drawData.to);
+                                cardInstance = _health != -1
+                                    ? LogicController.CreateNewCard(BoardController.instance.GetDeck(_cardInProcess.who).GetNextCard(), _targetPos, _health, _attributes, _targetWho, _drawData.to)
+                                    : LogicController.CreateNewCard(BoardController.instance.GetDeck(_cardInProcess.who).GetNextCard(), _targetPos, _targetWho, _drawData.to);
                             }
                         }
                         else
@@ -477,7 +487,9 @@ public class SpawnCardSkill : BaseSkill
                             }
                             else
                             {
-                                cardInstance = LogicController.CreateNewCard(BoardController.instance.GetDeck(_cardInProcess.who).GetNextUnitCard(_ofType), _targetPos, _targetWho, _drawData.to);
+                                cardInstance = _health != -1
+                                    ? LogicController.CreateNewCard(BoardController.instance.GetDeck(_cardInProcess.who).GetNextUnitCard(_ofType), _targetPos, _health, _attributes, _targetWho, _drawData.to)
+                                    : LogicController.CreateNewCard(BoardController.instance.GetDeck(_cardInProcess.who).GetNextUnitCard(_ofType), _targetPos, _targetWho, _drawData.to);
                             }
                         }
                     }
@@ -489,7 +501,9 @@ public class SpawnCardSkill : BaseSkill
                         }
                         else
                         {
-                            cardInstance = LogicController.CreateNewCard(BoardController.instance.GetDeck(_cardInProcess.who).GetNextUnitCard(_ofType), _targetPos, _targetWho, _drawData.to);
+                            cardInstance = _health != -1
+                                ? LogicController.CreateNewCard(BoardController.instance.GetDeck(_cardInProcess.who).GetNextUnitCard(_ofType), _targetPos, _health, _attributes, _targetWho, _drawData.to)
+                                : LogicController.CreateNewCard(BoardController.instance.GetDeck(_cardInProcess.who).GetNextUnitCard(_ofType), _targetPos, _targetWho, _drawData.to);
                         }
                     }
                 }
@@ -503,7 +517,9 @@ public class SpawnCardSkill : BaseSkill
                     }
                     else
                     {
-                        cardInstance = LogicController.CreateNewCard(BoardController.instance.GetDeck(_cardInProcess.who).GetAndDeleteCard(_drawData.id), _targetPos, _targetWho, _drawData.to);
+                        cardInstance = _health != -1
+                            ? LogicController.CreateNewCard(BoardController.instance.GetDeck(_cardInProcess.who).GetAndDeleteCard(_drawData.id), _targetPos, _health, _attributes, _targetWho, _drawData.to)
+                            : LogicController.CreateNewCard(BoardController.instance.GetDeck(_cardInProcess.who).GetAndDeleteCard(_drawData.id), _targetPos, _targetWho, _drawData.to);
                     }
                 }
             }
