@@ -13,6 +13,7 @@ public class TimerClass {
 	
 	public bool cannotBePaused {get; private set;}
 	public bool isActive = false;
+	private bool isPaused = false;
 	public object context {get; set;}
 
 	public Action<TimerClass> cachedDelegateAction = null;
@@ -41,14 +42,17 @@ public class TimerClass {
 	}	
 	
 	public void PauseTimer(bool thePause) {
-		if(isActive == !thePause) {
-			isActive = thePause;
-		} else {
-			isActive = !thePause;
+		if (cannotBePaused) return;
+		if (thePause) {
+			if (isActive) { isActive = false; isPaused = true; }
+		} else if (isPaused) {
+			isActive = true;
+			isPaused = false;
 		}
 	}
 	
 	public void StartTimer (float waitValue, bool _isActive, bool _cannotbePaused, UInt32 timerid) {
+		isPaused = false;
 		waitingTime = waitValue;
 		// Waits are measured against Time.time, so changing the timescale stretches or shrinks
 		// them.
@@ -59,6 +63,7 @@ public class TimerClass {
 	}
 
 	public void StartTimer (float waitValue, bool _isActive, UInt32 timerid) {
+		isPaused = false;
 		waitingTime = waitValue;
 		timer = Time.time;
 		isActive = _isActive;
@@ -67,6 +72,7 @@ public class TimerClass {
 	}
 
 	public void StartTimer (float waitValue, bool _isActive) {
+		isPaused = false;
 		waitingTime = waitValue;
 		timer = Time.time;
 		isActive = _isActive;
@@ -75,6 +81,7 @@ public class TimerClass {
 	}
 	
 	public void StopTimer() {
+		isPaused = false;
 		waitingTime = 999990;
 		timer = Time.time;
 		idTimer = 0;
