@@ -69,7 +69,7 @@ public class TimerController {
 		int count = timerList.Count;
 		for(int i = 0; i < count; i++) {
 			TimerClass elem = timerList[i];
-			if (elem.GetTimerIsActive() && elem.GetTimerID() == timerid) {
+			if (elem.GetTimerID() == timerid) {
 				elem.StopTimer();
 				return true;
 			}
