@@ -137,11 +137,15 @@ public class TransformFromRandomTargetCardSkill : BaseSkill
         var card = _cardsTargets[BoardController.instance.GetRandomNum(0, _cardsTargets.Count)];
         _tmpCard = card;
 
-        // Simulation and fast mode skip effects and only update the virtual board, so the live
-        // board is left untouched there.
-        if (_isSimulation || AppLauncher.instance.FastModeGameplay)
+        // Simulation skips effects and only updates the virtual board, so the live board is left
+        // untouched there; fast mode skips effects but still transforms the live card.
+        if (_isSimulation)
         {
             ApplySkillEffectAI();
+        }
+        else if (AppLauncher.instance.FastModeGameplay)
+        {
+            ApplyEffectAfterFX();
         }
         else
         {
@@ -179,12 +183,12 @@ public class TransformFromRandomTargetCardSkill : BaseSkill
 
         if (newCardData != null)
         {
-            // The simulated card is looked up by the live target's row and unique id; if it is
+            // The simulated card is looked up by the card in process's row and unique id; if it is
             // missing the step does nothing but still clears the targets.
-            var simCard = _simulationBoard.rows[_tmpCard.GetRow()].GetCard(_tmpCard.uniqueId);
+            var simCard = _simulationBoard.rows[_cardInProcess.GetRow()].GetCard(_cardInProcess.uniqueId);
             if (simCard != null)
             {
-                simCard.UpdateSimulationCardTransformFromWithNewData(_tmpCard.GetPositionID(), _tmpCard.GetSkillHeuristic(), _tmpCard.who, _tmpCard.GetRow(), _tmpCard.GetHP(), _tmpCard.GetActiveAttributes(), newCardData);
+                simCard.UpdateSimulationCardTransformFromWithNewData(_cardInProcess.GetPositionID(), _tmpCard.GetSkillHeuristic(), _cardInProcess.who, _cardInProcess.GetRow(), _tmpCard.GetHP(), _tmpCard.GetActiveAttributes(), newCardData);
             }
         }
 
