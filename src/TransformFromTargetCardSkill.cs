@@ -161,7 +161,7 @@ public class TransformFromTargetCardSkill : BaseSkill, ITargeteable
 
             // A preset target that is the card in process itself ends the skill without effect and
             // reports "no target".
-            if (card.uniqueId == cardInprocess.uniqueId)
+            if (card == null || card.uniqueId == cardInprocess.uniqueId)
             {
                 if (onCompleteSkillActions != null) onCompleteSkillActions(_skillTriggerType);
                 onCompleteSkillActions = null;
@@ -174,9 +174,13 @@ public class TransformFromTargetCardSkill : BaseSkill, ITargeteable
 
             _tmpCard = card;
 
-            if (_isSimulation || AppLauncher.instance.FastModeGameplay)
+            if (_isSimulation)
             {
                 ApplySkillEffectAI();
+            }
+            else if (AppLauncher.instance.FastModeGameplay)
+            {
+                ApplyEffectAfterFX();
             }
             else
             {
@@ -195,6 +199,10 @@ public class TransformFromTargetCardSkill : BaseSkill, ITargeteable
                 {
                     var card = _cardsTargets[BoardController.instance.GetRandomNum(0, _cardsTargets.Count)];
                     _tmpCard = card;
+                    for (int i = 0; i < _cardsTargets.Count; i++)
+                    {
+                        _cardsTargets[i].HideAsPossibleTarget();
+                    }
 
                     PlaySkillFX(_skillFXPrefabName);
                 }
@@ -243,15 +251,17 @@ public class TransformFromTargetCardSkill : BaseSkill, ITargeteable
 
         if (newCardData != null)
         {
-            var simCard = _simulationBoard.rows[_tmpCard.GetRow()].GetCard(_tmpCard.uniqueId);
+            var simCard = _simulationBoard.rows[_cardInProcess.GetRow()].GetCard(_cardInProcess.uniqueId);
             if (simCard != null)
             {
-                simCard.UpdateSimulationCardTransformFromWithNewData(_tmpCard.GetPositionID(), _tmpCard.GetSkillHeuristic(), _tmpCard.who, _tmpCard.GetRow(), _tmpCard.GetHP(), _tmpCard.GetActiveAttributes(), newCardData);
+                simCard.UpdateSimulationCardTransformFromWithNewData(_cardInProcess.GetPositionID(), _tmpCard.GetSkillHeuristic(), _cardInProcess.who, _cardInProcess.GetRow(), _tmpCard.GetHP(), _tmpCard.GetActiveAttributes(), newCardData);
             }
         }
 
 
         _cardsTargets.Clear();
+        if (onCompleteSkillActions != null) onCompleteSkillActions(_skillTriggerType);
+        onCompleteSkillActions = null;
 
     }
 
