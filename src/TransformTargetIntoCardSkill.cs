@@ -174,6 +174,10 @@ public class TransformTargetIntoCardSkill : BaseSkill, ITargeteable
                 {
                     var card = _cardsTargets[BoardController.instance.GetRandomNum(0, _cardsTargets.Count)];
                     _tmpCard = card;
+                    for (int i = 0; i < _cardsTargets.Count; i++)
+                    {
+                        _cardsTargets[i].HideAsPossibleTarget();
+                    }
 
                     PlaySkillFX(_skillFXPrefabName);
                 }
