@@ -63,6 +63,8 @@ public class TurnsAndBoutUI : ScreenBase
     // Cleanup event handlers on destroy
     public override void Destroy()
     {
+        modalBout.transform.DOKill();
+        lensFlareBout.GetComponent<CanvasGroup>().DOKill();
         base.Destroy();
         // Pending callbacks are dropped so a tween that finishes later cannot call into a
         // destroyed screen.
@@ -435,6 +437,7 @@ public class TurnsAndBoutUI : ScreenBase
         if (clientPoints > rivalPoints)
         {
             setPlayersRoundStyle(userWonStyle);
+            iconWinRound.SetActive(true);
             iconLostRound.SetActive(false);
             backgroundBlue.SetActive(true);
             backgroundRed.SetActive(false);
@@ -444,6 +447,7 @@ public class TurnsAndBoutUI : ScreenBase
         {
             setPlayersRoundStyle(userLostStyle);
             iconWinRound.SetActive(false);
+            iconLostRound.SetActive(true);
             backgroundBlue.SetActive(false);
             backgroundRed.SetActive(true);
         }
@@ -567,8 +571,8 @@ public class TurnsAndBoutUI : ScreenBase
             SoundsGamePool.instance.PlaySound(loseBout);
         }
 
-        // Loops with no end and is never killed in this class, so the modal keeps bobbing by 80
-        // units after the round.
+        // Loops with no end; the previous round's loop is killed first so only one runs at a time.
+        modalBout.transform.DOKill();
         modalBout.transform.DOLocalMoveY(downMargin, timeAnim * 10f).SetLoops(-1, LoopType.Yoyo);
         backgroundBout.GetComponent<CanvasGroup>().DOFade(1f, timeAnim).SetDelay(delayShowContent).OnComplete(() =>
         {
@@ -581,7 +585,8 @@ public class TurnsAndBoutUI : ScreenBase
                     SoundsGamePool.instance.PlaySound(newBout);
                     newBoutContentObj.GetComponent<CanvasGroup>().DOFade(1f, timeAnim).SetEase(easeType);
                     newBoutContentObj.GetComponent<RectTransform>().DOLocalMoveX(0f, timeAnim).SetEase(Ease.OutElastic);
-                    // Another endless loop that nothing in this class stops.
+                    // Another endless loop; the previous one is killed before it starts.
+                    lensFlareBout.GetComponent<CanvasGroup>().DOKill();
                     lensFlareBout.GetComponent<CanvasGroup>().DOFade(0.7f, timeAnim).SetLoops(-1, LoopType.Yoyo);
 
                     // The round content shrinks away 1.7 s after it arrives. The fight panel
