@@ -16,9 +16,9 @@ public class Tutorial0 : MonoBehaviour {
     public ClientGame clientGame;
 
     /// <summary>
-    /// FillTutorialSteps maps keys 0 to 9 to the names "T0Step0" to "T0Step9".
+    /// FillTutorialSteps maps keys 0 to 6 to the names "T0Step0" to "T0Step6".
     /// </summary>
-    int numberOfStepsTutorial0 = 10;
+    int numberOfStepsTutorial0 = 7;
     public Dictionary<int, string> Tutorial0Steps = new Dictionary<int, string>();
 
     public void Start()
@@ -60,7 +60,7 @@ public class Tutorial0 : MonoBehaviour {
     public void FillTutorialSteps()
     {
         // Runs once, from Start. Calling it again would throw ArgumentException because the keys 0
-        // to 9 are already in the dictionary.
+        // to 6 are already in the dictionary.
         for (int a = 0; a < numberOfStepsTutorial0; a++)
         {
             Tutorial0Steps.Add(a, "T0Step"+a);
