@@ -15,10 +15,10 @@ public class Tutorial4 : MonoBehaviour
     public ClientGame clientGame;
 
     /// <summary>
-    /// This must match the number of T4StepN methods that FillTutorialSteps can map. It is 13, so
-    /// keys 0 to 12 become "T4Step0" to "T4Step12".
+    /// This must match the number of T4StepN methods that FillTutorialSteps can map. It is 12, so
+    /// keys 0 to 11 become "T4Step0" to "T4Step11".
     /// </summary>
-    private int numberOfStepsTutorial4 = 13;
+    private int numberOfStepsTutorial4 = 12;
     public Dictionary<int, string> Tutorial4Steps = new Dictionary<int, string>();
 
     private TutorialStep step = new TutorialStep();
