@@ -898,9 +898,10 @@ public class TutorialController : Singleton<TutorialController>
         RivalHeroHelperCTA = GetTutorialGenericMsg("HERORIVAL_HELPER_CTA");
         if (_isRivalHeroHelperActive)
         {
-            // This turns off the rival field helper, not the rival hero helper, so the activation
-            // can repeat while _isRivalHeroHelperActive stays true.
+            // Turns off both the rival field helper and the rival hero helper, so the activation
+            // happens only once.
             SetRivalFieldHelperActive(false);
+            SetRivalHeroHelperActive(false);
             _isRivalHeroHelperActivated = true;
         }
 
