@@ -137,6 +137,9 @@ public class ZoomCardFromDeck: MonoBehaviour{
 		hideAllRarityFX ();
 
         zoomCardRowIsOn = false;
+        if (ShowTween != null) {
+            ShowTween.Kill();
+        }
         HideTween = GetComponent<CanvasGroup>().DOFade(0, 0.2f);
 		HideTween.Play();
     }
