@@ -426,6 +426,7 @@ public class ZoomCardScreen : ScreenBase {
 					
 			} else {
 				cardBackImage.GetComponent<CanvasGroup> ().DOFade (1, 0.1f);
+				CardObj.GetComponent<CanvasGroup> ().DOFade (1, 0.1f);
 				updateButtonsState ();
 
 				Debug.Log ("Error Creating card; -- " + response);
@@ -460,7 +461,7 @@ public class ZoomCardScreen : ScreenBase {
 			}	
 		}
 
-		AlertData data = new AlertData(ScriptLocalization.Get ("DeckCollection/BreakCardAlertTitle"), "HEADER SECOND", ScriptLocalization.Get ("DeckCollection/BreakCardAlertMessage"), ScriptLocalization.Get ("DeckCollection/CancelarBtn"), ScriptLocalization.Get ("DeckCollection/AceptarBtn"));
+		AlertData data = new AlertData(ScriptLocalization.Get ("DeckCollection/BreakCardAlertTitle"), "HEADER SECOND", cardOnDeck ? description : ScriptLocalization.Get ("DeckCollection/BreakCardAlertMessage"), ScriptLocalization.Get ("DeckCollection/CancelarBtn"), ScriptLocalization.Get ("DeckCollection/AceptarBtn"));
 
         hideAllRarityFX();
 
