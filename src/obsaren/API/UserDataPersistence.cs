@@ -90,9 +90,10 @@ namespace obsaren.API
         [SerializeField]
         private string LastReferedNickname = string.Empty;
         /// <summary>
-        /// Not marked SerializeField, so JsonUtility neither reads nor writes this list; it stays
-        /// empty unless filled in code.
+        /// Marked SerializeField, so JsonUtility reads and writes this list from the backend
+        /// response.
         /// </summary>
+        [SerializeField]
         private List<GamesFactionData> GamesFaction = new List<GamesFactionData>();
         [SerializeField]
         private List<CollectionDataServer> Collection = new List<CollectionDataServer>();
