@@ -147,9 +147,9 @@ namespace obsaren.game
         }
 
         /// <summary>
-        /// Setting _timeOut first makes Update ignore input from now on. Only an active drag is
-        /// rolled back: the placeholder slot is removed and the card returns to its start position.
-        /// A card that is only selected is just unhighlighted.
+        /// Setting _timeOut first makes Update ignore input from now on. A drag, active or just
+        /// dropped, is rolled back: the placeholder slot is removed and the card returns to its start
+        /// position. A card that is only selected is unhighlighted and loses its selection.
         /// </summary>
         public override void OnTimerEnd()
         {
@@ -161,7 +161,7 @@ namespace obsaren.game
                 {
                     selectedCard.HideCardSelected();
                     selectedCard.DisableColliderForDrag();
-                    if (_interactionState == E_InteractionState.DRAGGING_CARD)
+                    if (_interactionState == E_InteractionState.DRAGGING_CARD || _interactionState == E_InteractionState.DRAG_END_CARD)
                     {
                         _interactionState = E_InteractionState.NONE;
                         
@@ -179,6 +179,10 @@ namespace obsaren.game
 
                         GameFXController.Instance.HideFXPredictor("PredictorFX");;
                         predicted = false;
+                    }
+                    else if (_interactionState == E_InteractionState.SELECTED_CARD)
+                    {
+                        _interactionState = E_InteractionState.NONE;
                     }
                     
                 }//select card != null
