@@ -428,17 +428,19 @@ namespace obsaren.game
                         }
                         else if (card.GetCardType() == E_CardType.HERO)
                         {
-                            // A hero played here skips ProcessDragEndMovements. No card-played
-                            // message is sent from this branch, and cardPlayed and
-                            // _foundSkillwithTarget are left unchanged.
+                            // A hero played here goes through ProcessDragEndMovements, which caches
+                            // cardPlayed and sends the play to the rival at position 0.
                             move = CreateInstructionForPlayingHeroOrSpellCard(card);
 
                             positionIdCurrentCard = 0;
                             _heroUsed = true;
 
-                            LocalMovementToPlayHeroCard(move, () =>
+                            ProcessDragEndMovements(() =>
                             {
-                                client.InstructionToProcess(move, isLocal);
+                                LocalMovementToPlayHeroCard(move, () =>
+                                {
+                                    client.InstructionToProcess(move, isLocal);
+                                });
                             });
                         }
                         else if (LogicController.CheckFreeSpaceInRow(card.GetRowPlacement()) == true)
