@@ -237,10 +237,10 @@ namespace obsaren.game
 						row = E_Row.RIVAL_FIELD;
 					}
 
-					// This stores the chosen target, but the list sent with the move holds the
-					// played card's own position.
+					// This stores the chosen target, and the list sent with the move holds the
+					// target's position.
 					currentObjCard = Singleton<TutorialController>.instance.GetTargetOrTopCardInRow(row, step.cardToTargetID, step.targetAvoidSpawn);
-					listTargetCard.Add(currentCard.GetPositionID());
+					listTargetCard.Add(currentObjCard.GetPositionID());
 					CardPlayedWithTargetsInstruction move = new CardPlayedWithTargetsInstruction
 					(
 						IdGenerator.GetNewId(), false, currentCard, step.positionToBePlayed,
