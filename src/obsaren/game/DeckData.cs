@@ -7,6 +7,7 @@ namespace obsaren.game
     /// A list of non-hero cards plus one separate hero slot. The draw methods return clones and
     /// remove the source entry from the list.
     /// </summary>
+    [System.Serializable]
     public class DeckData 
     {
         [SerializeField]
@@ -74,7 +75,7 @@ namespace obsaren.game
         public CardData GetAndDeleteCardAt(int index)
         {
             CardData card = null;
-            if(index > -1 && index < _cards.Count-1)
+            if(index > -1 && index < _cards.Count)
             {
                     card = _cards[index].Clone();
                     _cards.RemoveAt(index);                
