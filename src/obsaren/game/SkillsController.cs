@@ -33,14 +33,17 @@ namespace obsaren.game
             // Resetting the flag makes the next ProcessSkills call dequeue a fresh card instead of
             // continuing the cancelled one.
             firstTimeExecutingCardSkills = true;
-            if (onCompleteAllSkills != null)
-            {
-                onCompleteAllSkills(E_SkillTriggerType.NONE);
-            }
+            skillsRunId++;
+            System.Action<E_SkillTriggerType> onComplete = onCompleteAllSkills;
             onCompleteAllSkills = null;
 
             cardSkillsQueue.Clear();
             skillsForCardQueue.Clear();
+            // Called last, so a run that the callback starts keeps its callback and queues.
+            if (onComplete != null)
+            {
+                onComplete(E_SkillTriggerType.NONE);
+            }
         }
 
         public void AddSkills(CardController cardSkill)
@@ -49,6 +52,7 @@ namespace obsaren.game
         }
 
         bool firstTimeExecutingCardSkills = true;
+        int skillsRunId;
         public void ProcessSkills(E_SkillTriggerType triggertype, System.Action<E_SkillTriggerType> oncompleteAllSkills)
         {
             // Both queues empty ends the run; the stored callback is read again by
@@ -61,12 +65,12 @@ namespace obsaren.game
                 firstTimeExecutingCardSkills = true;
                 actualCardToBeProcessed = null;
 
+                onCompleteAllSkills = null;
                 if (oncompleteAllSkills != null)
                 {
                     oncompleteAllSkills(triggertype);
                 }
                 oncompleteAllSkills = null;
-                onCompleteAllSkills = null;
 
                 return;
             }
@@ -106,7 +110,8 @@ namespace obsaren.game
             nextSkillToBeProcessed = skillsForCardQueue.Dequeue();
             // Each skill calls CheckNextSkill when it ends, which drives the next step of this
             // loop.
-            nextSkillToBeProcessed.Execute(actualCardToBeProcessed, CheckNextSkill);
+            int run = skillsRunId;
+            nextSkillToBeProcessed.Execute(actualCardToBeProcessed, (t) => { if (run == skillsRunId) { CheckNextSkill(t); } });
         }
 
 
@@ -117,9 +122,11 @@ namespace obsaren.game
         {
             // Every step waits 0.07 seconds, so a card with three matching skills takes at least
             // 0.21 seconds to resolve.
+            int run = skillsRunId;
             Core.instance.timer.StartTimer(0.07f, this, (cacheAction) =>
             {
-                (cacheAction.context as SkillsController).ProcessNextSkillWithDelay(trigger);
+                if (run == skillsRunId)
+                    (cacheAction.context as SkillsController).ProcessNextSkillWithDelay(trigger);
                 return;
             });
         }
