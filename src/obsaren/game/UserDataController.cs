@@ -422,7 +422,15 @@ namespace obsaren.game
             // here. The session UUID only changes when the response parses with Success == 1.
             BackEndManager.Instance.Login(psuuid, gcuuid, fbUserId, (string response) =>
             {
-                BackEndManager.SessionData sessionData = JsonUtility.FromJson<BackEndManager.SessionData>(response);
+                BackEndManager.SessionData sessionData = null;
+                try
+                {
+                    sessionData = JsonUtility.FromJson<BackEndManager.SessionData>(response);
+                }
+                catch (Exception)
+                {
+                    Debug.LogError("error parsing SESSION json");
+                }
                 if (sessionData != null && sessionData.Success == 1)
                 {
                     userData.SetSessionUUID(sessionData.Session_UUID);
