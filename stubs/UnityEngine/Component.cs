@@ -66,6 +66,7 @@ namespace UnityEngine
 
         public void StopCoroutine(string methodName) { World.StopCoroutines(this, methodName, null); }
         public void StopCoroutine(IEnumerator routine) { World.StopCoroutines(this, null, routine); }
+        public void StopAllCoroutines() { World.StopCoroutines(this, null, null); }
 
         // Calls the method of that name after time seconds of game time.
         public void Invoke(string methodName, float time) { World.AddInvoke(this, methodName, time); }

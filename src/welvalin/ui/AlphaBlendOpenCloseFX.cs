@@ -32,6 +32,7 @@ namespace welvalin.ui
         private float _initialFadeInTime = 1f;
         private float _initialfadeOutTime = 1f;
         private float _initialdelayTime;
+        private UInt32 _delayTimerId;
 
 
         private float _timeStartedLerping;
@@ -62,6 +63,8 @@ namespace welvalin.ui
 
         public void DoOpenEffect(Action onOpenFXFinished)
         {
+            StopAllCoroutines();
+            welvalin.core.Core.instance.timer.StopTimerWithID(_delayTimerId);
             onAlphaFinished = onOpenFXFinished;
 
             // The object must be active before the fade starts, or the coroutine could not run on
@@ -76,7 +79,7 @@ namespace welvalin.ui
             {
                 // The timer passes this component back as context, so the callback casts it rather
                 // than capturing it.
-                welvalin.core.Core.instance.timer.StartTimer(delayTime, true, this, (cacheAction) => (cacheAction.context as AlphaBlendOpenCloseFX).DoFadeIn() );
+                _delayTimerId = welvalin.core.Core.instance.timer.StartTimerId(delayTime, true, this, (cacheAction) => (cacheAction.context as AlphaBlendOpenCloseFX).DoFadeIn() );
             }
             else
             {
@@ -100,6 +103,8 @@ namespace welvalin.ui
             }
                 
 
+            StopAllCoroutines();
+            welvalin.core.Core.instance.timer.StopTimerWithID(_delayTimerId);
             onAlphaFinished = onCloseFXFinished;
 
             // Closing always starts from fully visible, whatever the current alpha.
@@ -107,7 +112,7 @@ namespace welvalin.ui
 
             if(delayTime != 0)
             {
-                welvalin.core.Core.instance.timer.StartTimer(delayTime, true, this, (cacheAction) => (cacheAction.context as AlphaBlendOpenCloseFX).DoFadeOut());
+                _delayTimerId = welvalin.core.Core.instance.timer.StartTimerId(delayTime, true, this, (cacheAction) => (cacheAction.context as AlphaBlendOpenCloseFX).DoFadeOut());
             }
             else
             {
