@@ -51,6 +51,7 @@ namespace welvalin.ui
         public void DoOpenEffect(Action onOpenFXFinished)
         {
             OnOpenFXFinished = onOpenFXFinished;
+            gameObject.transform.DOKill();
             this.gameObject.SetActive(true);
 
             // Any tween type outside these cases never completes, so the finished callback is
