@@ -293,7 +293,7 @@ namespace welvalin.ui
             if(s != null)
             {
                 s.Select();
-                OnSliderChangeValue(0);
+                OnSliderChangeValue(s.value);
                 return;
             }
 
