@@ -290,7 +290,7 @@ namespace welvalin.ui
             if(s != null)
             {
                 s.Select();
-                OnSliderChangeValue(0);
+                OnSliderChangeValue(s.value);
                 return;
             }
 
