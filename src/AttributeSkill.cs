@@ -37,8 +37,7 @@ public abstract class AttributeSkill: BaseSkill {
 	}
 
 	/// <summary>
-	/// Lists are shared with the source, not copied, so clearing targets on a clone also clears
-	/// them on the original.
+	/// The copy gets its own target list, so clearing targets on a clone leaves the original's.
 	/// </summary>
 	public AttributeSkill(AttributeSkill sk) {
 		this._id = sk._id;
@@ -47,7 +46,7 @@ public abstract class AttributeSkill: BaseSkill {
 		this._skillType = sk._skillType;
 		this._skillTriggerTypeStr = sk._skillTriggerTypeStr;
 		this._skillTriggerType = sk._skillTriggerType;
-		this._cardsTargets = sk._cardsTargets;
+		this._cardsTargets = (sk._cardsTargets == null) ? null : new List<CardController>(sk._cardsTargets);
 		this._simulationBoard = sk._simulationBoard;
 		this._isSimulation = sk._isSimulation;
 		this._cardInProcess = sk._cardInProcess;

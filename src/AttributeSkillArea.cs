@@ -33,7 +33,7 @@ public class AttributeSkillArea: AttributeSkill {
 	}
 
 	/// <summary>
-	/// Shallow copy; _cardsTargets and the row lists stay shared with the source skill.
+	/// Shallow copy; the row lists stay shared with the source skill, _cardsTargets is copied.
 	/// </summary>
 	public AttributeSkillArea(AttributeSkillArea sk) {
 		this._id = sk._id;
@@ -42,7 +42,7 @@ public class AttributeSkillArea: AttributeSkill {
 		this._skillType = sk._skillType;
 		this._skillTriggerTypeStr = sk._skillTriggerTypeStr;
 		this._skillTriggerType = sk._skillTriggerType;
-		this._cardsTargets = sk._cardsTargets;
+		this._cardsTargets = (sk._cardsTargets == null) ? null : new List<CardController>(sk._cardsTargets);
 		this._simulationBoard = sk._simulationBoard;
 		this._isSimulation = sk._isSimulation;
 		this._cardInProcess = sk._cardInProcess;
@@ -250,8 +250,7 @@ public class AttributeSkillArea: AttributeSkill {
 				_cardsTargets [i].AddAttribute (_attribute, true);
 			}
 		}
-		// Cleared because the list may be shared with clones and would otherwise carry targets
-		// into the next run.
+		// Cleared because it would otherwise carry targets into the next run.
 		_cardsTargets.Clear ();
 		if (onCompleteSkillActions != null) {
 			onCompleteSkillActions (_skillTriggerType);

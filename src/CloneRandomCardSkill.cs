@@ -47,8 +47,8 @@ public class CloneRandomCardSkill : BaseSkill
     }
 
     /// <summary>
-    /// Copy constructor shares the list fields with the source, so clearing targets on one instance
-    /// also clears them on the other.
+    /// Copy constructor shares the list fields with the source, except the target list, which it
+    /// copies.
     /// </summary>
     public CloneRandomCardSkill(CloneRandomCardSkill sk)
     {
@@ -58,7 +58,7 @@ public class CloneRandomCardSkill : BaseSkill
         _skillType = sk._skillType;
         _skillTriggerTypeStr = sk._skillTriggerTypeStr;
         _skillTriggerType = sk._skillTriggerType;
-        _cardsTargets = sk._cardsTargets;
+        _cardsTargets = (sk._cardsTargets == null) ? null : new List<CardController>(sk._cardsTargets);
         _simulationBoard = sk._simulationBoard;
         _isSimulation = sk._isSimulation;
         _cardInProcess = sk._cardInProcess;

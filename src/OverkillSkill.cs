@@ -66,7 +66,7 @@ public class OverkillSkill : BaseSkill
         _skillType = sk._skillType;
         _skillTriggerTypeStr = sk._skillTriggerTypeStr;
         _skillTriggerType = sk._skillTriggerType;
-        _cardsTargets = sk._cardsTargets;
+        _cardsTargets = (sk._cardsTargets == null) ? null : new List<CardController>(sk._cardsTargets);
         _simulationBoard = sk._simulationBoard;
         _isSimulation = sk._isSimulation;
         _cardInProcess = sk._cardInProcess;

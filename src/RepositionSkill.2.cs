@@ -60,7 +60,7 @@ public class RepositionSkillArea : RepositionSkill
         _skillTriggerTypeStr = sk._skillTriggerTypeStr;
         _skillTriggerType = sk._skillTriggerType;
 
-        _cardsTargets = sk._cardsTargets;
+        _cardsTargets = (sk._cardsTargets == null) ? null : new List<CardController>(sk._cardsTargets);
 
         _simulationBoard = sk._simulationBoard;
         _isSimulation = sk._isSimulation;
@@ -636,7 +636,7 @@ public class RepositionSkillSingleTarget : RepositionSkill, ITargeteable
         _skillTriggerTypeStr = sk._skillTriggerTypeStr;
         _skillTriggerType = sk._skillTriggerType;
 
-        _cardsTargets = sk._cardsTargets;
+        _cardsTargets = (sk._cardsTargets == null) ? null : new List<CardController>(sk._cardsTargets);
 
         _simulationBoard = sk._simulationBoard;
         _isSimulation = sk._isSimulation;
@@ -993,7 +993,7 @@ public class SpawnCardFromBothDecksSkill : BaseSkill
         _skillTriggerTypeStr = sk._skillTriggerTypeStr;
         _skillTriggerType = sk._skillTriggerType;
 
-        _cardsTargets = sk._cardsTargets;
+        _cardsTargets = (sk._cardsTargets == null) ? null : new List<CardController>(sk._cardsTargets);
 
         _simulationBoard = sk._simulationBoard;
         _isSimulation = sk._isSimulation;

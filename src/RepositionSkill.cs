@@ -47,7 +47,7 @@ public abstract class RepositionSkill : BaseSkill
         this._skillType = sk._skillType;
         this._skillTriggerTypeStr = sk._skillTriggerTypeStr;
         this._skillTriggerType = sk._skillTriggerType;
-        this._cardsTargets = sk._cardsTargets;
+        this._cardsTargets = (sk._cardsTargets == null) ? null : new List<CardController>(sk._cardsTargets);
         this._simulationBoard = sk._simulationBoard;
         this._isSimulation = sk._isSimulation;
         this._cardInProcess = sk._cardInProcess;

@@ -51,10 +51,10 @@ public abstract class Skill
         _skillFXPrefabName = sk._skillFXPrefabName;
         _skillTriggerType = sk._skillTriggerType;
         _skillRequirements = sk._skillRequirements;
-        _cardsTargets = sk._cardsTargets;
+        _cardsTargets = (sk._cardsTargets == null) ? null : new List<CardData>(sk._cardsTargets);
         _simulationBoard = sk._simulationBoard;
         _cardBeingProcessed = sk._cardBeingProcessed;
-        _resultsFromSkill = sk._resultsFromSkill;
+        _resultsFromSkill = (sk._resultsFromSkill == null) ? null : new List<ResultsSkill>(sk._resultsFromSkill);
         _affectedRows = sk._affectedRows;
     }
 
