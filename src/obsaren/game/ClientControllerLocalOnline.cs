@@ -327,9 +327,9 @@ namespace obsaren.game
                     selectedCard.HideCardSelected();
                     selectedCard.DisableColliderForDrag();
 
-                    // Only a card that is being dragged is reset here. A card that is only
-                    // selected keeps its state, apart from losing its highlight and drag collider.
-                    if (_interactionState == E_InteractionState.DRAGGING_CARD)
+                    // A card that is being dragged or dropped is put back; a card that is only
+                    // selected loses its selection too.
+                    if (_interactionState == E_InteractionState.DRAGGING_CARD || _interactionState == E_InteractionState.DRAG_END_CARD)
                     {
                         _interactionState = E_InteractionState.NONE;
 
@@ -348,6 +348,10 @@ namespace obsaren.game
                         }
                         
                         GameFXController.Instance.HideFXPredictor("PredictorFX");
+                    }
+                    else if (_interactionState == E_InteractionState.SELECTED_CARD)
+                    {
+                        _interactionState = E_InteractionState.NONE;
                     }
                 }
             }
