@@ -194,6 +194,8 @@ public class TransformFromRandomTargetCardSkill : BaseSkill
 
 
         _cardsTargets.Clear();
+        if (onCompleteSkillActions != null) onCompleteSkillActions(_skillTriggerType);
+        onCompleteSkillActions = null;
 
     }
 

@@ -119,10 +119,15 @@ public class TransformRandomIntoCardSkill : BaseSkill
         var card = _cardsTargets[BoardController.instance.GetRandomNum(0, _cardsTargets.Count)];
         _tmpCard = card;
 
-        // Simulation and fast mode change only the virtual board, with no effects.
-        if (_isSimulation || AppLauncher.instance.FastModeGameplay)
+        // Simulation changes only the virtual board, with no effects; fast mode changes the live
+        // board with no effects.
+        if (_isSimulation)
         {
             ApplySkillEffectAI();
+        }
+        else if (AppLauncher.instance.FastModeGameplay)
+        {
+            ApplyEffectAfterFX();
         }
         else
         {
@@ -170,6 +175,8 @@ public class TransformRandomIntoCardSkill : BaseSkill
 
 
         _cardsTargets.Clear();
+        if (onCompleteSkillActions != null) onCompleteSkillActions(_skillTriggerType);
+        onCompleteSkillActions = null;
 
     }
 

@@ -143,7 +143,7 @@ public class TransformTargetIntoCardSkill : BaseSkill, ITargeteable
 
 
             // A preset target equal to the card in process ends the skill without effect.
-            if (card.uniqueId == cardInprocess.uniqueId)
+            if (card == null || card.uniqueId == cardInprocess.uniqueId)
             {
                 if (onCompleteSkillActions != null) onCompleteSkillActions(_skillTriggerType);
                 onCompleteSkillActions = null;
@@ -151,10 +151,15 @@ public class TransformTargetIntoCardSkill : BaseSkill, ITargeteable
                 return false;
             }
 
-            if (_isSimulation || AppLauncher.instance.FastModeGameplay)
+            if (_isSimulation)
             {
                 _tmpCard = card;
                 ApplySkillEffectAI();
+            }
+            else if (AppLauncher.instance.FastModeGameplay)
+            {
+                _tmpCard = card;
+                ApplyEffectAfterFX();
             }
             else
             {
@@ -253,6 +258,8 @@ public class TransformTargetIntoCardSkill : BaseSkill, ITargeteable
 
 
         _cardsTargets.Clear();
+        if (onCompleteSkillActions != null) onCompleteSkillActions(_skillTriggerType);
+        onCompleteSkillActions = null;
 
     }
     #endregion
