@@ -173,6 +173,10 @@ public class PowerSkillSingleTarget : PowerSkill, ITargeteable
                     LogGenerator.Log("POWER SKILL SINGLE TARGET and AI lost target, so get a random and execute the skill no matter what");
                     CardController targetCard = _cardsTargets[BoardController.instance.GetRandomNum(0, _cardsTargets.Count)];
                     _cardToModifyPower = targetCard;
+                    for (int i = 0; i < _cardsTargets.Count; i++)
+                    {
+                        _cardsTargets[i].HideAsPossibleTarget();
+                    }
                     PlaySkillFX(_skillFXPrefabName);
                 }
             }

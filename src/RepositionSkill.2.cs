@@ -792,6 +792,7 @@ public class RepositionSkillSingleTarget : RepositionSkill, ITargeteable
             {
                 CardController targeteable = _cardsTargets[BoardController.instance.GetRandomNum(0,_cardsTargets.Count)];
                 _cardToMove = targeteable;
+                DisableTargetCards();
 
                 PlaySkillFX(_skillFXPrefabName);
             }
