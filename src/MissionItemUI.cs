@@ -165,6 +165,7 @@ public class MissionItemUI : MonoBehaviour, IPointerDownHandler
     private void showMissionAlreadyCompleted()
     {
         this.gameObject.transform.localScale = Vector3.one;
+        this.gameObject.GetComponent<CanvasGroup>().alpha = 1f;
         if (progression >= target)
         {
             progressSlider.value = 1f;
@@ -358,6 +359,7 @@ public class MissionItemUI : MonoBehaviour, IPointerDownHandler
     {
         isActive = false;
         this.gameObject.transform.localScale = Vector3.one;
+        this.gameObject.GetComponent<CanvasGroup>().alpha = 1f;
         emptyMissionGO.SetActive(false);
         missionDescriptionTxt.text = I2.Loc.ScriptLocalization.Get("Missions/" + missionDescription + string.Empty);
         // Passing (false, false) forces the locked branch, so the red style and the warning are
