@@ -199,6 +199,27 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void OneBoutEachAndATieWithEqualSummedScoresIsADraw()
+        {
+            using (TestGame game = new TestGame())
+            {
+                StartMatch(game, Quiet, Quiet);
+                Put(game, "MER_Captain", LOCAL);
+                Put(game, "THU_Lancer", RIVAL);
+                EndBout(game);
+                Put(game, "MER_Hound", LOCAL);
+                Put(game, "LEONES_MELENA", RIVAL);
+                EndBout(game);
+                Put(game, "MER_Enforcers", LOCAL);
+                Put(game, "LEONES_MELENA", RIVAL);
+                EndBout(game);
+                // 5 + 2 + 4 = 11 against 3 + 4 + 4 = 11.
+                game.Until(() => ResultsOpen(game));
+                AssertResult(game, "UI/EMPATE");
+            }
+        }
+
+        [Fact]
         public void AnAnchoredCardStaysOnTheFieldForTheNextBout()
         {
             using (TestGame game = new TestGame())

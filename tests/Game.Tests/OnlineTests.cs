@@ -233,6 +233,20 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ALeaderPlayedArrivesOnTheOtherSide()
+        {
+            using (TestGame game = Veteran())
+            using (Rival rival = Meet(game))
+            {
+                // The leader slides in to its place over the first second.
+                game.Host.RunFrames(1f);
+                game.Drag(BoardController.instance.LocalHero);
+                game.Until(() => rival.Get("event", OnlinePhoton.E_ActionCodes.CARD_PLAYED) != null, 10);
+                Assert.Equal((int)E_Row.HERO, (int)Rival.Value(rival.Get("event", OnlinePhoton.E_ActionCodes.CARD_PLAYED), "RowFrom"));
+            }
+        }
+
+        [Fact]
         public void ARivalWhoLeavesMidMatchLosesAndALostConnectionLosesForTheLocalPlayer()
         {
             using (TestGame game = Veteran())

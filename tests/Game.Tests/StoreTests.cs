@@ -45,6 +45,8 @@ namespace Game.Tests
                 Assert.Equal("Win a match against the bot", Text(slots[1], "missionDescriptionTxt"));
                 Assert.Equal("+100", Text(slots[1], "rewardTxt"));
                 Assert.Equal("1", Text(missions, "bubbleNumberTxt"));
+                // Every slot, the refilled one too, ends fully shown.
+                game.Until(() => slots.All(s => s.GetComponent<CanvasGroup>().alpha == 1f), 5);
 
                 // With fewer than 3 missions finished a mission starts a match against the bot.
                 Assert.Equal(0, StartMission(game, slots[1]));
