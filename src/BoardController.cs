@@ -331,20 +331,20 @@ public class BoardController : MonoBehaviour
 		// rival: faction, deck, fields
 		faction = LogicController.GetFactionFromString(cardsData.FactionRival);
 
-		List<string> cardIds1 = new List<string>();
+		List<string> rivalCardIds = new List<string>();
 		foreach (var card in cardsData.CardsRival.Deck.Cards)
 		{
 			for (var i = 0; i < card.Quantity; i++)
 			{
-				cardIds1.Add(card.NewId);
+				rivalCardIds.Add(card.NewId);
 			}
 		}
 
-		List<CardData> cards1 = UserDataController.instance.cardsDDBB.GetCards(cardIds1);
+		List<CardData> rivalCards = UserDataController.instance.cardsDDBB.GetCards(rivalCardIds);
 		deckR.Init("", -1, faction);
 		CardData heroRival = UserDataController.instance.cardsDDBB.GetCard(cardsData.CardsRival.Leader);
-		cards1.Add(heroRival);
-		deckR.PopulateDeck(cards1);
+		rivalCards.Add(heroRival);
+		deckR.PopulateDeck(rivalCards);
 
 		for (int j = 0; j < cardsData.CardsRival.Fields.Count; j++)
 		{
@@ -474,20 +474,20 @@ public class BoardController : MonoBehaviour
 
 		// rival: faction, deck, fields
 		faction = LogicController.GetFactionFromString(cardsData.FactionRival);
-		List<string> cardIds1 = new List<string>();
+		List<string> rivalCardIds = new List<string>();
 		foreach (var card in cardsData.CardsRival.Deck.Cards)
 		{
 			for (var i = 0; i < card.Quantity; i++)
 			{
-				cardIds1.Add(card.NewId);
+				rivalCardIds.Add(card.NewId);
 			}
 		}
 
-		List<CardData> cards1 = UserDataController.instance.cardsDDBB.GetCards(cardIds1);
+		List<CardData> rivalCards = UserDataController.instance.cardsDDBB.GetCards(rivalCardIds);
 		CardData heroRival = UserDataController.instance.cardsDDBB.GetCard(cardsData.CardsRival.Leader);
-		cards1.Add(heroRival);
+		rivalCards.Add(heroRival);
 		deckR.Init(string.Empty, -1, faction);
-		deckR.PopulateDeck(cards1);
+		deckR.PopulateDeck(rivalCards);
 
 		for (int j = 0; j < cardsData.CardsRival.Fields.Count; j++)
 		{
@@ -1100,7 +1100,7 @@ public class BoardController : MonoBehaviour
 		gameClient.ClientFinishGame(instruction, true);
 	}
 
-	private int bothPlayersReady = -1;
+	private int drawBarrierCount = -1;
 	private Action onCompleteRefreshBoard;
 
 
@@ -1116,11 +1116,11 @@ public class BoardController : MonoBehaviour
 		// and fires completion early or never.
 		onCompleteRefreshBoard = onComplete;
 
-		bothPlayersReady++;
+		drawBarrierCount++;
 
 		// Reached only after the local and rival draw chains have both reported back; the counter
 		// runs 0, 1, 2.
-		if (bothPlayersReady >= 2)
+		if (drawBarrierCount >= 2)
 		{
 			Singleton<AppLauncher>.instance.TimeMultiplierForAnimations = 1f;
 
@@ -1137,7 +1137,7 @@ public class BoardController : MonoBehaviour
 			}
 
 			// Reset to -1 so the next bout's first call lands on 0 and starts a new draw.
-			bothPlayersReady = -1;
+			drawBarrierCount = -1;
 
 			if(onCompleteResetBoard != null)
             {
@@ -1146,7 +1146,7 @@ public class BoardController : MonoBehaviour
 
 			onCompleteResetBoard = null;
 		}
-		else if (bothPlayersReady == 0)
+		else if (drawBarrierCount == 0)
 		{
 			// Draw animations run at double speed (multiplier 0.5) until both hands are filled.
 			// The multiplier goes back to 1 when the barrier completes.

@@ -492,9 +492,9 @@ public class BoardUI : ScreenBase
         // scores. For example, totals of 130 and 95 give a gap of 35, which is reported as
         // "26-50".
         string scoreDif = string.Empty;
-        int pos = GetPlayerTotalScore();
-        int ros = GetRivalTotalScore();
-        int diffScore = Mathf.Abs(pos - ros);
+        int playerTotal = GetPlayerTotalScore();
+        int rivalTotal = GetRivalTotalScore();
+        int diffScore = Mathf.Abs(playerTotal - rivalTotal);
         if (diffScore < 11)
         {
             scoreDif = "0-10";
@@ -621,21 +621,21 @@ public class BoardUI : ScreenBase
             }
             else
             {
-                // atickWin counts tied bouts. One win plus one tie, one loss plus one tie, or two
+                // tiedBouts counts tied bouts. One win plus one tie, one loss plus one tie, or two
                 // ties all end the match after two bouts, with no third bout.
                 int playerWin = 0;
-                int atickWin = 0;
+                int tiedBouts = 0;
                 int playerLose = 0;
                 if (playerOldBoutScore > rivalOldBoutScore) { playerWin++; }
                 if (playerBoutScore > rivalBoutScore) { playerWin++; }
 
-                if (playerOldBoutScore == rivalOldBoutScore) { atickWin++; }
-                if (playerBoutScore == rivalBoutScore) { atickWin++; }
+                if (playerOldBoutScore == rivalOldBoutScore) { tiedBouts++; }
+                if (playerBoutScore == rivalBoutScore) { tiedBouts++; }
 
                 if (playerOldBoutScore < rivalOldBoutScore) { playerLose++; }
                 if (playerBoutScore < rivalBoutScore) { playerLose++; }
 
-                if (playerWin == 1 && atickWin == 1)
+                if (playerWin == 1 && tiedBouts == 1)
                 {
                     // Here _endgameInstruction is only assigned inside FinishGame. FinishGame must
                     // therefore run before OnFinishGameCallback, or the callback would see a stale
@@ -649,7 +649,7 @@ public class BoardUI : ScreenBase
                 }
                 else
                 {
-                    if (playerLose == 1 && atickWin == 1)
+                    if (playerLose == 1 && tiedBouts == 1)
                     {
                         BoardController.instance.DeleteAllCardsForEndGame();
                         SetBoutWinnerForCurrentBout();
@@ -660,7 +660,7 @@ public class BoardUI : ScreenBase
                     }
                     else
                     {
-                        if (atickWin == 2)
+                        if (tiedBouts == 2)
                         {
                             BoardController.instance.DeleteAllCardsForEndGame();
                             SetBoutWinnerForCurrentBout();
@@ -707,8 +707,8 @@ public class BoardUI : ScreenBase
     }
 
     /// <summary>
-    /// Scores each bout by index, 0 to 2, and counts wins (pw, rw) and ties (ptotal). The third
-    /// bout is counted as 0 to 0 unless scoresUI reports a bout other than 1.
+    /// Scores each bout by index, 0 to 2, and counts wins (playerBoutsWon, rivalBoutsWon) and ties
+    /// (tiedBouts). The third bout is counted as 0 to 0 unless scoresUI reports a bout other than 1.
     /// </summary>
     private void SetWinnerOnFinalBout()
     {
@@ -736,40 +736,40 @@ public class BoardUI : ScreenBase
 
 
         // si estamos en el bout 3, tenemos que ver si se ha ganado una mano previamente
-        int pw = 0;
-        int rw = 0;
-        int ptotal = 0;
+        int playerBoutsWon = 0;
+        int rivalBoutsWon = 0;
+        int tiedBouts = 0;
 
-        if (playerOldBoutScore > rivalOldBoutScore) { pw++; }
-        if (playerBoutScore > rivalBoutScore) { pw++; }
-        if (playerNewBoutScore > rivalNewBoutScore) { pw++; }
+        if (playerOldBoutScore > rivalOldBoutScore) { playerBoutsWon++; }
+        if (playerBoutScore > rivalBoutScore) { playerBoutsWon++; }
+        if (playerNewBoutScore > rivalNewBoutScore) { playerBoutsWon++; }
 
-        if (playerOldBoutScore == rivalOldBoutScore) { ptotal++; }
-        if (playerBoutScore == rivalBoutScore) { ptotal++; }
-        if (playerNewBoutScore == rivalNewBoutScore) { ptotal++; }
+        if (playerOldBoutScore == rivalOldBoutScore) { tiedBouts++; }
+        if (playerBoutScore == rivalBoutScore) { tiedBouts++; }
+        if (playerNewBoutScore == rivalNewBoutScore) { tiedBouts++; }
 
-        if (playerOldBoutScore < rivalOldBoutScore) { rw++; }
-        if (playerBoutScore < rivalBoutScore) { rw++; }
-        if (playerNewBoutScore < rivalNewBoutScore) { rw++; }
+        if (playerOldBoutScore < rivalOldBoutScore) { rivalBoutsWon++; }
+        if (playerBoutScore < rivalBoutScore) { rivalBoutsWon++; }
+        if (playerNewBoutScore < rivalNewBoutScore) { rivalBoutsWon++; }
 
         // Equal bout wins with at least one tie, such as win, loss, tie, are settled by the summed
         // scores of all three bouts. For example, a player sum of 40+10+30 = 80 against 20+35+30 =
         // 85 goes to the rival.
-        if (pw == rw && ptotal > 0)//si tenenmos un empate, pasaría a ser tres bouts con ganador y perdedor....
+        if (playerBoutsWon == rivalBoutsWon && tiedBouts > 0)//si tenenmos un empate, pasaría a ser tres bouts con ganador y perdedor....
         {
-            int pwin = playerOldBoutScore + playerBoutScore + playerNewBoutScore;
-            int rwin = rivalOldBoutScore + rivalBoutScore + rivalNewBoutScore;
+            int playerScoreSum = playerOldBoutScore + playerBoutScore + playerNewBoutScore;
+            int rivalScoreSum = rivalOldBoutScore + rivalBoutScore + rivalNewBoutScore;
 
-            if (pwin > rwin)
+            if (playerScoreSum > rivalScoreSum)
             {
                 _endgameInstruction = new EndGameInstruction(true, true, false);
                 scoresUI.SetBoutWinner(1, E_PlayerType.LOCAL);
 
                 ResultingScreen.ResultData resultUser = SetResultData(UserDataController.instance.playerCardsFaction, UserDataController.instance.playerName,
-                    playerOldBoutScore, playerBoutScore, playerNewBoutScore, pw);
+                    playerOldBoutScore, playerBoutScore, playerNewBoutScore, playerBoutsWon);
 
                 ResultingScreen.ResultData resultRival = SetResultData(UserDataController.instance.rivalCardsFaction, UserDataController.instance.rivalName,
-                        rivalOldBoutScore, rivalBoutScore, rivalNewBoutScore, rw);
+                        rivalOldBoutScore, rivalBoutScore, rivalNewBoutScore, rivalBoutsWon);
 
                 InitNewBoutScores();
                 ResetVisualScoresForNewBout();
@@ -784,16 +784,16 @@ public class BoardUI : ScreenBase
                     _resultsScreen.OpenScreen();
                 });
             }
-            else if (pwin == rwin)
+            else if (playerScoreSum == rivalScoreSum)
             {
                 _endgameInstruction = new EndGameInstruction(true, true, false);
                 scoresUI.SetBoutTie();
 
                 ResultingScreen.ResultData resultUser = SetResultData(UserDataController.instance.playerCardsFaction, UserDataController.instance.playerName,
-                    playerOldBoutScore, playerBoutScore, playerNewBoutScore, pw);
+                    playerOldBoutScore, playerBoutScore, playerNewBoutScore, playerBoutsWon);
 
                 ResultingScreen.ResultData resultRival = SetResultData(UserDataController.instance.rivalCardsFaction, UserDataController.instance.rivalName,
-                        rivalOldBoutScore, rivalBoutScore, rivalNewBoutScore, rw);
+                        rivalOldBoutScore, rivalBoutScore, rivalNewBoutScore, rivalBoutsWon);
 
                 InitNewBoutScores();
                 ResetVisualScoresForNewBout();
@@ -812,10 +812,10 @@ public class BoardUI : ScreenBase
                 scoresUI.SetBoutWinner(1, E_PlayerType.RIVAL);
 
                 ResultingScreen.ResultData resultUser = SetResultData(UserDataController.instance.playerCardsFaction, UserDataController.instance.playerName,
-                    playerOldBoutScore, playerBoutScore, playerNewBoutScore, pw);
+                    playerOldBoutScore, playerBoutScore, playerNewBoutScore, playerBoutsWon);
 
                 ResultingScreen.ResultData resultRival = SetResultData(UserDataController.instance.rivalCardsFaction, UserDataController.instance.rivalName,
-                        rivalOldBoutScore, rivalBoutScore, rivalNewBoutScore, rw);
+                        rivalOldBoutScore, rivalBoutScore, rivalNewBoutScore, rivalBoutsWon);
 
                 InitNewBoutScores();
                 ResetVisualScoresForNewBout();
@@ -832,18 +832,19 @@ public class BoardUI : ScreenBase
         }
         else//tenemos un ganador. o ha pasado uno o dos de las tres manos.
         {
-            // In every outcome, the round counts passed to the result screen are pw for the player
-            // and rw for the rival, except in the tie branch, which passes ptotal to both.
-            if (pw > rw)
+            // In every outcome, the round counts passed to the result screen are playerBoutsWon for the
+            // player and rivalBoutsWon for the rival, except in the tie branch, which passes tiedBouts
+            // to both.
+            if (playerBoutsWon > rivalBoutsWon)
             {
                 _endgameInstruction = new EndGameInstruction(true, true, false);
                 scoresUI.SetBoutWinner(1, E_PlayerType.LOCAL);
 
                 ResultingScreen.ResultData resultUser = SetResultData(UserDataController.instance.playerCardsFaction, UserDataController.instance.playerName,
-                     playerOldBoutScore, playerBoutScore, playerNewBoutScore, pw);
+                     playerOldBoutScore, playerBoutScore, playerNewBoutScore, playerBoutsWon);
 
                 ResultingScreen.ResultData resultRival = SetResultData(UserDataController.instance.rivalCardsFaction, UserDataController.instance.rivalName,
-                        rivalOldBoutScore, rivalBoutScore, rivalNewBoutScore, rw);
+                        rivalOldBoutScore, rivalBoutScore, rivalNewBoutScore, rivalBoutsWon);
 
                 InitNewBoutScores();
                 ResetVisualScoresForNewBout();
@@ -858,16 +859,16 @@ public class BoardUI : ScreenBase
             }
             else
             {
-                if (pw > ptotal && pw > rw)
+                if (playerBoutsWon > tiedBouts && playerBoutsWon > rivalBoutsWon)
                 {
                     _endgameInstruction = new EndGameInstruction(true, true, false);
                     scoresUI.SetBoutWinner(1, E_PlayerType.LOCAL);
 
                     ResultingScreen.ResultData resultUser = SetResultData(UserDataController.instance.playerCardsFaction, UserDataController.instance.playerName,
-                                playerOldBoutScore, playerBoutScore, playerNewBoutScore, pw);
+                                playerOldBoutScore, playerBoutScore, playerNewBoutScore, playerBoutsWon);
 
                     ResultingScreen.ResultData resultRival = SetResultData(UserDataController.instance.rivalCardsFaction, UserDataController.instance.rivalName,
-                            rivalOldBoutScore, rivalBoutScore, rivalNewBoutScore, rw);
+                            rivalOldBoutScore, rivalBoutScore, rivalNewBoutScore, rivalBoutsWon);
 
                     InitNewBoutScores();
                     ResetVisualScoresForNewBout();
@@ -883,16 +884,16 @@ public class BoardUI : ScreenBase
                 else
                 {
                     //ESTO NO DEBERIA DE PODER SUCEDER NUNCA. EMPATE TRES COSAS!
-                    if (ptotal > pw && pw > 0)
+                    if (tiedBouts > playerBoutsWon && playerBoutsWon > 0)
                     {
                         _endgameInstruction = new EndGameInstruction(true, true, false);
                         scoresUI.SetBoutTie();
 
                         ResultingScreen.ResultData resultUser = SetResultData(UserDataController.instance.playerCardsFaction, UserDataController.instance.playerName,
-                            playerOldBoutScore, playerBoutScore, playerNewBoutScore, ptotal);
+                            playerOldBoutScore, playerBoutScore, playerNewBoutScore, tiedBouts);
 
                         ResultingScreen.ResultData resultRival = SetResultData(UserDataController.instance.rivalCardsFaction, UserDataController.instance.rivalName,
-                                rivalOldBoutScore, rivalBoutScore, rivalNewBoutScore, ptotal);
+                                rivalOldBoutScore, rivalBoutScore, rivalNewBoutScore, tiedBouts);
 
                         InitNewBoutScores();
                         ResetVisualScoresForNewBout();
@@ -911,10 +912,10 @@ public class BoardUI : ScreenBase
                         scoresUI.SetBoutWinner(1, E_PlayerType.RIVAL);
 
                         ResultingScreen.ResultData resultUser = SetResultData(UserDataController.instance.playerCardsFaction, UserDataController.instance.playerName,
-                            playerOldBoutScore, playerBoutScore, playerNewBoutScore, pw);
+                            playerOldBoutScore, playerBoutScore, playerNewBoutScore, playerBoutsWon);
 
                         ResultingScreen.ResultData resultRival = SetResultData(UserDataController.instance.rivalCardsFaction, UserDataController.instance.rivalName,
-                                rivalOldBoutScore, rivalBoutScore, rivalNewBoutScore, rw);
+                                rivalOldBoutScore, rivalBoutScore, rivalNewBoutScore, rivalBoutsWon);
 
                         InitNewBoutScores();
                         ResetVisualScoresForNewBout();

@@ -547,7 +547,7 @@ public class CardUI : MonoBehaviour
         _tr.DOScale(0f, 0.1f * AppLauncher.instance.TimeMultiplierForAnimations).SetDelay(fadeOutTime * AppLauncher.instance.TimeMultiplierForAnimations).SetEase(Ease.OutCirc);
 
         Transform[] children = GetComponentsInChildren<Transform>();
-        bool flag = true;
+        bool isFirstDissolve = true;
         foreach (Transform child in children)
         {
             Dissolve dissolve = child.GetComponentInChildren<Dissolve>();
@@ -556,13 +556,13 @@ public class CardUI : MonoBehaviour
                 dissolve.TriggerDissolve();
                 // Only the first Dissolve found gets the completion listener, so the death
                 // callback fires once per death rather than once per dissolving part.
-                if (flag)
+                if (isFirstDissolve)
                 {
                     // This flag lets a later Init or Init overload reverse the dissolve before the
                     // card is reused.
                     isDissolved = true;
                     dissolve.OnDissolveFinish.AddListener(DeathAnimationCompletedCallback);
-                    flag = false;
+                    isFirstDissolve = false;
                 }
             }
         }
@@ -582,7 +582,7 @@ public class CardUI : MonoBehaviour
     public void Dissolve(float time, float speed, float percentage, Action onFinished)
     {
         Transform[] children = GetComponentsInChildren<Transform>();
-        bool flag = true;
+        bool isFirstDissolve = true;
         HashSet<Dissolve> cleared = new HashSet<Dissolve>();
         foreach (Transform child in children)
         {
@@ -594,7 +594,7 @@ public class CardUI : MonoBehaviour
                 if (cleared.Add(dissolve))
                     dissolve.OnDissolveFinish.RemoveAllListeners();
                 dissolve.TriggerDissolve(time * AppLauncher.instance.TimeMultiplierForAnimations, percentage, speed * AppLauncher.instance.TimeMultiplierForAnimations);
-                if (flag)
+                if (isFirstDissolve)
                 {
                     // Only the first Dissolve in the hierarchy reports completion, so onFinished
                     // runs at most once per call.
@@ -604,7 +604,7 @@ public class CardUI : MonoBehaviour
                             onFinished();
                         }
                     });
-                    flag = false;
+                    isFirstDissolve = false;
                 }
             }
         }
@@ -613,7 +613,7 @@ public class CardUI : MonoBehaviour
     public void ReverseDissolve(float time, float speed, float percentage, Action onFinished)
     {
         Transform[] children = GetComponentsInChildren<Transform>();
-        bool flag = true;
+        bool isFirstDissolve = true;
         HashSet<Dissolve> cleared = new HashSet<Dissolve>();
         foreach (Transform child in children)
         {
@@ -625,7 +625,7 @@ public class CardUI : MonoBehaviour
                 if (cleared.Add(dissolve))
                     dissolve.OnDissolveFinish.RemoveAllListeners();
                 dissolve.TriggerReverseDissolve(time * AppLauncher.instance.TimeMultiplierForAnimations, percentage, speed * AppLauncher.instance.TimeMultiplierForAnimations);
-                if (flag)
+                if (isFirstDissolve)
                 {
                     dissolve.OnDissolveFinish.AddListener(() => {
                         if (onFinished != null)
@@ -633,7 +633,7 @@ public class CardUI : MonoBehaviour
                             onFinished();
                         }
                     });
-                    flag = false;
+                    isFirstDissolve = false;
                 }
             }
         }

@@ -101,19 +101,19 @@ public class FXController : MonoBehaviour
     void Update()
     {
         particleTriggeredCount = 0;
-        bool isone = false;
+        bool isStopped = false;
         for (int i = 0; i < particlesList.Count; i++)
         {
             if (finishOnPlayingFinished)
             {
-                isone = !particlesList[i].isPlaying;
+                isStopped = !particlesList[i].isPlaying;
             }
             else
             {
-                isone = !particlesList[i].isEmitting;
+                isStopped = !particlesList[i].isEmitting;
             }
 
-            if (isone)
+            if (isStopped)
             {
                 particleTriggeredCount++;
                 if (particleTriggeredCount == particlesList.Count)

@@ -114,8 +114,8 @@ public class IntroUI
         float groupTime = 0.6f;
         float groupDelay = 0.5f;
 
-        float marginZ = 0.7f;
-        float marginZ1 = 1.3f;
+        float versusMoveTime = 0.7f;
+        float versusDelay = 1.3f;
         
         // Every duration and delay is multiplied by TimeMultiplierForAnimations so the whole
         // sequence speeds up or slows down together.
@@ -129,7 +129,7 @@ public class IntroUI
             groupComponentRival.transform.DOLocalMoveY(0, groupTime * AppLauncher.instance.TimeMultiplierForAnimations).SetDelay(groupDelay * AppLauncher.instance.TimeMultiplierForAnimations);
         });
 
-        imageVersus.transform.DOLocalMoveZ(0f, marginZ * AppLauncher.instance.TimeMultiplierForAnimations).SetEase(Ease.OutBounce).SetDelay(marginZ1 * AppLauncher.instance.TimeMultiplierForAnimations).OnStart(BoardController.instance.ShakeBoardCam).OnComplete(HideAnimated);
+        imageVersus.transform.DOLocalMoveZ(0f, versusMoveTime * AppLauncher.instance.TimeMultiplierForAnimations).SetEase(Ease.OutBounce).SetDelay(versusDelay * AppLauncher.instance.TimeMultiplierForAnimations).OnStart(BoardController.instance.ShakeBoardCam).OnComplete(HideAnimated);
     }
 
     void HideAnimated()

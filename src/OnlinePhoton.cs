@@ -49,8 +49,8 @@ public class OnlinePhoton : Photon.PunBehaviour
     int _turnSynced = 0;
 
 
-    bool _yourSyncReceived = false;
-    bool _rivalSyncReceived = false;
+    bool _player1SyncReceived = false;
+    bool _player2SyncReceived = false;
 
 
     RaiseEventOptions raiseEventOptions = new RaiseEventOptions();
@@ -174,15 +174,15 @@ public class OnlinePhoton : Photon.PunBehaviour
 
                 // Sender ids 1 and 2 are the two players; each is counted once per turn, so
                 // repeats from one side cannot complete the sync alone.
-                if (senderid == 1 && !_yourSyncReceived)
+                if (senderid == 1 && !_player1SyncReceived)
                 {
-                    _yourSyncReceived = true;
+                    _player1SyncReceived = true;
                     _turnSynced++;
                 }
 
-                if (senderid == 2 && !_rivalSyncReceived)
+                if (senderid == 2 && !_player2SyncReceived)
                 {
-                    _rivalSyncReceived = true;
+                    _player2SyncReceived = true;
                     _turnSynced++;
                 }
 
@@ -193,8 +193,8 @@ public class OnlinePhoton : Photon.PunBehaviour
                 if (_turnSynced >= 2)
                 {
                     _turnSynced = 0;
-                    _yourSyncReceived = false;
-                    _rivalSyncReceived = false;
+                    _player1SyncReceived = false;
+                    _player2SyncReceived = false;
                     LogGenerator.Log("----ONLINE PHOTON, perfectly synced, send callback " + Time.timeSinceLevelLoad);
                     LogGenerator.Log("-----");
                     LogGenerator.Log("-----");

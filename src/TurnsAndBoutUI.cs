@@ -405,10 +405,10 @@ public class TurnsAndBoutUI : ScreenBase
         // Checks the counter after the turn change so NextTurnIs reports who opens the next round.
         if (_counterUserOrRivalPassBout >= 2)
         {
-            string SWNextTurnStatusToBoolean = _localTurn ? "IsLocal" : "IsRival";
+            string nextTurnLabel = _localTurn ? "IsLocal" : "IsRival";
             MPAnalytics.sendEvent("InitNewBout", new System.Collections.Generic.Dictionary<string, object>() {
                 { "ShowingBoutAnimation", true},
-                { "NextTurnIs", SWNextTurnStatusToBoolean } });
+                { "NextTurnIs", nextTurnLabel } });
         }
 
     }

@@ -218,15 +218,15 @@ namespace obsaren.game
             return instruction;
         }
         
-        protected CardPlayedInstruction CreateInstructionForPlayingCard(CardController card, int idcardFound)
+        protected CardPlayedInstruction CreateInstructionForPlayingCard(CardController card, int positionId)
         {
-            CardPlayedInstruction instruction = new CardPlayedInstruction(IdGenerator.GetNewId(),true,card,idcardFound,card.GetRowPlacement(),card.GetHP());
+            CardPlayedInstruction instruction = new CardPlayedInstruction(IdGenerator.GetNewId(),true,card,positionId,card.GetRowPlacement(),card.GetHP());
             return instruction;
         }
         
-        protected CardPlayedWithNoInstruction CreateInstructionForPlayingCardWithoutTargets(CardController card, int idcardFound)
+        protected CardPlayedWithNoInstruction CreateInstructionForPlayingCardWithoutTargets(CardController card, int positionId)
         {
-            CardPlayedWithNoInstruction instruction = new CardPlayedWithNoInstruction(IdGenerator.GetNewId(),true,card,idcardFound,card.GetHP(),card.GetRowPlacement());
+            CardPlayedWithNoInstruction instruction = new CardPlayedWithNoInstruction(IdGenerator.GetNewId(),true,card,positionId,card.GetHP(),card.GetRowPlacement());
             return instruction;
         }
 
@@ -363,13 +363,13 @@ namespace obsaren.game
                         {
                             if (LogicController.CheckFreeSpaceInRow(card.GetRowPlacement()))
                             {
-                                int idcardFound = LogicController.GetCurrentCardPositionID(card.GetRowPlacement());
+                                int positionId = LogicController.GetCurrentCardPositionID(card.GetRowPlacement());
                                 
                                 _enableControls = false;//turn off controls after playing card
                                 // With no slot under the card (-1), it goes to the end of the row
                                 // if dropped right of centre, otherwise to the front. E.g. with 3
                                 // cards in the row, position 3 or 0.
-                                if (idcardFound == -1)
+                                if (positionId == -1)
                                 {
                                     if (LogicController.CheckIfCardPositionIsAtTheRightOfCenterPoint(card))
                                     {
@@ -384,8 +384,8 @@ namespace obsaren.game
                                 }
                                 else
                                 {
-                                    move = CreateInstructionForPlayingCard(card, idcardFound);
-                                    positionIdCurrentCard = idcardFound;
+                                    move = CreateInstructionForPlayingCard(card, positionId);
+                                    positionIdCurrentCard = positionId;
                                 }
 
                                 LocalMovementToPlayCard(move,()=>

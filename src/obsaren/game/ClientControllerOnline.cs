@@ -280,10 +280,10 @@ namespace obsaren.game
                     break;
                 case OnlinePhoton.E_ActionCodes.ENDBOUT:
                     {
-                        bool initfirst = (bool)hash["IsLocal"];
+                        bool islocal = (bool)hash["IsLocal"];
                         bool clientpassed = (bool)hash["ClientPassed"];
 
-                        client.InstructionToProcess(new EndBoutInstruction(initfirst,clientpassed), isLocal);
+                        client.InstructionToProcess(new EndBoutInstruction(islocal,clientpassed), isLocal);
 
                     }
                     break;
@@ -294,11 +294,11 @@ namespace obsaren.game
                     break;
                 case OnlinePhoton.E_ActionCodes.END_GAME:
                     {
-                        bool initfirst = (bool)hash["IsLocal"];
+                        bool islocal = (bool)hash["IsLocal"];
                         bool clientwin = (bool)hash["ClientIsWinner"];
                         bool force = (bool)hash["ForceWinner"];
 
-                        client.InstructionToProcess(new EndGameInstruction(initfirst, clientwin,force), isLocal);
+                        client.InstructionToProcess(new EndGameInstruction(islocal, clientwin,force), isLocal);
                         
                     }
                     break;
@@ -418,8 +418,8 @@ namespace obsaren.game
             int selectedskill = (int)hash["SkillId"];
 
             List<int> targets = new List<int>();
-            string tt = (string)hash["TargetPositionIDS"];
-            int targetid = int.Parse(tt);
+            string targetPositionIds = (string)hash["TargetPositionIDS"];
+            int targetid = int.Parse(targetPositionIds);
             if (targetid == -1)
             {
                 targets.Add(-1);
@@ -462,8 +462,8 @@ namespace obsaren.game
             int selectedskill = (int)hash["SkillId"];
 
             List<int> targets = new List<int>();
-            string tt = (string)hash["TargetPositionIDS"];
-            int targetid = int.Parse(tt);
+            string targetPositionIds = (string)hash["TargetPositionIDS"];
+            int targetid = int.Parse(targetPositionIds);
             if (targetid == -1)
             {
                 targets.Add(-1);
@@ -503,8 +503,8 @@ namespace obsaren.game
             int selectedskill = (int)hash["SkillId"];
 
             List<int> targets = new List<int>();
-            string tt = (string)hash["TargetPositionIDS"];
-            int targetid = int.Parse(tt);
+            string targetPositionIds = (string)hash["TargetPositionIDS"];
+            int targetid = int.Parse(targetPositionIds);
             if (targetid == -1)
             {
                 targets.Add(-1);
@@ -553,8 +553,8 @@ namespace obsaren.game
             int selectedskill = (int)hash["SkillId"];
 
             List<int> targets = new List<int>();
-            string tt = (string)hash["TargetPositionIDS"];
-            int targetid = int.Parse(tt);
+            string targetPositionIds = (string)hash["TargetPositionIDS"];
+            int targetid = int.Parse(targetPositionIds);
             if (targetid == -1)
             {
                 targets.Add(-1);
@@ -595,8 +595,8 @@ namespace obsaren.game
             int selectedskill = (int)hash["SkillId"];
 
             List<int> targets = new List<int>();
-            string tt = (string)hash["TargetPositionIDS"];
-            int targetid = int.Parse(tt);
+            string targetPositionIds = (string)hash["TargetPositionIDS"];
+            int targetid = int.Parse(targetPositionIds);
             if (targetid == -1)
             {
                 targets.Add(-1);
@@ -637,8 +637,8 @@ namespace obsaren.game
             int selectedskill = (int)hash["SkillId"];
 
             List<int> targets = new List<int>();
-            string tt = (string)hash["TargetPositionIDS"];
-            int targetid = int.Parse(tt);
+            string targetPositionIds = (string)hash["TargetPositionIDS"];
+            int targetid = int.Parse(targetPositionIds);
             if (targetid == -1)
             {
                 targets.Add(-1);
@@ -671,7 +671,7 @@ namespace obsaren.game
         {
             string id = (string)hash["ID"];
             int posid = (int)hash["PositionID"];
-            int postide = (int)hash["PositionIDInitCard"];
+            int initPositionId = (int)hash["PositionIDInitCard"];
             int destination = (int)hash["RowDestination"];
 
             int sync = (int)hash["WhoSync"];
@@ -689,7 +689,7 @@ namespace obsaren.game
                     LogGenerator.Log("CLIENTONLINE CARD PLAYED FROM ROW NONE, THIS IS AN ERROR " + UnityEngine.Time.timeSinceLevelLoad);
                     break;
                 default:
-                    _cardUIPlayedFromInstruction = LogicController.GetCardFromRow(E_Row.RIVAL_HAND, postide);
+                    _cardUIPlayedFromInstruction = LogicController.GetCardFromRow(E_Row.RIVAL_HAND, initPositionId);
                     break;
             }
 
@@ -701,7 +701,7 @@ namespace obsaren.game
         {
             string id = (string)hash["ID"];
             int posid = (int)hash["PositionID"];
-            int postide = (int)hash["PositionIDInitCard"];
+            int initPositionId = (int)hash["PositionIDInitCard"];
             int destination = (int)hash["RowDestination"];
 
             int sync = (int)hash["WhoSync"];
@@ -719,7 +719,7 @@ namespace obsaren.game
                     LogGenerator.Log("CLIENTONLINE CARD PLAYED FROM ROW NONE, THIS IS AN ERROR " + UnityEngine.Time.timeSinceLevelLoad);
                     break;
                 default:
-                    _cardUIPlayedFromInstruction = LogicController.GetCardFromRow(E_Row.RIVAL_HAND, postide);
+                    _cardUIPlayedFromInstruction = LogicController.GetCardFromRow(E_Row.RIVAL_HAND, initPositionId);
                     break;
             }
 
@@ -731,21 +731,21 @@ namespace obsaren.game
         {
             string id = (string)hash["ID"];
             int posid = (int)hash["PositionID"];
-            int postide = (int)hash["PositionIDInitCard"];
+            int initPositionId = (int)hash["PositionIDInitCard"];
             int destination = (int)hash["RowDestination"];
 
             int sync = (int)hash["WhoSync"];
             bool islocal = (bool)hash["IsLocal"];
 
             List<int> targets = new List<int>();
-            string tt = (string)hash["TargetPositionIDS"];
+            string targetPositionIds = (string)hash["TargetPositionIDS"];
             bool multtargets = (bool)hash["MultipleTargets"];
             int hpmodified = (int)hash["HpModified"];
             int rowfrom = (int)hash["RowFrom"];
 
             if (multtargets)
             {
-                string[] split = tt.Split(',');
+                string[] split = targetPositionIds.Split(',');
 
                 foreach (string s in split)
                 {
@@ -754,7 +754,7 @@ namespace obsaren.game
             }
             else
             {
-                targets.Add(int.Parse(tt));
+                targets.Add(int.Parse(targetPositionIds));
             }
 
             switch ((E_Row)rowfrom)
@@ -766,7 +766,7 @@ namespace obsaren.game
                     LogGenerator.Log("CLIENTONLINE CARD PLAYED FROM ROW NONE, THIS IS AN ERROR " + UnityEngine.Time.timeSinceLevelLoad);
                     break;
                 default:
-                    _cardUIPlayedFromInstruction = LogicController.GetCardFromRow(E_Row.RIVAL_HAND, postide);
+                    _cardUIPlayedFromInstruction = LogicController.GetCardFromRow(E_Row.RIVAL_HAND, initPositionId);
                     break;
             }
 

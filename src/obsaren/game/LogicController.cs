@@ -290,38 +290,38 @@ namespace obsaren.game
 
 		public static void SendCardPlayedVelneo(BoardUI boardUI, string cardId, int ia, Action<bool> onComplete)
 		{
-			int pp0 = boardUI.GetPlayerScoreForBout(0);
-			int rp0 = boardUI.GetRivalScoreForBout(0);
-			int pp = boardUI.GetPlayerScoreForBout(1);
-			int rp = boardUI.GetRivalScoreForBout(1);
-			int ppt = boardUI.GetCurrentPlayerScore();
-			int rpt = boardUI.GetCurrentRivalScore();
-			string scb0 = pp0.ToString() + "-" + rp0.ToString();
-			string scb1 = pp.ToString() + "-" + rp.ToString();
-			string sctb = ppt.ToString() + "-" + rpt.ToString();
+			int playerBout1Score = boardUI.GetPlayerScoreForBout(0);
+			int rivalBout1Score = boardUI.GetRivalScoreForBout(0);
+			int playerBout2Score = boardUI.GetPlayerScoreForBout(1);
+			int rivalBout2Score = boardUI.GetRivalScoreForBout(1);
+			int playerCurrentScore = boardUI.GetCurrentPlayerScore();
+			int rivalCurrentScore = boardUI.GetCurrentRivalScore();
+			string round1Score = playerBout1Score.ToString() + "-" + rivalBout1Score.ToString();
+			string round2Score = playerBout2Score.ToString() + "-" + rivalBout2Score.ToString();
+			string round3Score = playerCurrentScore.ToString() + "-" + rivalCurrentScore.ToString();
 			// Bouts won are encoded as "local-rival", the same format as the score strings above.
 			string boutsWon = boardUI.GetCurrentBoutLocalWinner().ToString() + "-" + boardUI.GetCurrentBoutRivalWinner().ToString();
 			CardData card = Singleton<UserDataController>.instance.cardsDDBB.GetCard(cardId);
 			bool onlineGame = Globals.CheckForValue(E_GlobalsToCheck.IS_ONLINE_GAME);
 			string scoreDiffRange = string.Empty;
-			int is_local_score = boardUI.GetPlayerTotalScore();
-			int is_ia_score = boardUI.GetRivalTotalScore();
+			int playerTotal = boardUI.GetPlayerTotalScore();
+			int rivalTotal = boardUI.GetRivalTotalScore();
 			// The bands are open-ended; for example, a score gap of 30 is reported as "26-50" and
 			// a gap of 101 as ">100".
-			int scrotediff = Mathf.Abs(is_local_score - is_ia_score);
-			if (scrotediff < 11)
+			int scoreDiff = Mathf.Abs(playerTotal - rivalTotal);
+			if (scoreDiff < 11)
 			{
 				scoreDiffRange = "0-10";
 			}
-			else if (scrotediff > 10 && scrotediff < 26)
+			else if (scoreDiff > 10 && scoreDiff < 26)
 			{
 				scoreDiffRange = "11-25";
 			}
-			else if (scrotediff > 25 && scrotediff < 51)
+			else if (scoreDiff > 25 && scoreDiff < 51)
 			{
 				scoreDiffRange = "26-50";
 			}
-			else if (scrotediff > 50 && scrotediff < 101)
+			else if (scoreDiff > 50 && scoreDiff < 101)
 			{
 				scoreDiffRange = "51-100";
 			}
@@ -329,27 +329,27 @@ namespace obsaren.game
 			{
 				scoreDiffRange = ">100";
 			}
-			int f = GetNumberOfCardsOnRow(E_Row.LOCAL_HAND);
-			int g = GetNumberOfCardsOnRow(E_Row.RIVAL_HAND);
+			int localHandCount = GetNumberOfCardsOnRow(E_Row.LOCAL_HAND);
+			int rivalHandCount = GetNumberOfCardsOnRow(E_Row.RIVAL_HAND);
 			// A positive value means the local hand holds more cards than the rival hand. For
 			// example, 3 against 8 gives -5, which is reported as "-5 to 0".
-			int cardsDiff = f - g;
-			string qs = string.Empty;
+			int cardsDiff = localHandCount - rivalHandCount;
+			string cardsDiffRange = string.Empty;
 			if (cardsDiff < -5)
 			{
-				qs = "< -5";
+				cardsDiffRange = "< -5";
 			}
 			else if (cardsDiff >= -5 && cardsDiff < 0)
 			{
-				qs = "-5 to 0";
+				cardsDiffRange = "-5 to 0";
 			}
 			else if (cardsDiff >= 0 && cardsDiff < 5)
 			{
-				qs = "0-5";
+				cardsDiffRange = "0-5";
 			}
 			else if (cardsDiff >= 5)
 			{
-				qs = ">5";
+				cardsDiffRange = ">5";
 			}
 			MPAnalytics.sendEvent("CardPlayedByRarity", new Dictionary<string, object>
 			{
@@ -363,7 +363,7 @@ namespace obsaren.game
 				},
 				{
 					"cardsDiff",
-					string.Empty + qs + string.Empty
+					string.Empty + cardsDiffRange + string.Empty
 				},
 				{
 					"ScoreDifference",
@@ -386,7 +386,7 @@ namespace obsaren.game
 				},
 				{
 					"cardsDiff",
-					string.Empty + qs + string.Empty
+					string.Empty + cardsDiffRange + string.Empty
 				},
 				{
 					"ScoreDifference",
@@ -409,14 +409,14 @@ namespace obsaren.game
 				},
 				{
 					"cardsDiff",
-					string.Empty + qs + string.Empty
+					string.Empty + cardsDiffRange + string.Empty
 				},
 				{
 					"ScoreDifference",
 					string.Empty + scoreDiffRange + string.Empty
 				}
 			});
-			BackEndManager.Instance.UpdateGame(Singleton<UserDataController>.instance.gameID, cardId, ia, scb0, scb1, sctb, boutsWon, delegate(string response)
+			BackEndManager.Instance.UpdateGame(Singleton<UserDataController>.instance.gameID, cardId, ia, round1Score, round2Score, round3Score, boutsWon, delegate(string response)
 			{
 				// The default language is restored before the response is parsed, on every reply,
 				// whether it succeeds or fails.
@@ -707,8 +707,8 @@ namespace obsaren.game
 				{
 					// The total is taken from the owner's side, so a RIVAL owner is checked
 					// against the rival score.
-					int scoreTowin = ((who == E_CardWho.LOCAL) ? LogicController.GetPlayerTotalScore() : LogicController.GetRivalTotalScore());
-					if (!skillRequirements.requirements[j].CheckRequirements(scoreTowin))
+					int ownerTotalScore = ((who == E_CardWho.LOCAL) ? LogicController.GetPlayerTotalScore() : LogicController.GetRivalTotalScore());
+					if (!skillRequirements.requirements[j].CheckRequirements(ownerTotalScore))
 					{
 						return false;
 					}
@@ -789,7 +789,6 @@ namespace obsaren.game
 
 		public static bool CheckIfCanPlayMoreCards(bool isLocalClient = false)
 		{
-			bool canKeepPlaying = false;
 			E_Turn currentTurm = BoardController.instance.GetCurrentTurnState();
 			// Extra plays are allowed only when the turn belongs to the asking side and one of the
 			// two players has already passed.
@@ -797,7 +796,7 @@ namespace obsaren.game
 			{
 				return true;
 			}
-			return (currentTurm == E_Turn.RIVAL && !isLocalClient && CheckIfUserOrRivalPassed()) || canKeepPlaying;
+			return currentTurm == E_Turn.RIVAL && !isLocalClient && CheckIfUserOrRivalPassed();
 		}
 
 		public static bool CheckFreeSpaceInRow(E_Row row)

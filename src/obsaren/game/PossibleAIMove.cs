@@ -25,17 +25,17 @@ namespace obsaren.game
         /// <summary>
         /// A shallow copy: the clone refers to the same CardController objects as the original.
         /// </summary>
-        public PossibleAIMove(PossibleAIMove clone)
+        public PossibleAIMove(PossibleAIMove source)
         {
-            finalHeuristic = clone.finalHeuristic;
-            cardToPlay = clone.cardToPlay;
-            rowToBePlayed = clone.rowToBePlayed;
-            destPosIdToBePlayed = clone.destPosIdToBePlayed;
-            objCard = clone.objCard;
-            isLocal = clone.isLocal;
-            scoreDiff = clone.scoreDiff;
-            positionIdForTarget = clone.positionIdForTarget;
-            rowTargetCard = clone.rowTargetCard;
+            finalHeuristic = source.finalHeuristic;
+            cardToPlay = source.cardToPlay;
+            rowToBePlayed = source.rowToBePlayed;
+            destPosIdToBePlayed = source.destPosIdToBePlayed;
+            objCard = source.objCard;
+            isLocal = source.isLocal;
+            scoreDiff = source.scoreDiff;
+            positionIdForTarget = source.positionIdForTarget;
+            rowTargetCard = source.rowTargetCard;
         }
     }
 }

@@ -87,10 +87,10 @@ namespace obsaren.game
 		}
 		
 		/// <summary> CONSTRUCTOR </summary>
-		public VirtualBoard(VirtualBoard clone)
+		public VirtualBoard(VirtualBoard source)
 		{
 			//copy rows
-			foreach (KeyValuePair<E_Row, CardsController> kp in clone.rows)
+			foreach (KeyValuePair<E_Row, CardsController> kp in source.rows)
 			{
 				GameObject go = new GameObject("VirtualRow_" + kp.Key.ToString());
 				CardsController _newController = go.AddComponent<CardsController>();
@@ -99,20 +99,20 @@ namespace obsaren.game
 
 				for (int i = 0; i < cardsToClone.Count; i++)
 				{
-					CardController clone2 = new GameObject(cardsToClone[i].name).AddComponent<CardController>();
+					CardController clone = new GameObject(cardsToClone[i].name).AddComponent<CardController>();
 
-					clone2.gameObject.AddComponent<CardUI>();
+					clone.gameObject.AddComponent<CardUI>();
 
-					clone2.InitSimulationCard(cardsToClone[i]);
+					clone.InitSimulationCard(cardsToClone[i]);
 					
-					_newController.AddCard(clone2);
+					_newController.AddCard(clone);
 				}
 
 				rows.Add(kp.Key, _newController);
 			}
 
 			//copy cementeries
-			foreach (var c in clone.rivalCementery)
+			foreach (var c in source.rivalCementery)
 			{
 				CardController cc = new GameObject(c.id).AddComponent<CardController>();
 				cc.gameObject.AddComponent<CardUI>();
@@ -120,7 +120,7 @@ namespace obsaren.game
 				rivalCementery.Add(c.Clone());
 			}
 
-			foreach (var c in clone.localCementery)
+			foreach (var c in source.localCementery)
 			{
 				CardController cc = new GameObject(c.id).AddComponent<CardController>();
 				cc.gameObject.AddComponent<CardUI>();
@@ -128,24 +128,24 @@ namespace obsaren.game
 				localCementery.Add(c.Clone());
 			}
 
-			foreach (var c in clone.rivalDeck.GetCards())
+			foreach (var c in source.rivalDeck.GetCards())
 			{
 				CardData newData = new CardData(c);
 				rivalDeck.AddCard(newData);
 			}
 
-			foreach (var c in clone.localDeck.GetCards())
+			foreach (var c in source.localDeck.GetCards())
 			{
 				CardData newData = new CardData(c);
 				localDeck.AddCard(newData);
 			}
-			localHero = new GameObject(clone.localHero.name).AddComponent<CardController>();
+			localHero = new GameObject(source.localHero.name).AddComponent<CardController>();
 			localHero.gameObject.AddComponent<CardUI>();
-			localHero.InitSimulationCard(clone.localHero);
+			localHero.InitSimulationCard(source.localHero);
 			
-			rivalHero = new GameObject(clone.rivalHero.name).AddComponent<CardController>();
+			rivalHero = new GameObject(source.rivalHero.name).AddComponent<CardController>();
 			rivalHero.gameObject.AddComponent<CardUI>();
-			rivalHero.InitSimulationCard(clone.rivalHero);
+			rivalHero.InitSimulationCard(source.rivalHero);
 		}
 
 		/// <summary>
@@ -473,17 +473,17 @@ namespace obsaren.game
 		/// </summary>
 		public int GetPlayerScoreDiff(E_CardWho who)
 		{
-			int _myRowScore = 0;
+			int scoreDiff = 0;
 			if (who == E_CardWho.LOCAL)
 			{
-				_myRowScore = GetRowScore(E_Row.LOCAL_FIELD) - GetRowScore(E_Row.RIVAL_FIELD);
+				scoreDiff = GetRowScore(E_Row.LOCAL_FIELD) - GetRowScore(E_Row.RIVAL_FIELD);
 			}
 			else
 			{
-				_myRowScore = GetRowScore(E_Row.RIVAL_FIELD) - GetRowScore(E_Row.LOCAL_FIELD);
+				scoreDiff = GetRowScore(E_Row.RIVAL_FIELD) - GetRowScore(E_Row.LOCAL_FIELD);
 			}
 
-			return _myRowScore;
+			return scoreDiff;
 		}
 	}
 }
