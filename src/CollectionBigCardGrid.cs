@@ -438,8 +438,6 @@ public class CollectionBigCardGrid : MonoBehaviour, IBeginDragHandler, IEndDragH
         collectionPages = -1;
 
         //Levanta cuantas carts en total están habilitadas y en que páginas
-        int totalViewCards = currentViewCards.Count;
-        int totalGridsEnabled = 0;
         List<string> factions = new List<string>();
         for (int i = 0; i < currentViewCards.Count; i++)
         {

@@ -279,7 +279,6 @@ public class CollectionScreen : ScreenBase {
 
 
     void BtnMeltAll() {
-        string meltingMessage = string.Empty;
         AlertData alertData = new AlertData(ScriptLocalization.Get("DeckCollection/MeltAllAlertTitle"), "HEADER SECOND",
             ScriptLocalization.Get("DeckCollection/MeltAllAlertMessage"),
             ScriptLocalization.Get("DeckCollection/CancelarBtn"),
@@ -420,7 +419,6 @@ public class CollectionScreen : ScreenBase {
         float slotPosX = 250;
         float craftingPosX = 250;
 
-        float halfPosX = 0;
         collectionDecks.GetComponent<RectTransform>().DOMoveX(deckPosX, duration);
         collectionInsideDeck.GetComponent<RectTransform>().DOMoveX(slotPosX, duration);
         crafting.GetComponent<RectTransform>().DOMoveX(craftingPosX, duration);

@@ -116,7 +116,7 @@ public class OnlineGameItem : MonoBehaviour
 
         // The delay staggers the rows. For example, counter 0 gives 0.25 s, counter 1 gives 0.75
         // s, and counter 2 gives 1.25 s.
-        float delay = (1 * ((float)(counter + 0.1f) / 2) + 0.2f);
+        float delay = ((counter + 0.1f) / 2 + 0.2f);
         GetComponent<CanvasGroup>().DOFade(1, 0.3f).SetDelay(delay);
 
     }

@@ -171,8 +171,7 @@ public class PowerSkillSingleTarget : PowerSkill, ITargeteable
                 if (cardInprocess.who == E_CardWho.RIVAL && _cardsTargets.Count > 0)
                 {
                     LogGenerator.Log("POWER SKILL SINGLE TARGET and AI lost target, so get a random and execute the skill no matter what");
-                    CardController targetCard = _cardsTargets[BoardController.instance.GetRandomNum(0, _cardsTargets.Count)];
-                    _cardToModifyPower = targetCard;
+                    _cardToModifyPower = _cardsTargets[BoardController.instance.GetRandomNum(0, _cardsTargets.Count)];
                     for (int i = 0; i < _cardsTargets.Count; i++)
                     {
                         _cardsTargets[i].HideAsPossibleTarget();

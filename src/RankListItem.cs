@@ -24,8 +24,8 @@ public class RankListItem : MonoBehaviour {
 		RankImage.sprite = Resources.Load<Sprite> (avatarPath + "Rank_" + id.ToString ());
 		// Fade-in delay staggers by rank id: id 3 waits 3/6 - 0.1 = 0.4 s, id 0 gives -0.1.
 		// Requires a CanvasGroup on this object.
-		float i = (float)id / 6.0f- 0.1f;
-		GetComponent<CanvasGroup> ().DOFade (1, 0.40f).SetDelay (i);
+		float fadeDelay = id / 6.0f - 0.1f;
+		GetComponent<CanvasGroup> ().DOFade (1, 0.40f).SetDelay (fadeDelay);
 		Position.text = I2.Loc.ScriptLocalization.RankNames.RankWord + " " + id.ToString ();
 		// The infobox sprite is only swapped in when active; a row reused for an inactive rank
 		// keeps whatever sprite it already had.

@@ -186,8 +186,7 @@ public class RepositionSkillSingleTarget : RepositionSkill, ITargeteable
             //its the rival and theres no selection..a random will be selected?
             if(cardInprocess.who == E_CardWho.RIVAL && _cardsTargets.Count > 0)
             {
-                CardController targeteable = _cardsTargets[BoardController.instance.GetRandomNum(0,_cardsTargets.Count)];
-                _cardToMove = targeteable;
+                _cardToMove = _cardsTargets[BoardController.instance.GetRandomNum(0,_cardsTargets.Count)];
                 DisableTargetCards();
 
                 PlaySkillFX(_skillFXPrefabName);

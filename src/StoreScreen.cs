@@ -934,7 +934,7 @@ public class StoreScreen : ScreenBase
         if (result.Success == 1)
         {
             MPAnalytics.SendPurchase(packSelectedId.ToString(), updateNumPacksCounter,
-                realCurrency,(decimal)realPricePackInt,"pack","initialCollection",finalReceipt);
+                realCurrency,realPricePackInt,"pack","initialCollection",finalReceipt);
 
             welvalin.util.Singleton<GetUserHelper>.instance.GetUser(delegate (UserDataPersistence user) {
                 if (user != null)

@@ -134,8 +134,7 @@ public class TransformFromRandomTargetCardSkill : BaseSkill
         }
 
         //ramdom
-        var card = _cardsTargets[BoardController.instance.GetRandomNum(0, _cardsTargets.Count)];
-        _tmpCard = card;
+        _tmpCard = _cardsTargets[BoardController.instance.GetRandomNum(0, _cardsTargets.Count)];
 
         // Simulation skips effects and only updates the virtual board, so the live board is left
         // untouched there; fast mode skips effects but still transforms the live card.

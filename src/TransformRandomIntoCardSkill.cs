@@ -116,8 +116,7 @@ public class TransformRandomIntoCardSkill : BaseSkill
         }
 
         //ramdom
-        var card = _cardsTargets[BoardController.instance.GetRandomNum(0, _cardsTargets.Count)];
-        _tmpCard = card;
+        _tmpCard = _cardsTargets[BoardController.instance.GetRandomNum(0, _cardsTargets.Count)];
 
         // Simulation changes only the virtual board, with no effects; fast mode changes the live
         // board with no effects.

@@ -177,8 +177,7 @@ public class TransformTargetIntoCardSkill : BaseSkill, ITargeteable
             {
                 if (_cardsTargets.Count > 0)
                 {
-                    var card = _cardsTargets[BoardController.instance.GetRandomNum(0, _cardsTargets.Count)];
-                    _tmpCard = card;
+                    _tmpCard = _cardsTargets[BoardController.instance.GetRandomNum(0, _cardsTargets.Count)];
                     for (int i = 0; i < _cardsTargets.Count; i++)
                     {
                         _cardsTargets[i].HideAsPossibleTarget();

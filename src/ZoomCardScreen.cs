@@ -376,7 +376,7 @@ public class ZoomCardScreen : ScreenBase {
 			int value = cardData.DustCreate;
 			string idc = cardData.Id;
 			MPAnalytics.ga_ResourceFlow (GameAnalyticsSDK.GAResourceFlowType.Source, "cards", 1, "craftingTool", idc);
-			MPAnalytics.ga_ResourceFlow (GameAnalyticsSDK.GAResourceFlowType.Sink, "dust", (int)Mathf.Abs (value), "craftingTool", idc);
+			MPAnalytics.ga_ResourceFlow (GameAnalyticsSDK.GAResourceFlowType.Sink, "dust", Mathf.Abs (value), "craftingTool", idc);
 			Dictionary<string, object> cardsCrafted = new Dictionary<string, object>();
 			cardsCrafted.Add("Rarity", cardData.RarityId);
 			cardsCrafted.Add("Name", idc);

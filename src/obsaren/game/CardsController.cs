@@ -204,8 +204,7 @@ namespace obsaren.game
 
         private bool CheckIsEvenOrOdd(int number)
         {
-            bool flag = number % 2 == 0 ? true : false;
-            return flag;
+            return number % 2 == 0;
         }
 
         private void SetPivotForRow(CardController card)
@@ -403,8 +402,7 @@ namespace obsaren.game
 
         public bool CheckRowIsEvenOrOdd()
         {
-            bool flag = _row.Count % 2 == 0 ? true : false;
-            return flag;
+            return _row.Count % 2 == 0;
         }
 
         public bool RowNeedsSorting()

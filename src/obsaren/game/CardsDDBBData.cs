@@ -394,7 +394,7 @@ namespace obsaren.game {
                                
                                 string AffectedRows = _skill.SpecificData["AffectedRows"].ToString();
                                 string subType = _skill.SpecificData["OnlyAffectsAtType"].ToString();
-                                float power = (float)float.Parse(_skill.SpecificData["PowerMultiplier"].ToString());
+                                float power = float.Parse(_skill.SpecificData["PowerMultiplier"].ToString());
                             // The card's own raw SubType string is passed to the skill, so the
                             // skill keeps the value the JSON gave even when the card later falls
                             // back to NONE.
@@ -407,7 +407,7 @@ namespace obsaren.game {
 
                                 string AffectedRows = _skill.SpecificData["AffectedRows"].ToString();
                                 string subType = _skill.SpecificData["OnlyAffectsAtType"].ToString();
-                                int power = (int)int.Parse(_skill.SpecificData["Power"].ToString());
+                                int power = int.Parse(_skill.SpecificData["Power"].ToString());
                             PowerSkillForEachUnit skill = new PowerSkillForEachUnit(_skill.Type.ToString(), _skill.TriggerType.ToString(), _skill.SkillFXName, power, subType, new List<string> { AffectedRows });
                             ddbb_struct.Skills.Add(skill);
 

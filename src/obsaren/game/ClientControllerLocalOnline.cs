@@ -677,7 +677,7 @@ namespace obsaren.game
                 {"RowFrom",instruction.instructionData.card.GetRow()},
                 {"SkillId",instruction.instructionData.skillId},
                 {"TargetPositionIDS",string.Empty },
-                {"WhoSync",(int)photon.GetWhoOnline() }
+                {"WhoSync",photon.GetWhoOnline() }
             };
 
             string cardtarget = string.Empty;
@@ -702,7 +702,7 @@ namespace obsaren.game
                 {"RowFrom",instruction.instructionData.card.GetRow()},
                 {"SkillId",instruction.instructionData.skillId},
                 {"TargetPositionIDS",string.Empty},
-                {"WhoSync",(int)photon.GetWhoOnline()}
+                {"WhoSync",photon.GetWhoOnline()}
             };
 
             string cardtarget = string.Empty;
@@ -724,7 +724,7 @@ namespace obsaren.game
                 {"RowFrom",instruction.instructionData.card.GetRow()},
                 {"SkillId",instruction.instructionData.skillId},
                 {"TargetPositionIDS",string.Empty },
-                { "WhoSync",(int)photon.GetWhoOnline()}
+                { "WhoSync",photon.GetWhoOnline()}
             };
 
             string cardtarget = string.Empty;
@@ -747,7 +747,7 @@ namespace obsaren.game
                 {"RowFrom",instruction.instructionData.card.GetRow()},
                 {"SkillId",instruction.instructionData.skillId},
                 {"TargetPositionIDS",string.Empty },
-                { "WhoSync",(int)photon.GetWhoOnline()}
+                { "WhoSync",photon.GetWhoOnline()}
             };
 
             string cardtarget = string.Empty;
@@ -770,7 +770,7 @@ namespace obsaren.game
                 {"IsLocal",instruction.instructionData.isLocal},
                 {"HpModified",instruction.hpModified},
                 {"RowFrom",instruction.instructionData.card.GetRow()},
-                { "WhoSync",(int)photon.GetWhoOnline()}
+                { "WhoSync",photon.GetWhoOnline()}
             };
 
             photon.SendData(content, code, ReceiverGroup.Others);
@@ -790,7 +790,7 @@ namespace obsaren.game
                 {"IsLocal",instruction.instructionData.isLocal},
                 {"HpModified",instruction.hpModified},
                 {"RowFrom",instruction.instructionData.card.GetRow()},
-                { "WhoSync",(int)photon.GetWhoOnline()}
+                { "WhoSync",photon.GetWhoOnline()}
             };
 
             photon.SendData(content, code, ReceiverGroup.Others);
@@ -810,7 +810,7 @@ namespace obsaren.game
                 {"RowFrom",instruction.instructionData.card.GetRow()},
                 {"SkillId",instruction.instructionData.skillId},
                 {"TargetPositionIDS",string.Empty },
-                { "WhoSync",(int)photon.GetWhoOnline()}
+                { "WhoSync",photon.GetWhoOnline()}
             };
 
             string cardtarget = string.Empty;
@@ -833,7 +833,7 @@ namespace obsaren.game
                 {"RowFrom",instruction.instructionData.card.GetRow()},
                 {"SkillId",instruction.instructionData.skillId},
                 {"TargetPositionIDS",string.Empty },
-                { "WhoSync",(int)photon.GetWhoOnline()}
+                { "WhoSync",photon.GetWhoOnline()}
             };
 
             string cardtarget = string.Empty;

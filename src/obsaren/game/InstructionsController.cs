@@ -50,14 +50,12 @@ namespace obsaren.game {
         }
 
         private Instruction GetNextInstruction() {
-            Instruction i = _instructions.Dequeue();
-            return i;
+            return _instructions.Dequeue();
         }
 
         public Instruction CheckNextInstruction() {
             // Peek throws on an empty queue.
-            Instruction i = _instructions.Peek();
-            return i;
+            return _instructions.Peek();
         }
 
         public void ProcessNextInstructionsQueue(Action oncompleteAllInstructions) {
