@@ -197,12 +197,12 @@ public class FriendsScreen : ScreenBase {
     /// friends who are not in shownFbIds.
     /// </summary>
     private void configureFriendsSection() {
-        RectTransform GFH = ((Component)this.pivotUserFriends).GetComponent<RectTransform>();
-        Rect rt = GFH.rect;
+        RectTransform listRect = this.pivotUserFriends.GetComponent<RectTransform>();
+        Rect rt = listRect.rect;
         // The content height is sized from the Facebook friend count at 120 per row, because every
         // Facebook friend gets a row in one of the two passes.
         rt.height = this.friendsFB.Count * 120;
-        GFH.sizeDelta = new Vector2(GFH.rect.width, rt.height);
+        listRect.sizeDelta = new Vector2(listRect.rect.width, rt.height);
 
         // When the backend returns no playing friends, the screen sends the player to the share
         // screen instead of showing the non-playing friends.
@@ -275,11 +275,11 @@ public class FriendsScreen : ScreenBase {
     /// Builds the global ranking rows; each row gets its 1-based position as its rank.
     /// </summary>
     private void configureRanksSection() {
-        RectTransform rt = ((Component)this.pivotUserFriends).GetComponent<RectTransform>();
-        var rtM = rt.rect;
+        RectTransform listRect = this.pivotUserFriends.GetComponent<RectTransform>();
+        var rtM = listRect.rect;
         // The content height is the row count times 120, e.g. 50 ranks give a height of 6000.
         rtM.height = this.RanksResponse.Ranking.Count * 120;
-        rt.sizeDelta = new Vector2 (rt.rect.width, rtM.height);
+        listRect.sizeDelta = new Vector2 (listRect.rect.width, rtM.height);
 
         float total = this.RanksResponse.Ranking.Count;
 
@@ -340,7 +340,7 @@ public class FriendsScreen : ScreenBase {
 
     private void CleanUpList() {
         for(int x = this.userItemsList.Count-1; x > -1; x--) {
-            GameObject tmp = ((Component)this.userItemsList[x]).gameObject;
+            GameObject tmp = this.userItemsList[x].gameObject;
             Destroy(tmp);
         }
 

@@ -386,9 +386,9 @@ public class MenuScreen : ScreenBase
 	{
 		// The slider range is the trophies needed for the next rank, so the bar fills as trophies
 		// / trophiesNextRank, for example 150 of 300 is half.
-		float winsPercent = UserDataController.instance.userData.trophies;
+		float trophies = UserDataController.instance.userData.trophies;
 		SliderRank.maxValue = UserDataController.instance.userData.trophiesNextRank;
-		SliderRank.DOValue(winsPercent, 0.4f).SetDelay(0.5f);
+		SliderRank.DOValue(trophies, 0.4f).SetDelay(0.5f);
 	}
 
 

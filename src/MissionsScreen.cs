@@ -180,15 +180,15 @@ public class MissionsScreen : ScreenBase
         List<MissionDataServer> list = welvalin.util.Singleton<UserDataController>.instance.userData.missions;
         // The bubble count starts at the number of pending animations, and each active mission in
         // the list increments it.
-        int num = welvalin.util.Singleton<UserDataController>.instance.userData.missionsAnimationsPending.Count;
+        int bubbleCount = welvalin.util.Singleton<UserDataController>.instance.userData.missionsAnimationsPending.Count;
         if (count > 0)
         {
             this.SetEmptyMission(0);
             this.SetEmptyMission(1);
             this.SetEmptyMission(2);
-            bool flag = false;
-            int num2 = 0;
-            int num3 = 0;
+            bool hasCountdown = false;
+            int activationTimestamp = 0;
+            int earliestTimestamp = 0;
             for (int i = 0; i < list.Count; i++)
             {
                 if (i < 3)
@@ -199,19 +199,19 @@ public class MissionsScreen : ScreenBase
                     // activation timestamp, because a zero value means no countdown.
                     if (list[i].Active != 1)
                     {
-                        num2 = list[i].ActivationTimestamp;
-                        if (num2 != 0)
+                        activationTimestamp = list[i].ActivationTimestamp;
+                        if (activationTimestamp != 0)
                         {
-                            flag = true;
-                            if (num3 == 0)
+                            hasCountdown = true;
+                            if (earliestTimestamp == 0)
                             {
-                                num3 = num2;
-                                this.timeStamp = num2;
+                                earliestTimestamp = activationTimestamp;
+                                this.timeStamp = activationTimestamp;
                             }
-                            if (num2 < num3)
+                            if (activationTimestamp < earliestTimestamp)
                             {
-                                num3 = num2;
-                                this.timeStamp = num2;
+                                earliestTimestamp = activationTimestamp;
+                                this.timeStamp = activationTimestamp;
                             }
                         }
                         // Reward priority is cards, then packs, then gold. If none is positive the
@@ -239,37 +239,37 @@ public class MissionsScreen : ScreenBase
                     }
                     else
                     {
-                        num2 = list[i].ActivationTimestamp;
-                        if (num2 != 0)
+                        activationTimestamp = list[i].ActivationTimestamp;
+                        if (activationTimestamp != 0)
                         {
-                            flag = true;
-                            if (num3 == 0)
+                            hasCountdown = true;
+                            if (earliestTimestamp == 0)
                             {
-                                num3 = num2;
-                                this.timeStamp = num2;
+                                earliestTimestamp = activationTimestamp;
+                                this.timeStamp = activationTimestamp;
                             }
-                            if (num2 < num3)
+                            if (activationTimestamp < earliestTimestamp)
                             {
-                                num3 = num2;
-                                this.timeStamp = num2;
+                                earliestTimestamp = activationTimestamp;
+                                this.timeStamp = activationTimestamp;
                             }
                         }
                         this.SetmissionData(list[i], i, this.animationTime, this.delayAnimationTime, true, delegate
                         {
                         });
-                        num++;
-                        this.bubbleNumberTxt.text = num.ToString();
+                        bubbleCount++;
+                        this.bubbleNumberTxt.text = bubbleCount.ToString();
                     }
                 }
             }
             // Only one countdown runs at a time. Any previous timer is stopped before a new one
             // starts.
-            if (flag)
+            if (hasCountdown)
             {
                 welvalin.core.Core.instance.timer.StopTimerWithID(this.timerID);
                 // The timestamp is Unix seconds in UTC and is converted to local time to compare
                 // with DateTime.Now. For example, 3600 seconds ahead displays as 01:00:00.
-                DateTime time = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds((double)this.timeStamp).ToLocalTime();
+                DateTime time = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(this.timeStamp).ToLocalTime();
                 DateTime now = DateTime.Now;
                 this.timefinal = time - now;
                 // TotalHours is used so that waits over a day show hours past 24, for example
@@ -468,12 +468,12 @@ public class MissionsScreen : ScreenBase
         {
             return;
         }
-        if ((bool)this.isOpen)
+        if (this.isOpen)
         {
 
-            DateTime b = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds((double)this.timeStamp).ToLocalTime();
+            DateTime activationTime = new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc).AddSeconds(this.timeStamp).ToLocalTime();
             DateTime now = DateTime.Now;
-            TimeSpan timeSpan = b - now;
+            TimeSpan timeSpan = activationTime - now;
             // The reload happens once the remainder has reached zero or gone past it.
             if (timeSpan.TotalSeconds < 1.0)
             {

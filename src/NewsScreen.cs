@@ -88,12 +88,12 @@ public class NewsScreen : ScreenBase
         rect.height = NewsLimit * 120;
         rt.sizeDelta = new Vector2(rt.rect.width, rect.height);
 
-        int userReadLastId = UserDataController.instance.userData.latestNewsId;
+        int latestServerNewsId = UserDataController.instance.userData.latestNewsId;
 
         // A lastReadID of 0 means nothing has been cached yet. A server id above the cached one
         // means newer items exist, so the cache is rebuilt from the response. Otherwise the cached
         // items are shown as they are.
-        if (UserDataController.instance.appInternalConfig.lastReadID == 0 || userReadLastId > UserDataController.instance.appInternalConfig.lastReadID)
+        if (UserDataController.instance.appInternalConfig.lastReadID == 0 || latestServerNewsId > UserDataController.instance.appInternalConfig.lastReadID)
         {
             UpdateNewsObjects();
         }
@@ -150,21 +150,21 @@ public class NewsScreen : ScreenBase
         int step = lastServerID - lastLocalID;
 
 
-        int howManyChanged = NewsLimit - step;
+        int keptSlots = NewsLimit - step;
 
-        if (howManyChanged < 0)
+        if (keptSlots < 0)
         {
-            howManyChanged = 0;
+            keptSlots = 0;
         }
 
         // The number of kept slots cannot exceed what the cache actually holds. step is then
         // recomputed, so the first step slots are rewritten as unread.
-        if (howManyChanged > UserDataController.instance.appInternalConfig.UserReadNews.Count)
+        if (keptSlots > UserDataController.instance.appInternalConfig.UserReadNews.Count)
         {
-            howManyChanged = UserDataController.instance.appInternalConfig.UserReadNews.Count;
+            keptSlots = UserDataController.instance.appInternalConfig.UserReadNews.Count;
         }
 
-        step = NewsLimit - howManyChanged;
+        step = NewsLimit - keptSlots;
 
         for (int i = 0; i < step; i++)
         {

@@ -371,15 +371,15 @@ public class ProfileUser : MonoBehaviour
 
                 OnlineGameItem ItemOnlineGame = OpenPackCardPrefab.GetComponent<OnlineGameItem>();
 
-                bool isLastGamePlayed = false;
+                bool isLive = false;
 
                 if (profileResponse.LastOnlineGames[i].Finished == 1)
                 {
-                    isLastGamePlayed = false;
+                    isLive = false;
                 }
                 else
                 {
-                    isLastGamePlayed = true;
+                    isLive = true;
                 }
 
                 ItemOnlineGame.Configure(profileResponse.LastOnlineGames[i].User1,
@@ -394,7 +394,7 @@ public class ProfileUser : MonoBehaviour
                     profileResponse.LastOnlineGames[i].User2Round1.ToString(),
                     profileResponse.LastOnlineGames[i].User2Round2.ToString(),
                     profileResponse.LastOnlineGames[i].User2Round3.ToString(),
-                    isLastGamePlayed,
+                    isLive,
                     i);
 
                 onlineGamesList.Add(ItemOnlineGame);

@@ -394,17 +394,17 @@ public class ResultingScreen : ScreenBase
 			round3User2Label.gameObject.SetActive (false);
 			round3User2Image.SetActive (false);
 			Vector3 scaleValue = new Vector3 (1.4f, 1.4f, 1.4f);
-			float xValue = 40;
-			float yValue = -115;
+			float targetY = 40;
+			float targetX = -115;
 			round2User1Label.gameObject.transform.DOScale (scaleValue, 0);
 			round2User1Image.gameObject.transform.DOScale (scaleValue, 0);
 			round2User2Label.gameObject.transform.DOScale (scaleValue, 0);
 			round2User2Image.gameObject.transform.DOScale (scaleValue, 0);
-			round2User1Image.transform.DOLocalMoveY (xValue, 0);
-			round2User1Label.gameObject.transform.DOLocalMoveX (yValue, 0);
-			round2User1Label.gameObject.transform.DOLocalMoveY (xValue, 0);
-			round2User2Label.gameObject.transform.DOLocalMoveY (xValue, 0);
-			round2User2Image.transform.DOLocalMoveY (xValue, 0);
+			round2User1Image.transform.DOLocalMoveY (targetY, 0);
+			round2User1Label.gameObject.transform.DOLocalMoveX (targetX, 0);
+			round2User1Label.gameObject.transform.DOLocalMoveY (targetY, 0);
+			round2User2Label.gameObject.transform.DOLocalMoveY (targetY, 0);
+			round2User2Image.transform.DOLocalMoveY (targetY, 0);
 		}
 	}
 
@@ -924,14 +924,14 @@ public class ResultingScreen : ScreenBase
 	void animateEloHeader (int trophiesMovement)
 	{
 		int trophiesResult = trophiesMovement + Singleton<UserDataController>.instance.playerTrophies;
-		string endValueGoldString = trophiesResult.ToString ( );
+		string endValueTrophiesString = trophiesResult.ToString ( );
 		HeaderEloObject.transform.DOScale (Vector3.zero, 0f).OnComplete (delegate() {
 			HeaderEloObject.GetComponent<CanvasGroup> ( ).DOFade (1, 0.3f * Singleton<AppLauncher>.instance.TimeMultiplierForAnimations).SetDelay (4 * Singleton<AppLauncher>.instance.TimeMultiplierForAnimations).OnStart (delegate() {
 				Singleton<SoundsGamePool>.instance.PlaySound (updateNumbers, 0f);
 			});
 			HeaderEloObject.GetComponent<RectTransform> ( ).DOScale (Vector3.one, 0.3f * Singleton<AppLauncher>.instance.TimeMultiplierForAnimations).SetDelay (4.2f * Singleton<AppLauncher>.instance.TimeMultiplierForAnimations).SetEase (Ease.OutBack).OnComplete (delegate() {
 				EloCounterHeader.transform.DOShakeScale (0.2f * Singleton<AppLauncher>.instance.TimeMultiplierForAnimations, 3, 15, 90, true);
-				EloCounterHeader.DOText (endValueGoldString, 0.2f * Singleton<AppLauncher>.instance.TimeMultiplierForAnimations, true, ScrambleMode.None).OnComplete (delegate() {
+				EloCounterHeader.DOText (endValueTrophiesString, 0.2f * Singleton<AppLauncher>.instance.TimeMultiplierForAnimations, true, ScrambleMode.None).OnComplete (delegate() {
 						HeaderEloObject.GetComponent<CanvasGroup> ( ).DOFade (0, 0.2f * Singleton<AppLauncher>.instance.TimeMultiplierForAnimations).SetDelay (2.5f * Singleton<AppLauncher>.instance.TimeMultiplierForAnimations);
 						HeaderEloObject.GetComponent<RectTransform> ( ).DOScale (Vector3.zero, 0.3f * Singleton<AppLauncher>.instance.TimeMultiplierForAnimations).SetDelay (2.5f * Singleton<AppLauncher>.instance.TimeMultiplierForAnimations);
 				});

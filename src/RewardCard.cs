@@ -108,24 +108,24 @@ public class RewardCard : MonoBehaviour
 
 		showFactionRibbon();
 
-		bool notForBuy = true;
+		bool isNewCard = true;
 		for (int index=0; index <  UserDataController.instance.userData.collection.Count; index++)
 		{
 			// A card counts as owned only with Quantity above zero; an entry with zero still shows
 			// as new, and a second entry is then added.
-			if (UserDataController.instance.userData.collection[index].Id == myCard.Id && UserDataController.instance.userData.collection[index].Quantity > 0 ) notForBuy = false;
+			if (UserDataController.instance.userData.collection[index].Id == myCard.Id && UserDataController.instance.userData.collection[index].Quantity > 0 ) isNewCard = false;
 		}
 
-		if (notForBuy) 
+		if (isNewCard) 
 		{
-			NewCardLabel.SetActive(notForBuy);
+			NewCardLabel.SetActive(isNewCard);
 			CollectionDataServer thisCard = new CollectionDataServer();
 			thisCard.Id = myCard.Id;
 			thisCard.Quantity = 1;
 			UserDataController.instance.userData.collection.Add(thisCard);
 		} else
 		{
-			NewCardLabel.SetActive(notForBuy);
+			NewCardLabel.SetActive(isNewCard);
 
 		}
 		ShowCardRarityFX();

@@ -102,42 +102,42 @@ public class SelectDeckScreen : ScreenBase
 
 	private int GetTotalCardsInDeck(int id)
 	{
-		int tmp = 0;
+		int total = 0;
 		for(int i = 0;i<Singleton<UserDataController>.instance.userData.decks[id].Cards.Count;i++)
 		{
-			tmp += Singleton<UserDataController>.instance.userData.decks[id].Cards[i].Quantity;
+			total += Singleton<UserDataController>.instance.userData.decks[id].Cards[i].Quantity;
 		}
-		return tmp;
+		return total;
 	}
 
 	private int GetTotalFactionCardsInDeck(int id, string faction)
 	{
-		int tmp = 0;
+		int total = 0;
 		for(int i = 0;i<Singleton<UserDataController>.instance.userData.decks[id].Cards.Count;i++)
 		{
 			CardsDDBBDataStructure dataStructure = new CardsDDBBDataStructure();
 			dataStructure = Singleton<UserDataController>.instance.cardsDDBB.GetCardDDBBStructure(Singleton<UserDataController>.instance.userData.decks[id].Cards[i].Id);
 			if(dataStructure.FactionEnum == faction)
 			{
-				tmp += Singleton<UserDataController>.instance.userData.decks[id].Cards[i].Quantity;
+				total += Singleton<UserDataController>.instance.userData.decks[id].Cards[i].Quantity;
 			}
 		}
-		return tmp;
+		return total;
 	}
 
 	private int GetTotalFactionCardsInCollection(string faction)
 	{
-		int tmp = 0;
+		int total = 0;
 		for(int i = 0; i<Singleton<UserDataController>.instance.userData.collection.Count; i++)
 		{
 			CardsDDBBDataStructure dataStructure = new CardsDDBBDataStructure();
 			dataStructure = Singleton<UserDataController>.instance.cardsDDBB.GetCardDDBBStructure(Singleton<UserDataController>.instance.userData.collection[i].Id);
 			if(dataStructure.FactionEnum == faction)
 			{
-				tmp++;
+				total++;
 			}
 		}
-		return tmp;
+		return total;
 	}
 
 	private bool onBoarding()
@@ -155,7 +155,7 @@ public class SelectDeckScreen : ScreenBase
 	{
 		// A deck is playable only with at least 26 cards in total and at least 3 copies from its
 		// own faction.
-		if(GetTotalCardsInDeck(id) < 26 || GetTotalFactionCardsInDeck(id,faction) < 3)
+		if(GetTotalCardsInDeck(id) < UserDataController.minCards || GetTotalFactionCardsInDeck(id,faction) < 3)
 		{
 			return true;
 		}
@@ -179,14 +179,14 @@ public class SelectDeckScreen : ScreenBase
 			for(int i = 0;i<listDecks.Count;i++)
 			{
 				GameObject itemTmp = (GameObject)Instantiate(itemPrefab);
-				SelectDeckView pmptmp = itemTmp.GetComponent<SelectDeckView>();
+				SelectDeckView deckView = itemTmp.GetComponent<SelectDeckView>();
 				DeckDataServer deckTmp = listDecks[i];
 				Sprite heroSprite = Resources.Load<Sprite>(GameConstants.CardsPath + deckTmp.Hero);
 				Sprite factionSprite = Resources.Load<Sprite>(GameConstants.FactionLogos + deckTmp.FactionEnum+"_small");
 				// Decks with no cards get no item in the list.
 				if(deckTmp.Cards.Count > 0)
 				{
-					itemsDeckCreated.Add(pmptmp);
+					itemsDeckCreated.Add(deckView);
 					string descTxt = "0";
 
 					if(onBoarding())//show only faction to press
@@ -198,29 +198,29 @@ public class SelectDeckScreen : ScreenBase
 							int missionsFinished = Singleton<UserDataController>.instance.userData.missionsFinished;
 							MenuOverlayManager.Instance.ShowMessage(MenuOverlayManager.MessageType.BOTTOM_CHARACTER, I2.Loc.ScriptLocalization.Get("DecksOnBoard/Mission"+missionsFinished), null,
 								MenuOverlayManager.PointerType.SIMPLE_HAND, new Vector2(-287, 67.7f), default(Vector2), HandPointer.EDragIconType.CARD);
-							pmptmp.Configure(deckTmp.Id, deckTmp.Name, deckTmp.FactionEnum, descTxt, frameNormalImg, heroSprite, factionSprite);
-							pmptmp.OnClickDone = ItemDeckTouched;
-							pmptmp.ShowItem();
+							deckView.Configure(deckTmp.Id, deckTmp.Name, deckTmp.FactionEnum, descTxt, frameNormalImg, heroSprite, factionSprite);
+							deckView.OnClickDone = ItemDeckTouched;
+							deckView.ShowItem();
 						}
 						else
 						{
 							// No click handler is set here, so tapping this item does nothing
 							// during onboarding.
-							pmptmp.ConfigureBlocked(deckTmp.Id, deckTmp.Name, deckTmp.FactionEnum, descTxt, frameNormalImg, heroSprite, factionSprite, I2.Loc.ScriptLocalization.Get("DeckCollection/FactionBlocked"));
+							deckView.ConfigureBlocked(deckTmp.Id, deckTmp.Name, deckTmp.FactionEnum, descTxt, frameNormalImg, heroSprite, factionSprite, I2.Loc.ScriptLocalization.Get("DeckCollection/FactionBlocked"));
 						}
 					}
 					else
 					{
 						if(deckBlocked(i, deckTmp.FactionEnum))
 						{
-							pmptmp.OnClickDone = ItemDeckBlockedTouched;
-							pmptmp.ConfigureBlocked(deckTmp.Id, deckTmp.Name, deckTmp.FactionEnum, descTxt, frameNormalImg, heroSprite, factionSprite, I2.Loc.ScriptLocalization.Get("DeckCollection/DeckBlocked"));
+							deckView.OnClickDone = ItemDeckBlockedTouched;
+							deckView.ConfigureBlocked(deckTmp.Id, deckTmp.Name, deckTmp.FactionEnum, descTxt, frameNormalImg, heroSprite, factionSprite, I2.Loc.ScriptLocalization.Get("DeckCollection/DeckBlocked"));
 						}
 						else
 						{
-							pmptmp.Configure(deckTmp.Id, deckTmp.Name, deckTmp.FactionEnum, descTxt, frameNormalImg, heroSprite, factionSprite);
-							pmptmp.OnClickDone = ItemDeckTouched;
-							pmptmp.ShowItem();
+							deckView.Configure(deckTmp.Id, deckTmp.Name, deckTmp.FactionEnum, descTxt, frameNormalImg, heroSprite, factionSprite);
+							deckView.OnClickDone = ItemDeckTouched;
+							deckView.ShowItem();
 						}
 					}
 					itemTmp.transform.SetParent(pivotTR, false);
@@ -243,10 +243,10 @@ public class SelectDeckScreen : ScreenBase
 				Sprite heroSprite = Resources.Load<Sprite>(GameConstants.CardsPath + mockUpCards[i]);
 				Sprite factionSprite = Resources.Load<Sprite>(GameConstants.FactionLogos + faction.ToString()+"_small");
 				GameObject itemTmp = (GameObject)Instantiate(itemPrefab);
-				SelectDeckView pmptmp = itemTmp.GetComponent<SelectDeckView>();
-				itemsDeckCreated.Add(pmptmp);
-				pmptmp.OnClickDone = ItemDeckBlockedTouched;
-				pmptmp.ConfigureBlocked(0, faction.ToString(), faction.ToString(), "0", frameNormalImg, heroSprite, factionSprite, I2.Loc.ScriptLocalization.Get("DeckCollection/FactionBlocked"));
+				SelectDeckView deckView = itemTmp.GetComponent<SelectDeckView>();
+				itemsDeckCreated.Add(deckView);
+				deckView.OnClickDone = ItemDeckBlockedTouched;
+				deckView.ConfigureBlocked(0, faction.ToString(), faction.ToString(), "0", frameNormalImg, heroSprite, factionSprite, I2.Loc.ScriptLocalization.Get("DeckCollection/FactionBlocked"));
 				itemTmp.transform.SetParent(pivotTR, false);
 			}
 		}
@@ -255,10 +255,10 @@ public class SelectDeckScreen : ScreenBase
 		#region final icon
 		if(!onBoarding())
 		{
-			SelectDeckView pmptmp = emptyItem.GetComponent<SelectDeckView>();
-			itemsDeckCreated.Add(pmptmp);
-			pmptmp.OnClickDone = ItemDeckTouched;
-			pmptmp.SetEmptyItem();
+			SelectDeckView deckView = emptyItem.GetComponent<SelectDeckView>();
+			itemsDeckCreated.Add(deckView);
+			deckView.OnClickDone = ItemDeckTouched;
+			deckView.SetEmptyItem();
 			emptyItem.transform.SetParent(pivotTR, false);
 		}
 		#endregion
@@ -286,7 +286,7 @@ public class SelectDeckScreen : ScreenBase
 				{
 					// The full card count is checked again here, so a deck with fewer than 26
 					// cards plays the fail sound and never starts a game.
-					if(GetTotalCardsInDeck(i) >= 26)
+					if(GetTotalCardsInDeck(i) >= UserDataController.minCards)
 					{	
 						MPAnalytics.sendEvent("SelectedFaction",new Dictionary<string, object> {
 							{"factionName", Singleton<UserDataController>.instance.userData.decks[i].FactionEnum},

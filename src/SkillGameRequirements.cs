@@ -51,10 +51,10 @@ public abstract class SkillRequirements<T>
 
     public abstract bool CheckRequirements(T comparisonValue);
 
-    public SkillRequirements(T comparisonValue,E_RequirementsType typeRequirement)
+    public SkillRequirements(T skillValue,E_RequirementsType typeRequirement)
     {
         _typeRequirement = typeRequirement;
-        _valueSkill = comparisonValue;
+        _valueSkill = skillValue;
     }
 
     public E_RequirementsType typeRequirement{get{return _typeRequirement;}}

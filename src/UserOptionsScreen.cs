@@ -701,18 +701,12 @@ public class UserOptionsScreen : ScreenBase
 
             // Service type 1 with the session type "gameServices" is sent for both Game Center and
             // Play Services logins.
-            int _typeService = 0;
-            string sessionType = string.Empty;
-
-            _typeService = 1;
-            sessionType = "gameServices";
-
             MPAnalytics.sendEvent("af_complete_registration", new Dictionary<string, object> {
-                { "af_registration_method", sessionType}
+                { "af_registration_method", "gameServices"}
             });
 
             //Link Account
-            BackEndManager.Instance.LinkAccount(_typeService, Social.localUser.id,
+            BackEndManager.Instance.LinkAccount(BackEndManager.ServiceIdentifiers_linkAccount.PlayGames, Social.localUser.id,
                 (string response) =>
                 {
 

@@ -6,18 +6,18 @@ public class tHighlightObj : MonoBehaviour {
 	private GameObject pointerGame, focusGame;
 	private Image focusImage;
 	private RectTransform focusAlpha;
-	private string prefabName1 = "GamePointer";
-	private string prefabName2 = "HighlighFocus";
+	private string pointerPrefabName = "GamePointer";
+	private string focusPrefabName = "HighlighFocus";
 	
 	public void destroyPointer () {
-		GameObject message1x = GameObject.Find(string.Empty + prefabName1 + "(Clone)");
-		if(message1x != null){}
+		GameObject pointerGO = GameObject.Find(string.Empty + pointerPrefabName + "(Clone)");
+		if(pointerGO != null){}
 	}
 
 	public void destroyFocus () {
-		GameObject message2x = GameObject.Find(string.Empty + prefabName2 + "(Clone)");
-		if (message2x != null) {
-			RectTransform imgAlpha = message2x.transform.Find ("Image").GetComponent<RectTransform> ();
+		GameObject focusGO = GameObject.Find(string.Empty + focusPrefabName + "(Clone)");
+		if (focusGO != null) {
+			RectTransform imgAlpha = focusGO.transform.Find ("Image").GetComponent<RectTransform> ();
 		}
 	}
 
@@ -51,7 +51,7 @@ public class tHighlightObj : MonoBehaviour {
 		float diffBounce = 20;
 
 		destroyPointer ();
-		pointerGame = Instantiate (Resources.Load ("Prefabs/" + prefabName1 +string.Empty)) as GameObject;
+		pointerGame = Instantiate (Resources.Load ("Prefabs/" + pointerPrefabName +string.Empty)) as GameObject;
 		pointerGame.transform.SetParent (parentObj);
 
 		int bounceType = getAnimBounceType (rotate);	
@@ -63,7 +63,7 @@ public class tHighlightObj : MonoBehaviour {
 	/// children.
 	/// </summary>
 	public void focus (Transform parentObj, string focus, float delay, float remove) {
-		focusGame = Instantiate (Resources.Load ("Prefabs/" + prefabName2 + string.Empty)) as GameObject;
+		focusGame = Instantiate (Resources.Load ("Prefabs/" + focusPrefabName + string.Empty)) as GameObject;
 		focusGame.transform.SetParent (parentObj);
 		focusGame.transform.SetAsFirstSibling ();
 		focusImage = focusGame.transform.Find ("Image").GetComponent<Image> ();

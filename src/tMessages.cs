@@ -10,14 +10,14 @@ public class tMessages : MonoBehaviour {
 	/// </summary>
 	public static bool existe = false;
 	private GameObject message;
-	private GameObject message1, message2, message3;
+	private GameObject tipGO, pointerGO, focusGO;
 	/// <summary>
 	/// Static counter for every message added; it is sent as the "id" of the tip-close event.
 	/// </summary>
 	private static int countMessages = 0;
 	private string prefabName = "TipMessage";
-	private string prefabName1 = "GamePointer";
-	private string prefabName2 = "HighlighFocus";
+	private string pointerPrefabName = "GamePointer";
+	private string focusPrefabName = "HighlighFocus";
 	public void destroyMsg () {
 		GameObject message = GameObject.Find(string.Empty + prefabName + "(Clone)");
 		if(message != null){}
@@ -30,13 +30,13 @@ public class tMessages : MonoBehaviour {
 
 	public void destroyAllObj () {
 		Dictionary<string, object> parametersList = new Dictionary<string, object>();
-		message1 = GameObject.Find(string.Empty + prefabName + "(Clone)");
-		message2 = GameObject.Find(string.Empty + prefabName1 + "(Clone)");
-		message3 = GameObject.Find(string.Empty + prefabName2 + "(Clone)");
-		if(message1 != null){}
-		if(message2 != null){}
-		if(message3 != null){
-			RectTransform imgAlpha = message3.transform.Find ("Image").GetComponent<RectTransform> ();
+		tipGO = GameObject.Find(string.Empty + prefabName + "(Clone)");
+		pointerGO = GameObject.Find(string.Empty + pointerPrefabName + "(Clone)");
+		focusGO = GameObject.Find(string.Empty + focusPrefabName + "(Clone)");
+		if(tipGO != null){}
+		if(pointerGO != null){}
+		if(focusGO != null){
+			RectTransform imgAlpha = focusGO.transform.Find ("Image").GetComponent<RectTransform> ();
 		}
 		
 		// A gamesPlayed of 0 or 1 is tagged Tutorial1 and exactly 2 is tagged Tutorial2; from 3 on

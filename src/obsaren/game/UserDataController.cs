@@ -491,8 +491,8 @@ namespace obsaren.game
                     if (_session.Session_UUID != BackEndManager.Instance.GetSessionUUID())
                     {
                         _session.Session_UUID = BackEndManager.Instance.GetSessionUUID();
-                        string loadedString = JsonUtility.ToJson(_session);
-                        welvalin.core.Core.instance.saveLoad.Save(loadedString, GameConstants.SaveUserSession);
+                        string sessionJson = JsonUtility.ToJson(_session);
+                        welvalin.core.Core.instance.saveLoad.Save(sessionJson, GameConstants.SaveUserSession);
                     }
                     BackEndManager.Instance.GetUser(OnGetUserComplete, OnErrorNoInternet);
                 }
@@ -512,10 +512,10 @@ namespace obsaren.game
         {
             // JsonUtility can throw on malformed text, so the exception is swallowed and treated
             // like a null result, which counts as a retry.
-            UserDataPersistence userdata = null;
+            UserDataPersistence fetchedUser = null;
             try
             {
-                userdata = JsonUtility.FromJson<UserDataPersistence>(response);
+                fetchedUser = JsonUtility.FromJson<UserDataPersistence>(response);
 
             }
             catch (Exception)
@@ -523,11 +523,11 @@ namespace obsaren.game
                 Debug.LogError("error parsing USER json");
             }
 
-            if (userdata != null)
+            if (fetchedUser != null)
             {
-                if (userdata.success == 1)
+                if (fetchedUser.success == 1)
                 {
-                    userData  = userdata;
+                    userData  = fetchedUser;
                     numIntents = 0;
                     if(onCompleteGettingUser!= null)
                     {
