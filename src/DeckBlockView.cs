@@ -204,18 +204,18 @@ public class DeckBlockView : MonoBehaviour, IPointerClickHandler, IDragHandler, 
     public void OnBeginDrag(PointerEventData eventData)
     {
         isDragging = true;
-        OnDeckBeginDrag(eventData, this);
+        if (OnDeckBeginDrag != null) OnDeckBeginDrag(eventData, this);
     }
     
     public void OnDrag(PointerEventData eventData)
     {
-        OnDeckDrag(eventData, this);
+        if (OnDeckDrag != null) OnDeckDrag(eventData, this);
     }
 
 
     public void OnEndDrag(PointerEventData eventData)
     {
-        OnDeckEndDrag(eventData, this);
+        if (OnDeckEndDrag != null) OnDeckEndDrag(eventData, this);
         isDragging = false;
     }
 

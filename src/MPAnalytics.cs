@@ -30,8 +30,7 @@ public static class MPAnalytics{
 		int gamesWonIA = 0;
 		int gamesWonRebelIA = 0;
 		int gamesWonThunderIA = 0;
-		// The faction win counts are only set when user data exists, but the lines after this
-		// block read userData without the check and throw when it is null.
+		// Nothing is sent until user data exists.
 		if (UserDataController.instance.userData != null)
 		{
 		    gamesWonIA = UserDataController.instance.userData.gamesWonIA;
@@ -54,13 +53,13 @@ public static class MPAnalytics{
 			Amplitude.Instance.setUserProperty("Games Won", gamesWonIA);
 		    Amplitude.Instance.setUserProperty("Games Won Rebel", gamesWonRebelIA);
 		    Amplitude.Instance.setUserProperty("Games Won Thunder", gamesWonThunderIA);
-		}
 		Amplitude.Instance.setUserProperty("Games Played", UserDataController.instance.userData.gamesPlayed);
 		Amplitude.Instance.setUserProperty("Games Won (2)", UserDataController.instance.userData.gamesWon);
 		Amplitude.Instance.setUserProperty("Games Played (2)", UserDataController.instance.userData.gamesPlayed);
 		Amplitude.Instance.setUserProperty("Games Lost (2)", UserDataController.instance.userData.gamesLost);
 		GameAnalytics.SetCustomId(UserDataController.instance.userData.staticUUID);
 		Amplitude.Instance.setUserId(UserDataController.instance.userData.staticUUID);
+		}
 	}
 
 	public static void SendPurchase (string id, int quantity, string currency, decimal price, string type, string content_id, string receipt) {

@@ -172,15 +172,16 @@ public class OnlinePhoton : Photon.PunBehaviour
                 LogGenerator.Log("-----");
                 LogGenerator.Log("---ONLINE PHOTON, sync turn with sender id= " + senderid + " " + Time.timeSinceLevelLoad);
 
-                // Sender ids 1 and 2 are the two players; each is counted once per turn, so
-                // repeats from one side cannot complete the sync alone.
-                if (senderid == 1 && !_player1SyncReceived)
+                // The master client is player 1 and the other sender player 2, whatever actor
+                // numbers the room gave them; each is counted once per turn, so repeats from one
+                // side cannot complete the sync alone.
+                if (senderid == PhotonNetwork.masterClient.ID && !_player1SyncReceived)
                 {
                     _player1SyncReceived = true;
                     _turnSynced++;
                 }
 
-                if (senderid == 2 && !_player2SyncReceived)
+                if (senderid != PhotonNetwork.masterClient.ID && !_player2SyncReceived)
                 {
                     _player2SyncReceived = true;
                     _turnSynced++;

@@ -209,7 +209,10 @@ public class SpawnCardSkill : BaseSkill
 
         // The from-branches only set isPossibleDraw. The actual card is taken later, so the source
         // is checked once here and not again before each extra draw. With numDraws of 3 and a deck
-        // holding 1 card, only the first draw is covered by this check.
+        // holding 1 card, only the first draw is covered by this check. The source is read from
+        // the board that is being changed, as the draws themselves are.
+        DeckData sourceDeck = _isSimulation ? _simulationBoard.GetDeck(_who) : BoardController.instance.GetDeck(_who);
+        List<CardData> sourceCementery = _isSimulation ? _simulationBoard.GetCementery(_who) : BoardController.instance.GetCementery(_who);
         if (_from == E_CardContainer.DECK)
         {
             LogGenerator.Log("SPAWN SKILL from deck");
@@ -221,14 +224,14 @@ public class SpawnCardSkill : BaseSkill
                 {
                     // With no id and type ALL, any card in the caster's deck is enough. With a
                     // given type, at least one card of that type must be present.
-                    if (BoardController.instance.GetNumberOfCardsInDeck(_who) > 0)
+                    if (sourceDeck.Count() > 0)
                     {
                         _drawData.isPossibleDraw = true;
                     }
                 }
                 else
                 {
-                    if (BoardController.instance.GetNumberOfCardsInDeckOfType(_who, _ofType) > 0)
+                    if (sourceDeck.GetCards().Exists(c => c.subTypes.Contains(_ofType)))
                     {
                         _drawData.isPossibleDraw = true;
                     }
@@ -237,7 +240,7 @@ public class SpawnCardSkill : BaseSkill
             else
             {
                 _drawData.id = _cardIDToDraw;
-                if (BoardController.instance.GetDeck(_who).CheckIfCardExist(_cardIDToDraw))
+                if (sourceDeck.CheckIfCardExist(_cardIDToDraw))
                 {
                     _drawData.isPossibleDraw = true;
                 }
@@ -252,14 +255,14 @@ public class SpawnCardSkill : BaseSkill
                 _drawData.id = string.Empty;
                 if (_ofType == E_CardSubType.NONE)
                 {
-                    if (BoardController.instance.GetNumberOfCardsInCementery(_who) > 0)
+                    if (sourceCementery.Count > 0)
                     {
                         _drawData.isPossibleDraw = true;
                     }
                 }
                 else
                 {
-                    if (BoardController.instance.GetNumberOfCardsInCementeryOfType(_who, _ofType) > 0)
+                    if (sourceCementery.Exists(c => c.subTypes.Contains(_ofType)))
                     {
                         _drawData.isPossibleDraw = true;
                     }
@@ -269,7 +272,7 @@ public class SpawnCardSkill : BaseSkill
             {
                 _drawData.id = _cardIDToDraw;
                 // The loop has no break, so duplicates of the id just set the same flag again.
-                foreach (CardData card in BoardController.instance.GetCementery(_who))
+                foreach (CardData card in sourceCementery)
                 {
                     if (card.id == _cardIDToDraw)
                     {

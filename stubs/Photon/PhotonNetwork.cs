@@ -23,6 +23,7 @@ public static class PhotonNetwork
     public static bool insideLobby { get; private set; }
     public static Room room { get; private set; }
     public static bool isMasterClient { get { return room != null && room.masterId == room.myId; } }
+    public static PhotonPlayer masterClient { get { return room == null ? null : room.players.FirstOrDefault(p => p.ID == room.masterId); } }
 
     public static bool ConnectUsingSettings(string gameVersion)
     {

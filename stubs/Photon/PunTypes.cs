@@ -3,7 +3,7 @@ using ExitGames.Client.Photon;
 
 public class PhotonPlayer
 {
-    internal readonly int ID;
+    public readonly int ID;
 
     internal PhotonPlayer(int id, string nickName)
     {

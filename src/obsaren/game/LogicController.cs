@@ -639,7 +639,7 @@ namespace obsaren.game
 			return row;
 		}
 
-		private static bool CheckRequirementAttribute(SkillGameRequirements skillRequirements, E_CardWho who, List<CardController> possibleTargetCards, List<E_Row> _affectedRows)
+		private static bool CheckRequirementAttribute(SkillGameRequirements skillRequirements, E_CardWho who, ref List<CardController> possibleTargetCards, List<E_Row> _affectedRows)
 		{
 			for (int j = 0; j < skillRequirements.requirementsAttribute.Count; j++)
 			{
@@ -669,7 +669,7 @@ namespace obsaren.game
 			return false;
 		}
 
-		private static bool CheckRequirementSubtypeAttribute(SkillGameRequirements skillRequirements, E_CardWho who, List<CardController> possibleTargetCards, List<E_Row> _affectedRows)
+		private static bool CheckRequirementSubtypeAttribute(SkillGameRequirements skillRequirements, E_CardWho who, ref List<CardController> possibleTargetCards, List<E_Row> _affectedRows)
 		{
 			for (int j = 0; j < skillRequirements.requirementsCardSubtypeAttribute.Count; j++)
 			{
@@ -699,7 +699,7 @@ namespace obsaren.game
 			return false;
 		}
 
-		private static bool CheckRequirementsBase(SkillGameRequirements skillRequirements, E_CardWho who, List<CardController> possibleTargetCards, List<E_Row> _affectedRows)
+		private static bool CheckRequirementsBase(SkillGameRequirements skillRequirements, E_CardWho who, ref List<CardController> possibleTargetCards, List<E_Row> _affectedRows)
 		{
 			for (int j = 0; j < skillRequirements.requirements.Count; j++)
 			{
@@ -748,24 +748,26 @@ namespace obsaren.game
 					}
 				}
 			}
-			return false;
+			// Reached only when no card requirement kept a card, so it is met only when there is none.
+			return !skillRequirements.requirements.Exists(r => r.typeRequirement == E_RequirementsType.CARDS_POWER);
 		}
 
-		public static bool CheckRequirements(SkillGameRequirements skillRequirements, E_CardWho who, List<CardController> possibleTargetCards, List<E_Row> _affectedRows)
+		public static bool CheckRequirements(SkillGameRequirements skillRequirements, E_CardWho who, ref List<CardController> possibleTargetCards, List<E_Row> _affectedRows)
 		{
+			bool met = true;
 			if (skillRequirements.HasRequirementsForAttribute())
 			{
-				CheckRequirementAttribute(skillRequirements, who, possibleTargetCards, _affectedRows);
+				met &= CheckRequirementAttribute(skillRequirements, who, ref possibleTargetCards, _affectedRows);
 			}
 			if (skillRequirements.HasRequirementsForSubTypeAttribute())
 			{
-				CheckRequirementSubtypeAttribute(skillRequirements, who, possibleTargetCards, _affectedRows);
+				met &= CheckRequirementSubtypeAttribute(skillRequirements, who, ref possibleTargetCards, _affectedRows);
 			}
 			if (skillRequirements.HasRequirements())
 			{
-				CheckRequirementsBase(skillRequirements, who, possibleTargetCards, _affectedRows);
+				met &= CheckRequirementsBase(skillRequirements, who, ref possibleTargetCards, _affectedRows);
 			}
-			return true;
+			return met;
 		}
 
 		public static bool CheckEvenOrOddRow(E_Row row)

@@ -117,6 +117,7 @@ namespace obsaren.game
 				CardController cc = new GameObject(c.id).AddComponent<CardController>();
 				cc.gameObject.AddComponent<CardUI>();
 				cc.InitSimulationCard(IdGenerator.GetNewId(), c.positionId, c.who, c.placementRow, c);
+				MonoBehaviour.Destroy(cc.gameObject);
 				rivalCementery.Add(c.Clone());
 			}
 
@@ -125,6 +126,7 @@ namespace obsaren.game
 				CardController cc = new GameObject(c.id).AddComponent<CardController>();
 				cc.gameObject.AddComponent<CardUI>();
 				cc.InitSimulationCard(IdGenerator.GetNewId(),c.positionId, c.who, c.placementRow, c);
+				MonoBehaviour.Destroy(cc.gameObject);
 				localCementery.Add(c.Clone());
 			}
 

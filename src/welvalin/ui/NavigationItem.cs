@@ -53,7 +53,7 @@ namespace welvalin.ui {
 			Init();
 			// Init runs first so subclasses can set _totalNavigationPoints and _navigationType
 			// before this call; if left unset, they arrive as 0 and None.
-			UpdateObjectStats(_totalNavigationPoints, _navigationType);
+			UpdateObjectStats(ref _totalNavigationPoints, ref _navigationType);
 		}
 
 		private void OnDestroy() {
@@ -69,7 +69,7 @@ namespace welvalin.ui {
 		//====================================================
 
 		public abstract void Init();
-		public abstract void UpdateObjectStats(int totalNavPoints, Navigation navigationType);
+		public abstract void UpdateObjectStats(ref int totalNavPoints, ref Navigation navigationType);
 		public abstract void DoAction(int idAction);
 
 		public void InitItem(Action<int, int, object[]> onaction, int id) {
@@ -77,7 +77,7 @@ namespace welvalin.ui {
 			navigationItemId = id;
 			// Runs again with the same stored values so the subclass sees the new navigationItemId
 			// and callback.
-			UpdateObjectStats(_totalNavigationPoints, _navigationType);
+			UpdateObjectStats(ref _totalNavigationPoints, ref _navigationType);
 		}
 
 		public abstract void SelectItem();

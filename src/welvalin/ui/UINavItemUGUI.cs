@@ -40,7 +40,7 @@ namespace welvalin.ui
         /// Reads layout data from the first matching component, checked in the order slider, grid,
         /// dropdown. Only one branch runs per call.
         /// </summary>
-        public override void UpdateObjectStats(int totalNavPoints, Navigation navigationType)
+        public override void UpdateObjectStats(ref int totalNavPoints, ref Navigation navigationType)
         {
             if(GetComponent<Slider>() != null)
             {
